@@ -1,0 +1,27 @@
+/*
+ * NGUI tween options whose signed values follow direction: -1 means reverse, 0 means neither or
+ * toggle, and 1 means forward.
+ */
+namespace AnimationOrTween
+{
+	public enum Direction
+	{
+		Reverse = -1,
+		Toggle = 0,
+		Forward = 1
+	}
+
+	public enum DisableCondition
+	{
+		DisableAfterReverse = -1,
+		DoNotDisable = 0,
+		DisableAfterForward = 1
+	}
+
+	public enum EnableCondition
+	{
+		DoNothing = 0,
+		EnableThenPlay = 1,
+		IgnoreDisabledState = 2
+	}
+}

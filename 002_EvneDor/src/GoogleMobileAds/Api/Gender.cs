@@ -1,0 +1,12 @@
+/*
+ * Gender values in the Google Mobile Ads API; Unknown is 0, the default.
+ */
+namespace GoogleMobileAds.Api
+{
+	public enum Gender
+	{
+		Unknown,
+		Male,
+		Female
+	}
+}

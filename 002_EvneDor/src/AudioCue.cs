@@ -11,7 +11,7 @@ public class AudioCue : ScriptableObject
 	private static float		m_SfxMaxVolume;
 	
 	// Play returns a length of time, or NaN if could not start
-	public float Play(bool loop, bool increasePitch=false, LanguageEnum lang=LanguageEnum.en)
+	public float Play(bool loop=false, bool increasePitch=false, LanguageEnum lang=LanguageEnum.en)
 	{
 		UpdateMaxVolume();
 

@@ -11,7 +11,9 @@ public enum CharAnim
     idle,
     jump,
     fly,
-    stunned
+    stunned,
+    bigjump, duck, slowdown, resting, rested, drivestart, drive, driveend, launch, land, lookback, surf, sjump, sbigjump, sduck,
+    none
 }
 
 public class CharacterController : MonoBehaviour 
@@ -25,7 +27,7 @@ public class CharacterController : MonoBehaviour
 
     [SerializeField] private CharacterAnimation pHead;
     /// <summary>
-    /// The array order must match the CharAnim values: idle 0, jump 1, fly 2, stunned 3.
+    /// The array order must match the CharAnim values: idle 0, jump 1, fly 2, stunned 3, then bigjump 4 to sduck 18; none is never played.
     /// </summary>
     [SerializeField] private CharacterAnimation[] pCharacterAnimations;
 

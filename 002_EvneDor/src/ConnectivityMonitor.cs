@@ -4,7 +4,6 @@ using EvneDor;
 using EvneDor.Session;
 using EvneDor.Session.Simple;
 using EvneDor.Ribbit.LoadBalancing;
-using ProcedureState;
 using System;
 using Network;
 

@@ -1,13 +1,5 @@
 using UnityEngine;
 
-public enum SceneType
-{
-	unknown,
-	timetravel,
-	knock,
-	special
-}
-
 public enum DeathType
 {
 	unknown,
@@ -15,6 +7,10 @@ public enum DeathType
 	drown,
 	energy,
 	cliff,
+	train,
+	mamoth,
+	dynomite,
+	obstacle,
 }
 
 /// <summary>

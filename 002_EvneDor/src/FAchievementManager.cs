@@ -132,7 +132,7 @@ public class FAchievementManager : SingletonMonoBehaviour<FAchievementManager>
     /// Stores the callback before authenticating so that OnAuthCB can hand it the result; forceAuth
     /// skips the retry, login and connectivity checks.
     /// </summary>
-    public void Init(AchievmentCallback lCallback, bool forceAuth = false)
+    public void Init(AchievmentCallback lCallback = null, bool forceAuth = false)
     {
         m_Callback = lCallback;
 

@@ -179,7 +179,7 @@ public class FFFlurry : object
         }
         if (_callback != null)
         {
-            _callback(_videoErrorOccurred ? AdvertDisplayResult.Failed : AdvertDisplayResult.Finished);
+            _callback(_videoErrorOccurred ? AdvertDisplayResult.Failed : AdvertDisplayResult.Complete);
             _callback = null;
         }
         if (FFFlurryAds.Instance != null)

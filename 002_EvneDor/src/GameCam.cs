@@ -126,7 +126,7 @@ public class GameCam : SingletonMonoBehaviour<GameCam>
 	/// Blends from wherever the camera is now, so calling it during a blend starts a new one from
 	/// the midpoint.
 	/// </summary>
-	public void BlendCamera(Vector3 offset, float fov, float time)
+	public void BlendCamera(Vector3 offset, float fov, float time = 0.25f)
 	{
 		_blendStartOffset = _currentOffset;
 		_blendStartFov = _currentFov;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using BackendCommunicationsNamespace;
 using System.Collections.Generic;
-using EvneDor.DataTypes.Store;
 using EvneDor.Store.Core;
 
 public enum LanguageEnum

@@ -227,7 +227,7 @@ public class GameOverPanel : MonoBehaviour
     }
 	
 	/// <summary>
-	/// One doubling per run. m_HasDoubled is set only after a COMPLETED ad, so a skipped or failed
+	/// One doubling per run. m_HasDoubled is set only after a Complete ad, so a skipped or failed
 	/// ad leaves the button usable.
 	/// </summary>
 	public void DoubleCoins()
@@ -237,7 +237,7 @@ public class GameOverPanel : MonoBehaviour
 			if(SingletonMonoBehaviour<MiderelAdverts>.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.COIN_OFFER))
 			{
 	        	SingletonMonoBehaviour<MiderelAdverts>.Instance.DisplayAdvert(MiderelAdverts.AdSector.COIN_OFFER, (AdvertDisplayResult lResult)=>{
-	            	if(lResult == AdvertDisplayResult.COMPLETED)
+	            	if(lResult == AdvertDisplayResult.Complete)
 	            	{
 						m_HasDoubled = true;
 					
@@ -284,14 +284,14 @@ public class GameOverPanel : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Grants a flat 100 gold, and only when the ad reports COMPLETED.
+	/// Grants a flat 100 gold, and only when the ad reports Complete.
 	/// </summary>
 	void CoinOfferCallback(bool lResponse)
 	{
 		if(lResponse)
 		{
 	        SingletonMonoBehaviour<MiderelAdverts>.Instance.DisplayAdvert(MiderelAdverts.AdSector.COIN_OFFER, (AdvertDisplayResult lResult)=>{
-	            if(lResult == AdvertDisplayResult.COMPLETED)
+	            if(lResult == AdvertDisplayResult.Complete)
 	            {
 					SingletonMonoBehaviour<User>.Instance.AddGold(100);
 	            }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using EvneDor;
-using MiniJSON;
 using System.Linq;
 using EvneDor.Store.Core;
 using System.Text;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VoxelBusters.NativePlugins;
 using EvneDor.Store.Core;
 
 public class IOSInAppPurchasePlatform : GenericInAppPurchasePlatform {

@@ -23,7 +23,9 @@ public class InAppPurchaseManager : MonoBehaviour
 	private void Awake()
 	{
 		// Added first so the Instance lookup below can find it.
+#if UNITY_ANDROID
 		gameObject.AddComponent<GooglePlayInAppPurchasePlatform> ();
+#endif
 
 		// If Google Play was not found, the generic platform is added so Instance stays non-null.
 		if (Instance == null)

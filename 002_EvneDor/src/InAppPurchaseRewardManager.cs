@@ -68,7 +68,7 @@ public class InAppPurchaseRewardManager : SingletonMonoBehaviour<InAppPurchaseRe
 				if(iapCost != null) {
 					string key = null;
 #if UNITY_IOS
-					key = iapCost.AppStore;
+					key = iapCost.iOS;
 #elif UNITY_ANDROID
 					key = iapCost.GooglePlay;
 #endif

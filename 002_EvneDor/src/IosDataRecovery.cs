@@ -297,9 +297,9 @@ public class IosDataRecovery
         User.Instance.SetSetting("RefundableCharactersGold", num);
         for (int n = 0; n < lData.Worlds.Count; n++)
         {
-            // WorldsEnum.NONE stands for "all worlds" and follows the same zero-and-stop rule as
+            // WorldsEnum.all stands for "all worlds" and follows the same zero-and-stop rule as
             // "all" characters.
-            if (lData.Worlds[n] == WorldsEnum.NONE)
+            if (lData.Worlds[n] == WorldsEnum.all)
             {
                 num2 = 0;
                 flag = true;

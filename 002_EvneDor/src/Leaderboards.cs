@@ -233,7 +233,7 @@ public class Leaderboards : PurchaseMenuBase<Leaderboards>
 		lRequest.Ascending = false;
 		
 		
-		lRequest.selnorelRequestCompleteCallback = (SelnoRelRequest lResponse) =>
+		lRequest.selnorelRequestCompleteCallback = (EvneDor.SelnoRelRequest lResponse) =>
 		{
 			if(lResponse.selnorelError != null)
 			{

@@ -55,7 +55,7 @@ public class MessagePopup : SingletonMonoBehaviour<MessagePopup>
 		}
 	}
 
-	public static void ShowMessage(string lHeading, string lMessage, string lButton, System.Action lCallback)
+	public static void ShowMessage(string lHeading, string lMessage, string lButton, System.Action lCallback = null)
 	{
 		SafeInstance.m_HeadingLabel.text = lHeading;
 		SafeInstance.m_MessageLabel.text = lMessage;

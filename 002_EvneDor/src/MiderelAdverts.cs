@@ -197,7 +197,7 @@ public class MiderelAdverts : SingletonMonoBehaviour<MiderelAdverts>
 	/// Shows the ad for a sector. The callback gets exactly one result: NotReady for a forced
 	/// first-interstitial failure, Failed with no ad manager, or else the manager's result.
 	/// </summary>
-	public void DisplayAdvert(AdSector sector, Action<AdvertDisplayResult> callback)
+	public void DisplayAdvert(AdSector sector, Action<AdvertDisplayResult> callback = null)
 	{
 		// The forced failure is used up by the first interstitial request after the flag is set.
 		if(sector == AdSector.INTERSTITIAL && m_ForceFailInterstitial == true)

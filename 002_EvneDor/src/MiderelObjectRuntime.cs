@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using EvneDor.MiderelTrollRace;
+using StoreItems = EvneDor.MiderelTrollRace.StoreItems;
 
 public class MiderelObjectRuntime : MonoBehaviour
 { 
@@ -631,7 +631,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 
                     if (goldSacksUpgrade != null)
                     {
-                        gold = Mathf.FloorToInt(gold * goldSacksUpgrade.Value);
+                        gold = Mathf.FloorToInt((float)(gold * goldSacksUpgrade.Value));
                     }
                 }
 
@@ -674,7 +674,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 
         if (p_MiderelGameObject.m_EndEffect)
         {
-            if (p_MiderelGameObject.m_EndEffectPlacement == MiderelGameObject.EndEffectAnchor.player)
+            if (p_MiderelGameObject.m_EndEffectPlacement == EndEffectPlacement.player)
             {
                 GameObject lObject = Instantiate(p_MiderelGameObject.m_EndEffect,
                                              PlayerController.Instance.getEffectPosition, Billboard.s_Direction) as GameObject;
@@ -727,7 +727,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 
                     if (p_MiderelGameObject.m_EndEffect)
                     {
-                        if (p_MiderelGameObject.m_EndEffectPlacement == MiderelGameObject.EndEffectAnchor.player)
+                        if (p_MiderelGameObject.m_EndEffectPlacement == EndEffectPlacement.player)
                         {
                             GameObject lObject = Instantiate(p_MiderelGameObject.m_EndEffect,
                                                              lEnemy.m_TransformCache.GetChild(0).position,

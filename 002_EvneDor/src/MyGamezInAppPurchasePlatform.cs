@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using EvneDor.Store.Core;
-using LibOAPI;
 
 
 /// <summary>

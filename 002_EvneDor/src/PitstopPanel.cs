@@ -39,7 +39,7 @@ public class PitstopPanel : MonoBehaviour
 		switch (rand)
 		{
 		case 0:
-			storeFront = EvneDor.Store.Core.StoreFrontManager.GetStoreFront("Characters");
+			storeFront = StoreFrontManager.GetStoreFront("Characters");
 			rand = Random.Range(0, storeFront.Items.Length);
 			EvneDor.MiderelTrollRace.StoreItems.CharacterRewardPackage reward = storeFront.Items[rand].Rewards[0] as EvneDor.MiderelTrollRace.StoreItems.CharacterRewardPackage;
 			if (User.Instance.IsCharacterUnlocked(reward.NameKey))
@@ -51,7 +51,7 @@ public class PitstopPanel : MonoBehaviour
 			EnableSprite(string.Empty);
 			break;
 		case 1:
-			storeFront = EvneDor.Store.Core.StoreFrontManager.GetStoreFront("Worlds");
+			storeFront = StoreFrontManager.GetStoreFront("Worlds");
 			rand = Random.Range(0, storeFront.Items.Length);
 			EvneDor.MiderelTrollRace.StoreItems.WorldRewardPackage worldReward = storeFront.Items[rand].Rewards[0] as EvneDor.MiderelTrollRace.StoreItems.WorldRewardPackage;
 			if (User.Instance.IsWorldUnlocked(worldReward.NameKey))
@@ -62,7 +62,7 @@ public class PitstopPanel : MonoBehaviour
 			EnableSprite(worldReward.GetSpriteName());
 			break;
 		case 2:
-			storeFront = EvneDor.Store.Core.StoreFrontManager.GetStoreFront("Utilities");
+			storeFront = StoreFrontManager.GetStoreFront("Utilities");
 			rand = Random.Range(0, storeFront.Items.Length);
 			EvneDor.MiderelTrollRace.StoreItems.GenericUpgradesItem upgradeReward = storeFront.Items[rand].Rewards[0] as EvneDor.MiderelTrollRace.StoreItems.GenericUpgradesItem;
 			if (User.Instance.UpgradeIsMaxedOut(upgradeReward.NameKey))

@@ -29,7 +29,7 @@ public class PreloadSceneController : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        m_SelsaVan.m_State = SelsaVan.eBehaviors.events;
+        m_SelsaVan.m_State = SelsaVan.eBehaviors.On;
         
         Shader.WarmupAllShaders();
     }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Scene types numbered 0 to 4; sky is the default value.
+/// Scene types numbered 0 to 5; sky is the default value.
 /// </summary>
 public enum SceneType
 {
@@ -7,5 +7,6 @@ public enum SceneType
 	surf,
 	jungle,
 	cave,
-	ice
+	ice,
+	desert
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using EvneDor;
 using EvneDor.GenericConfiguration.Core;
-using UnityEngine.UI;
 
 
 
@@ -39,7 +38,7 @@ public class SelnoRelGlobalConfig : MonoBehaviour
 					string lJSON = null;
 					if(SingletonMonoBehaviour<User>.Instance.GetSetting("CachedGenericConfiguration", out lJSON))
 					{
-						Dictionary<string, object> lConfigData = (Dictionary<string, object>)MiniJSON.Json.Deserialize(lJSON);
+						Dictionary<string, object> lConfigData = (Dictionary<string, object>)EvneDor.MiniJSON.Json.Deserialize(lJSON);
 						lResponse = new GetGenericConfigurationResponse();
 						lResponse.Deserialise(lConfigData);
 					}

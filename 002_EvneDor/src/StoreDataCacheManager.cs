@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MiniJSON;
+using EvneDor.MiniJSON;
 using EvneDor;
 using EvneDor.Store.Cache;
 using EvneDor.Store.Core;

@@ -178,7 +178,7 @@ public static class StoreFrontManager
             WorldsEnum world = (WorldsEnum)Enum.Parse(typeof(WorldsEnum), worldPackage.NameKey);
             SingletonMonoBehaviour<User>.Instance.UnlockWorld(world);
 
-            if (world == WorldsEnum.ALL)
+            if (world == WorldsEnum.all)
             {
                 User.Instance.RefundGoldFromWorldsPurchase();
                 MetricsManager.LogEvent("AllWorlds Purchased", false, true);

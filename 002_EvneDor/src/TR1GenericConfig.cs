@@ -1,4 +1,3 @@
-using InhToolkit;
 using UnityEngine;
 
 
@@ -39,11 +38,13 @@ public class TR1GenericConfig : SelnoRelGlobalConfig
 			IOSInAppPurchasePlatform.UseVerification = lIOSReceiptVerification;
 		}
 
+#if UNITY_ANDROID
 		// Android verification
 		if (ConfigKeyValues.ContainsKey("AndroidReceiptVerification"))
 		{
 			bool lPlayReceiptVerification = (bool)ConfigKeyValues["AndroidReceiptVerification"];
 			GooglePlayInAppPurchasePlatform.UseVerification = lPlayReceiptVerification;
 		}
+#endif
 	}
 }

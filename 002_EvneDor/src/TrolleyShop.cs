@@ -133,7 +133,7 @@ public class TrolleyShop : PurchaseMenuBase<TrolleyShop>
 			for( int i = 0; i < storeFront.Items.Length; i++ )
 			{
 				// Only the first reward of each store item is treated as the part shown.
-				AbstractStoreItem baseItem 		= storeFront.Items[ i ].Rewards[ 0 ];
+				StoreRewardPackage baseItem 		= storeFront.Items[ i ].Rewards[ 0 ];
 				TrolleyPart currentStoreItem 	= baseItem as TrolleyPart;
 				
 				bool locked = false;
@@ -189,7 +189,7 @@ public class TrolleyShop : PurchaseMenuBase<TrolleyShop>
 	public override void OnSelectionChanged( SelectableListItem lSelected )
 	{
 		StoreItem currentStoreItem 		= lSelected.Data as StoreItem;
-		AbstractStoreItem baseItem 		= currentStoreItem.Rewards[ 0 ];
+		StoreRewardPackage baseItem 		= currentStoreItem.Rewards[ 0 ];
 		TrolleyPart part 				= baseItem as TrolleyPart;
 		// The cached configuration is reloaded first, so only the selected slot differs from the
 		// saved setup and earlier previews are discarded.

@@ -100,7 +100,7 @@ public class UIBase<T> : SingletonMonoBehaviour<T> where T : class
     }
 
 	// Displays the selected panel
-	public UIPanel DisplayPanel(string lName, bool lShow)
+	public UIPanel DisplayPanel(string lName, bool lShow = true)
 	{
 	    UIPanel lPanel = GetPanel(lName);
 	    if(lPanel != null)

@@ -64,7 +64,7 @@ public class UIController : UIBase<UIController>
 	/// <summary>
 	/// Same fallback order as TriggerFadeIn, fading out from black instead.
 	/// </summary>
-	public void TriggerFadeOut( Action lCallback, bool lIgnoreTimeScale = true )
+	public void TriggerFadeOut( Action lCallback = null, bool lIgnoreTimeScale = true )
 	{
 		if( FullScreenFade.Instance != null )
 		{

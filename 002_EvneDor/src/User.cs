@@ -600,9 +600,9 @@ public class User : UserBase<User>
     {
         SetSetting(WORLD_UNLOCK_PREFIX + lWorld.ToString(), true);
 
-        // Unlocking al_kebir pays out the gold logged as refundable for worlds and sets that
+        // Unlocking all worlds pays out the gold logged as refundable for worlds and sets that
         // amount to zero.
-        if (lWorld == WorldsEnum.al_kebir)
+        if (lWorld == WorldsEnum.all)
         {
             RefundGoldFromWorldsPurchase();
         }

@@ -76,7 +76,7 @@ public class WaterfallMenu : PurchaseMenuBase<WaterfallMenu>
 
     public void VideoCallback(AdvertDisplayResult lResult)
     {
-        if (lResult == AdvertDisplayResult.Watched) 
+        if (lResult == AdvertDisplayResult.Complete) 
         {
             EvneDor.MiderelTrollRace.StoreItems.GenericUpgradesItem lItem = null;
 

@@ -365,7 +365,7 @@ namespace DalraLor
                 }
                 
                 // A document that is not a JSON object makes _ConfigLoaded receive null.
-                _ConfigLoaded(MiniJSON.Json.Deserialize(lResponse.DocumentText) as Dictionary<string, object>);
+                _ConfigLoaded(EvneDor.MiniJSON.Json.Deserialize(lResponse.DocumentText) as Dictionary<string, object>);
             };
             
             SingletonMonoBehaviour<GameController>.Instance.SelnoRelter.Send(lReq);

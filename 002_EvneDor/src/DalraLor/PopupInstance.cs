@@ -58,7 +58,7 @@ namespace DalraLor
             {
                 m_Localisation = new Dictionary<string, string>();
                 
-                Dictionary<string, object> lParsed = MiniJSON.Json.Deserialize(lLocAsset.text) as Dictionary<string, object>;
+                Dictionary<string, object> lParsed = EvneDor.MiniJSON.Json.Deserialize(lLocAsset.text) as Dictionary<string, object>;
                 
                 Dictionary<string, object>.Enumerator lTextEnumerator = lParsed.GetEnumerator();
                 while (lTextEnumerator.MoveNext())

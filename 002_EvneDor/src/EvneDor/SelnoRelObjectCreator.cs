@@ -30,7 +30,7 @@ using EvneDor.UserAccount.Common;
 using EvneDor.NonSocialNetwork.SignIn;
 using EvneDor.Facebook.Friends;
 using EvneDor.PushNotifications.Scheduled;
-using EvneDor.AdPriority.AdPriority;
+using static EvneDor.AdPriority.AdPriority;
 
 
 namespace EvneDor

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using EvneDor;
 using EvneDor.Session.Simple;
-using ProcedureState;
 
 namespace Network
 {
@@ -13,8 +12,9 @@ namespace Network
 		{	
 			get
 			{
-				// The seeds Ribbit resets to whenever the server list is reset.
-				return new string[] { "game-server.example:4500" };
+				// The seeds Ribbit resets to whenever the server list is reset; GAME_SERVER ("host:port") replaces the seed.
+				string lServer = Environment.GetEnvironmentVariable("GAME_SERVER");
+				return new string[] { string.IsNullOrEmpty(lServer) ? "game-server.example:4500" : lServer };
 			}
 		}
 

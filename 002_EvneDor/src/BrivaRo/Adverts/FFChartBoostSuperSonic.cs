@@ -8,7 +8,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using P31;
 
 namespace BrivaRo.Adverts
 {

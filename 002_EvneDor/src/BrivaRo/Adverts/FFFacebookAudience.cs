@@ -9,7 +9,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using P31;
 using AudienceNetwork;
 
 namespace BrivaRo.Adverts

@@ -230,7 +230,7 @@ namespace BrivaRo.Adverts
 			{
 				// _callback is not cleared here; with _videoDisplayed now false, Update cannot
 				// report a failure afterwards.
-				_callback(_hasReward ? AdvertDisplayResult.Complete : AdvertDisplayResult.Incomplete);
+				_callback(_hasReward ? AdvertDisplayResult.Complete : AdvertDisplayResult.Skipped);
 				_hasReward = false;
 			}
 		}

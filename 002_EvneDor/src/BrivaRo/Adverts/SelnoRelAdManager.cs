@@ -348,7 +348,7 @@ namespace BrivaRo.Adverts
             }
 
             AdPriority.GetAdPriorityResponse lCrashResult = new AdPriority.GetAdPriorityResponse();
-            lCrashResult.Deserialise(MiniJSON.Json.Deserialize(lPriorityListString) as Dictionary<string, object>);
+            lCrashResult.Deserialise(EvneDor.MiniJSON.Json.Deserialize(lPriorityListString) as Dictionary<string, object>);
 
 			if (lCrashResult != null) {
 				_HandlePrioritySetting(lCrashResult, false);

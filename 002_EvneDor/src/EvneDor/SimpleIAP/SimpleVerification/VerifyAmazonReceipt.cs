@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Security;
 using System.Security.Cryptography;
 using UnityEngine;
+using Object = System.Object;
 using EvneDor;
 
 namespace EvneDor.SimpleIAP.SimpleVerification

@@ -4,6 +4,7 @@ using System.Security;
 using System.Text;
 using System.Security.Cryptography;
 using UnityEngine;
+using Object = System.Object;
 using EvneDor;
 
 namespace EvneDor.SimpleIAP.SimpleVerification

@@ -1,0 +1,4 @@
+public enum CollectEvent
+{
+	none, remove_sprite
+}

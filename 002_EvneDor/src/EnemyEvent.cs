@@ -1,0 +1,4 @@
+public enum EnemyEvent
+{
+	none, destroy, destroy_enemy, disable, pickup
+}

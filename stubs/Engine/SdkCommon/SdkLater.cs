@@ -1,0 +1,35 @@
+// Stand-in helper shared by the SDK stand-ins (no vendor code): runs their answers on a later frame, as native SDKs answer asynchronously.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+[assembly: InternalsVisibleTo("Game.Tests")]
+
+internal class SdkLater : MonoBehaviour
+{
+	static SdkLater s_Runner;
+	static List<Action> s_Queue = new List<Action>();
+
+	internal static void Run(Action action)
+	{
+		if (s_Runner == null)
+		{
+			GameObject go = new GameObject("SdkLater");
+			DontDestroyOnLoad(go);
+			s_Runner = go.AddComponent<SdkLater>();
+		}
+		s_Queue.Add(action);
+	}
+
+	void Update()
+	{
+		Action[] now = s_Queue.ToArray();
+		s_Queue.Clear();
+		foreach (Action action in now)
+		{
+			try { action(); }
+			catch (Exception e) { Debug.LogException(e); }
+		}
+	}
+}

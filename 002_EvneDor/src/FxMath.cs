@@ -273,7 +273,9 @@ public class FxMath
 
     public static int Atan(int F)
     {
-        // atan(x) = asin(x / sqrt(1+x²)); Mul(F,F) overflows once |F| exceeds about 181.
+        // atan(x) = asin(x / sqrt(1+x²)); past |x| = 1 it uses atan(x) = ±π/2 − atan(1/x), so Mul(F,F) cannot overflow.
+        if (F > One || F < -One)
+            return (F > 0 ? PI_Half : -PI_Half) - Atan(Div(One, F));
         return Asin(Div(F, Sqrt(One + Mul(F, F))));
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's immediate-mode GUI (Unity engine, not available outside Unity); it draws nothing and hands back the values it is given.
+// Stand-in for UnityEngine's immediate-mode GUI (Unity engine, not available outside Unity); it draws nothing; a control whose label the host names in `pressed` is clicked once, else each hands back the value it is given.
 namespace UnityEngine
 {
 	public class GUI
@@ -11,11 +11,20 @@ namespace UnityEngine
 		public static bool enabled { get; set; } = true;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one);
 		public static GUISkin skin { get; set; }
+		public static string pressed;
 
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+		internal static bool Press(string text)
+		{
+			if (pressed == null || pressed != text) return false;
+			pressed = null;
+			changed = true;
+			return true;
+		}
+
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
 		public static void EndScrollView() { }
-		public static bool Button(Rect position, string text) { return false; }
+		public static bool Button(Rect position, string text) { return Press(text); }
 		public static void DragWindow() { }
 	}
 
@@ -35,10 +44,10 @@ namespace UnityEngine
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
 		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static void Space(float pixels) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Press(text); }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Press(text) ? !value : value; }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
-		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
+		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { int i = System.Array.IndexOf(texts, GUI.pressed); return i >= 0 && GUI.Press(texts[i]) ? i : selected; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
 	}
 

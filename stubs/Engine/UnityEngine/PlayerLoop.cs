@@ -54,6 +54,8 @@ namespace UnityEngine
 				}
 				RunRoutines(false);
 				Call("LateUpdate");
+				GUI.changed = false;
+				Call("OnGUI");
 				Flush();
 				RunRoutines(true);
 				Flush();
@@ -109,6 +111,7 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			Time.s_Time = Time.deltaTime = Time.unscaledDeltaTime = Time.fixedTime = Time.realtimeSinceStartup = 0f;
 			Time.timeScale = 1f;
+			PlayerPrefs.s_Data = null;
 		}
 
 		static void Load(string name)

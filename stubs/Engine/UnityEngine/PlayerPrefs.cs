@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, object> s_Data;
+		internal static Dictionary<string, object> s_Data;
 		static string s_Dir;
 
 		static string FilePath { get { return Path.Combine(s_Dir, "PlayerPrefs.json"); } }

@@ -24,7 +24,7 @@ public class WaterfallManager
         Coin = 32768,
         McTrollT1 = 32769,
         Trollcopter = 32770,
-        Rocket = 327710,
+        Rocket = 32771,
         SuperRocket = 32772,
         Helmet = 32773,
         Battery = 32774,

@@ -67,18 +67,19 @@ public static class StoreFrontManager
 
             InAppPurchaseCost inAppPurchaseCost = (InAppPurchaseCost)lStoreItem.Costs[0];
 
+            InAppPurchaseManager.PurchaseFailureDelegate failureDelegate = null;
             InAppPurchaseManager.PurchaseSuccessDelegate successDelegate = null;
             successDelegate = delegate (string lProductId, string lCountryCode, double lPriceInLocalCurrency, string lReceipt, string lSignature)
             {
                 if (InAppPurchaseManager.Instance.MatchesProductId(lProductId, inAppPurchaseCost))
                 {
                     InAppPurchaseManager.Instance.OnPurchaseSuccess -= successDelegate;
+                    InAppPurchaseManager.Instance.OnPurchaseFailure -= failureDelegate;
                     lCallback.Invoke(true);
                 }
             };
             InAppPurchaseManager.Instance.OnPurchaseSuccess += successDelegate;
 
-            InAppPurchaseManager.PurchaseFailureDelegate failureDelegate = null;
             failureDelegate = delegate ()
             {
                 InAppPurchaseManager.Instance.OnPurchaseFailure -= failureDelegate;

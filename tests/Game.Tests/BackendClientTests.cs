@@ -52,11 +52,12 @@ public class BackendClientTests
 
 		public Listener(Func<string, string> answer)
 		{
-			for (int port = 41700; ; port++)
-			{
-				try { m_Http.Prefixes.Clear(); m_Http.Prefixes.Add("http://127.0.0.1:" + port + "/"); m_Http.Start(); Address = "127.0.0.1:" + port; break; }
-				catch (HttpListenerException) { }
-			}
+			var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			Address = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			m_Http.Prefixes.Add("http://" + Address + "/");
+			m_Http.Start();
 			Task.Run(async () =>
 			{
 				while (m_Http.IsListening)

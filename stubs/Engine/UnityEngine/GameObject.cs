@@ -46,6 +46,7 @@ namespace UnityEngine
 				if (!r.m_Type.IsAbstract && (object)Get(r.m_Type) == null) Add(r.m_Type);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
+			FillSerialized(c);
 			Attach(c);
 			if (c is Behaviour b) PlayerLoop.Refresh(b);
 			return c;

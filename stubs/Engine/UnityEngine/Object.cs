@@ -139,8 +139,26 @@ namespace UnityEngine
 
 		static void CopyFields(Object s, Object d, Dictionary<Object, Object> map)
 		{
+			foreach (FieldInfo f in SerializedFields(s.GetType())) f.SetValue(d, CopyValue(f.GetValue(s), map, 0));
+		}
+
+		// As Unity's serializer does for a new component: a null string, list, array or serializable class field gets an empty value.
+		internal static void FillSerialized(Object o)
+		{
+			if (o.GetType().Assembly == typeof(Object).Assembly) return;
+			foreach (FieldInfo f in SerializedFields(o.GetType()))
+			{
+				Type t = f.FieldType;
+				if (f.GetValue(o) != null) continue;
+				if (t == typeof(string)) f.SetValue(o, "");
+				else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) f.SetValue(o, Activator.CreateInstance(t));
+			}
+		}
+
+		static FieldInfo[] SerializedFields(Type type)
+		{
 			FieldInfo[] fs;
-			Type type = s.GetType();
 			if (!s_Fields.TryGetValue(type, out fs))
 			{
 				List<FieldInfo> l = new List<FieldInfo>();
@@ -154,7 +172,7 @@ namespace UnityEngine
 				}
 				s_Fields[type] = fs = l.ToArray();
 			}
-			foreach (FieldInfo f in fs) f.SetValue(d, CopyValue(f.GetValue(s), map, 0));
+			return fs;
 		}
 
 		static bool Serialized(FieldInfo f, bool engine)

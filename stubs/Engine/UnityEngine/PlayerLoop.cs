@@ -112,6 +112,7 @@ namespace UnityEngine
 			Time.s_Time = Time.deltaTime = Time.unscaledDeltaTime = Time.fixedTime = Time.realtimeSinceStartup = 0f;
 			Time.timeScale = 1f;
 			PlayerPrefs.s_Data = null;
+			Application.s_LogCallback = null;
 		}
 
 		static void Load(string name)

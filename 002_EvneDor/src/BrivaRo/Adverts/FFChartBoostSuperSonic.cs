@@ -86,6 +86,9 @@ namespace BrivaRo.Adverts
 				if(type == FFAdSector.AdType.Interstitial)
 				{
 					showInterstitial(INTERSTITIAL_NAME);
+					// The plugin calls nothing back: the result is given on show (as FFAdMob) and the next ad is cached.
+					cacheInterstitial(INTERSTITIAL_NAME);
+					if(_callback != null) _callback(AdvertDisplayResult.Complete);
 				}
 			}
 			else if(callback != null)

@@ -94,6 +94,7 @@ public class GameInput : MonoBehaviour
 		{
 			ProcessSwipeFromTouch(Input.touches[0]);
 		}
+		CheckKeyboardInput();
 
 		// The device tilt is sent every frame, even with no touch.
 		_tiltCommand.Execute(Input.acceleration.x);

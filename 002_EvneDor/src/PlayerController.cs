@@ -444,6 +444,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 			{
 				bool firstDistance500 = ((float)_distance < 500);
 				_distance += distanceDelta;
+				m_HUD.SetMeters(distanceAsDisplayString);
 				
 				if (CurrentTiltSetting != Side.middle)
 					m_TwoWheelDistance += distanceDelta;

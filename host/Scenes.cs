@@ -16,7 +16,8 @@ public static class Scenes
 	// A slider's onChange entries as the scene wires them (the slider stand-in keeps no list); the host's "slide" runs them.
 	public static readonly Dictionary<UIProgressBar, EventDelegate> OnChange = new Dictionary<UIProgressBar, EventDelegate>();
 	// Run-time state the game keeps in static fields besides its objects and callbacks, cleared by a restart.
-	static readonly string[] s_State = { "Primary", "m_StoreFrontsReady", "m_StoreFronts", "m_WaterfallData", "m_WaterfallReady", "<Initialized>k__BackingField", "m_SelnoRel" };
+	static readonly string[] s_State = { "Primary", "m_StoreFrontsReady", "m_StoreFronts", "m_WaterfallData", "m_WaterfallReady", "<Initialized>k__BackingField", "m_SelnoRel",
+		"m_BodyUnlocks", "m_WheelUnlocks", "m_RearUnlocks", "m_AccessoryUnlocks" };
 
 	public static void Register()
 	{
@@ -34,6 +35,10 @@ public static class Scenes
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!f.IsLiteral && !f.IsInitOnly && (typeof(Object).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType) || Array.IndexOf(s_State, f.Name) >= 0))
 					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		// The SDK stand-ins' events lose the last run's subscribers, as a new process would.
+		foreach (Type t in typeof(PlayerLoop).Assembly.GetTypes())
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!t.ContainsGenericParameters && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
 		Application.persistentDataPath = dataPath;
 		Application.quitRequested = false;
 		Register();
@@ -55,6 +60,8 @@ public static class Scenes
 	{
 		SelsaVan console = Go("Services", null, typeof(SelsaVan), typeof(LocalisationManager)).GetComponent<SelsaVan>();
 		GameObject ctrl = Go("Controllers", null, typeof(User), typeof(AudioManager), typeof(FFBundleManager));
+		// The bundle host (a serialized URL in the real scene): the stand-in server, which serves its Data/Android/ files.
+		Set(ctrl.GetComponent<FFBundleManager>(), "m_DevUrl", "http://" + Network.NetworkInitialiser.SeedAddresses[0] + "/");
 		ctrl.SetActive(false);
 		Cues(ctrl.GetComponent<AudioManager>());
 		PreloadSceneController p = Make<PreloadSceneController>("Preloader", null);
@@ -76,6 +83,10 @@ public static class Scenes
 			typeof(MiderelAdverts), typeof(MetricsManager), typeof(CrossPromoPopup), typeof(WebViewCrashDetector), typeof(TR1GenericConfig),
 			typeof(FAchievementManager), typeof(FacebookLoginManager), typeof(FacebookInit), typeof(UIConnectivityBridge));
 		Go("GameController", m, typeof(GameController));
+		// The achievements the scene lists (name, counter, target; the ids are made up) and the cross-promo bundle's prefab.
+		Set(m.GetComponent<FAchievementManager>(), "m_Achievements", new[] { Achievement("distance_1", "distance", 10, false),
+			Achievement("distance_total", "distance_total", 10000, true), Achievement("coins_collected", "coins_collected_total", 1000, true), Achievement("jackpot", "won_jackpot", 1, false) });
+		PromoPopup();
 
 		FullScreenFade fade = Make<FullScreenFade>("Fader", null);
 		TweenAlpha fa = Tween<TweenAlpha>(Go("FadeSprite", fade, typeof(UISprite)), 0.3f, fade, "FadeComplete");
@@ -85,7 +96,13 @@ public static class Scenes
 
 		s_UI = Go("UI Root", null);
 		Go("UIController", s_UI, typeof(UIController));
-		Panel<MainMenu>("MainMenu");
+		MainMenu menu = Panel<MainMenu>("MainMenu");
+		// The offer wall button shows only while its sector is available; the waterfall button flashes while a video is.
+		Set(Make<DisableWithoutSector>("FreeGold", menu), "m_Sector", MiderelAdverts.AdSector.OFFERWALL, "m_TargetObjects", new[] { Go("FreeGoldButton", menu, typeof(UISprite)) });
+		FlashIfVideoAvailable flash = Make<FlashIfVideoAvailable>("WaterfallButton", menu);
+		TweenAlpha ta = (TweenAlpha)Add(flash.gameObject, typeof(TweenAlpha));
+		ta.enabled = false;
+		Set(flash, "m_Tween", ta, "m_SpriteTarget", Add(flash.gameObject, typeof(UISprite)), "_videoSector", MiderelAdverts.AdSector.WATERFALL);
 		Panel<UIPanel>("Loading");
 		CombinedShop shop = Panel<CombinedShop>("Shop");
 		UpgradesMenu upgrades = Store<UpgradesMenu, WideItemDisplay>("UpgradesMenu", shop, "UpgradeRow");
@@ -142,6 +159,24 @@ public static class Scenes
 		Make<TrolleyOverlayController>("TrolleyOverlay", null);
 		Make<CharacterOverlayController>("CharacterOverlay", null);
 		Make<MainMenuUnderlay>("MainMenuUnderlay", null);
+	}
+
+	static FAchievementManager.FAchievement Achievement(string name, string counter, int target, bool progressive)
+	{
+		FAchievementManager.FAchievement a = new FAchievementManager.FAchievement();
+		Set(a, "m_Name", name, "m_AndroidID", "achievement_" + name, "m_CounterName", counter, "m_CounterTarget", target, "m_ProgressiveDisplay", progressive);
+		return a;
+	}
+
+	// The bundle stand-in hands out the Resources placeholder named "PromoPopup"; it gets the prefab's parts, art blank
+	// and no outro (the popup closes at once), once per process as Resources keeps it.
+	static void PromoPopup()
+	{
+		GameObject promo = Resources.Load<GameObject>("PromoPopup");
+		if (promo.GetComponent<PopupInstance>() != null) return;
+		Set(promo.AddComponent<PopupInstance>(), "m_OutroTweens", null);
+		promo.AddComponent<UIPanel>();
+		foreach (string b in new[] { "Install", "Close" }) new GameObject(b).AddComponent<UIButton>().transform.parent = promo.transform;
 	}
 
 	// An Animation with its (blank) clip, as the scene's animated objects have.

@@ -83,8 +83,14 @@ public class FAchievementManager : SingletonMonoBehaviour<FAchievementManager>
         public float GetProgress()
         {
             float lReturn = 0f;
+            int lCount = 0;
             if (SingletonMonoBehaviour<User>.Instance.GetSetting(CounterName, out lReturn))
             {
+                // Most counters are saved as ints (IncrementSetting), which read back as 0 as a float.
+                if (lReturn == 0f && SingletonMonoBehaviour<User>.Instance.GetSetting(CounterName, out lCount))
+                {
+                    lReturn = lCount;
+                }
                 return lReturn / m_CounterTarget;
             }
             return 0f;

@@ -31,6 +31,11 @@ public class FacebookLoginManager : SingletonMonoBehaviour<FacebookLoginManager>
 
 	public void Logout()
 	{
+		// The settings toggle reports "off" each time Settings opens while logged out; that keeps the identifier.
+		if (!FB.IsLoggedIn)
+		{
+			return;
+		}
 		FB.Logout();
 		AnonymousIdentifierManager.OnSocialNetworkLogout();
 	}

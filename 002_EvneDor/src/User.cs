@@ -582,7 +582,8 @@ public class User : UserBase<User>
 
     public bool IsWorldUnlocked(string lWorld)
     {
-        return true;
+        WorldsEnum lEnum;
+        return Enum.TryParse(lWorld, out lEnum) && IsWorldUnlocked(lEnum);
     }
 
     public bool IsWorldUnlocked(WorldsEnum lWorld)

@@ -149,10 +149,11 @@ public class WebViewCrashDetector : SingletonMonoBehaviour<WebViewCrashDetector>
 	//Generally this should not be done in an area called /every launch/, since the crash is so rarely witnessed.
 	public void beginCheck()
 	{
-		// This is the same test setCheckFlag uses, and setCheckFlag raises the local index to the
-		// server's, so calling beginCheck after setCheckFlag starts no timer and it must come
-		// first.
-		if(_localTriggerIndex < _serverTriggerIndex && !_isDisabledByServer)
+		// The callers run setCheckFlag first, which raises the local index to the server's, so
+		// the timer starts when the saved flag is set rather than on the index test.
+		bool lCheckFlag = false;
+		User.Instance.GetSetting(CHECK_FLAG_KEY, out lCheckFlag);
+		if(lCheckFlag && !_isDisabledByServer)
 		{
 			StartCoroutine(delayedFlagCheck());
 		}

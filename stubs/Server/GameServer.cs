@@ -87,6 +87,18 @@ namespace StubServer
 		// One POSTed JSON array of requests in, one array of replies out; anything else is a 400.
 		void Serve(HttpListenerContext context)
 		{
+			// A GET is a file from Data/ (the asset bundles in Data/Android/), plain letters and digits only; else a 404.
+			if (context.Request.HttpMethod == "GET")
+			{
+				string[] parts = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+				string file = Path.Combine(m_Data, Path.Combine(parts));
+				bool found = parts.All(p => p.Length > 0 && p.All(char.IsLetterOrDigit)) && File.Exists(file);
+				byte[] bytes = found ? File.ReadAllBytes(file) : new byte[0];
+				context.Response.StatusCode = found ? 200 : 404;
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+				return;
+			}
 			string reply = null;
 			try
 			{

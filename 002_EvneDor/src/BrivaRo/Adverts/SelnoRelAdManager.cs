@@ -462,6 +462,15 @@ namespace BrivaRo.Adverts
 			// An empty or null flag string becomes a one-element array holding an empty string.
 			string[] lFlags = lServerFlagString.Split(',');
 
+			// The plan's crash-test index goes to the crash detector, as the older FFAdverts did;
+			// without it the detector's server index stays -1 and its check never arms.
+			for (int i = 0; i < lFlags.Length; i++) {
+				int lIndex;
+				if (lFlags[i].StartsWith(CRASH_TEST_PREFIX) && WebViewCrashDetector.Instance != null) {
+					WebViewCrashDetector.Instance.setServerTriggerIndex(int.TryParse(lFlags[i].Substring(CRASH_TEST_PREFIX.Length), out lIndex) ? lIndex : -1);
+				}
+			}
+
 			if(OnProcessServerFlags != null)
 			{
 				OnProcessServerFlags(lFlags);

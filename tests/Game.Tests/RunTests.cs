@@ -1,0 +1,495 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EvneDor.MiderelTrollRace.StoreItems;
+using UnityEngine;
+using Xunit;
+
+// The run (issue 7) through the host's scenes, driven by typed input as the host reads it: the jobs J34-J50 and J57, then
+// the rules the run rests on. Long rides step the player loop directly at the host's step.
+public class RunTests
+{
+	static readonly List<string> s_Errors = new List<string>();
+	HostInput m_Host;
+
+	static PlayerController Player { get { return PlayerController.Instance; } }
+
+	// A new game booted to the menu; `before` sets up the save (tutorial off unless asked), then Play and the knock intro start the run.
+	PlayerController Play(bool tutorial = false, Action before = null, string dir = null)
+	{
+		m_Host = new HostInput(dir ?? World.Fresh());
+		EnemyTrolleyHelper.Reset();
+		Do("boot");
+		Do("until MainMenu 300");
+		SettingsMenu.ShowTutorial = tutorial;
+		before?.Invoke();
+		s_Errors.Clear();
+		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) s_Errors.Add(text + stack); });
+		Do("tap MainMenu PlayButtonPressed");
+		Until(() => !(Player.currentState is DoNothingState), 120);
+		return Player;
+	}
+
+	// A typed command; a swipe or key is read by GameInput in its last frame and acted on by the player in the next.
+	string Do(string command)
+	{
+		string shown = m_Host.Run(command);
+		if (command.StartsWith("swipe") || command.StartsWith("key")) PlayerLoop.Step(HostInput.Step);
+		return shown;
+	}
+
+	static void Ride(float seconds)
+	{
+		PlayerLoop.Run(Mathf.CeilToInt(seconds / HostInput.Step), HostInput.Step);
+	}
+
+	static bool Until(Func<bool> done, int frames = 900)
+	{
+		for (int i = 0; i < frames && !done(); i++) PlayerLoop.Step(HostInput.Step);
+		return done();
+	}
+
+	static void NoErrors()
+	{
+		Assert.True(s_Errors.Count == 0, string.Join("\n", s_Errors.Distinct().Take(5)));
+	}
+
+	static T Field<T>(object target, string name)
+	{
+		return (T)World.Field(target, name);
+	}
+
+	static bool Open(string panel)
+	{
+		return UIController.Instance.PanelIsOpen(panel);
+	}
+
+	static int Lane()
+	{
+		return Player.m_playerTraveler.GetTrackIndex();
+	}
+
+	// J34: Play runs the knock intro, then the player starts in TrolleySpeedUp at 25 on the first piece's middle lane.
+	[Fact]
+	public void RunStartsAfterTheKnockIntro()
+	{
+		m_Host = new HostInput(World.Fresh());
+		EnemyTrolleyHelper.Reset();
+		Do("boot");
+		Do("until MainMenu 300");
+		SettingsMenu.ShowTutorial = false;
+		Do("tap MainMenu PlayButtonPressed");
+		Assert.True(Until(() => Open("GameHUD"), 60));
+		Assert.IsType<DoNothingState>(Player.currentState);
+		Assert.True(Field<bool>(Field<KnockCallbacks>(GameHUD.Instance, "m_Knocker"), "m_AnimActive"));
+		Assert.True(Until(() => Player.currentState is TrolleySpeedUp, 120));
+		Assert.InRange(TrolleyState.Speed, 24.9f, 25f);
+		Assert.Equal(1, Lane());
+		Assert.Equal(2, Player.level);
+		Assert.Equal("0", Field<UILabel>(GameHUD.Instance, "m_Coins").text);
+	}
+
+	// J35/J38: riding the middle lane counts distance on the HUD, drains energy and collects the coins ahead, halved.
+	[Fact]
+	public void RidingForwardCountsDistanceAndCollectsCoins()
+	{
+		PlayerController pc = Play();
+		Ride(4f);
+		Assert.InRange(pc.distance, 80f, 100f);
+		Assert.Equal(pc.distanceAsDisplayString, Field<UILabel>(GameHUD.Instance, "m_Meters").text);
+		Assert.Equal(4, pc.gold);
+		Assert.Equal("4", Field<UILabel>(GameHUD.Instance, "m_Coins").text);
+		Assert.InRange(pc.CurrentEnergy, 146.9f, 147.1f);
+		NoErrors();
+	}
+
+	// J36: swipes change lane, jump and slam; the keyboard steers too; a tilt past the dead zone leans the cart.
+	[Fact]
+	public void SwipesKeysAndTiltSteerTheCart()
+	{
+		PlayerController pc = Play();
+		Ride(0.5f);
+		Do("swipe right");
+		Assert.Equal(PlayerController.JumpState.JumpRight, pc.CurrentJumpState);
+		Ride(0.6f);
+		Assert.Equal(2, Lane());
+		Do("key LeftArrow");
+		Ride(0.6f);
+		Assert.Equal(1, Lane());
+		Do("swipe up");
+		Assert.Equal(PlayerController.JumpState.JumpUp, pc.CurrentJumpState);
+		Ride(0.3f);
+		Do("swipe down");
+		Assert.Equal(PlayerController.JumpState.Slam, pc.CurrentJumpState);
+		Ride(1f);
+		Assert.Equal(PlayerController.JumpState.None, pc.CurrentJumpState);
+		Do("tilt 0.5");
+		Ride(0.5f);
+		Assert.Equal(Side.right, pc.CurrentTiltSetting);
+		Do("tilt 0");
+		Ride(1f);
+		Assert.Equal(Side.middle, pc.CurrentTiltSetting);
+		NoErrors();
+	}
+
+	// J37: the next scene is generated when the player passes the fork, on the branch taken (a swipe right takes exit 1);
+	// the pieces behind are recycled.
+	[Fact]
+	public void TrackIsGeneratedAheadAndTheForkChoosesTheWorld()
+	{
+		PlayerController pc = Play();
+		Generator gen = Generator.Instance;
+		MapPiece first = Field<MapPiece>(gen, "p_SceneFirst"), fork = Field<MapPiece>(gen, "p_SceneTransitionFork");
+		Scene right = Field<Scene>(gen, "p_NextScene1");
+		Assert.NotNull(right);
+		Assert.True(Until(() => pc.m_playerTraveler.current == fork));
+		Do("swipe right");
+		Assert.True(Until(() => pc.level == 3));
+		Assert.Same(right, gen.CurrentScene);
+		Assert.NotSame(first, Field<MapPiece>(gen, "p_SceneFirst"));
+		Assert.Equal(right.m_WorldType, gen.CurrentWorld);
+		NoErrors();
+	}
+
+	// J38: a sack in the right lane pays 10 (halved), the barrier after it stuns; pickups reach their handlers.
+	[Fact]
+	public void PickupsPayAndHazardsHurt()
+	{
+		PlayerController pc = Play();
+		Assert.True(Until(() => pc.distance > 50f));
+		Do("swipe right");
+		Assert.True(Until(() => pc.distance > 76f));
+		Assert.Equal(5, pc.gold);
+		Assert.True(Field<GameObject>(pc, "m_HeadStars").activeSelf);
+		Do("swipe left");
+		int tokens = User.Instance.NumWheelOfFortuneTokens;
+		pc.ObjectCollide(PickupsEnum.WheelToken);
+		pc.ObjectCollide(PickupsEnum.DailyToken1);
+		pc.ObjectCollide(PickupsEnum.JumpWheels);
+		Assert.Equal(tokens + 1, User.Instance.NumWheelOfFortuneTokens);
+		Assert.True(User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit));
+		Assert.True(pc.hasJumpWheels);
+		NoErrors();
+	}
+
+	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the copter takes off; the magnet pulls.
+	[Fact]
+	public void HudPowerupsRunTheirStates()
+	{
+		PlayerController pc = Play(before: () =>
+		{
+			User.Instance.UtilityPurchased(new StartRocket { Value = 1 });
+			User.Instance.UtilityPurchased(new TrollCopter { Value = 1 });
+		});
+		Assert.True(Field<GameObject>(GameHUD.Instance, "m_RocketIcon").activeSelf);
+		Do("tap GameHUD PressedRocket");
+		Assert.IsType<TrolleyRocket>(pc.currentState);
+		Assert.Equal(0, User.Instance.GetUtilityCount<StartRocket>());
+		Assert.False(Field<GameObject>(GameHUD.Instance, "m_RocketIcon").activeSelf);
+		Assert.True(Field<GameObject>(GameHUD.Instance, "m_HeliIcon").activeSelf);
+		Ride(7.5f);
+		Assert.IsType<TrolleyIdle>(pc.currentState);
+		pc.ObjectCollide(PickupsEnum.Magnet);
+		Assert.True(pc.hasMagnet);
+		Ride(1.5f);
+		Assert.False(pc.hasMagnet);
+		Do("tap GameHUD PressedHeli");
+		Assert.IsType<FlyingStart>(pc.currentState);
+		Assert.Equal(0, User.Instance.GetUtilityCount<TrollCopter>());
+		NoErrors();
+	}
+
+	// J40: a rival trolley rides alongside; swiping into it rams it until it breaks and pays flying coins.
+	[Fact]
+	public void RivalsAreRammedForFlyingCoins()
+	{
+		PlayerController pc = Play();
+		Func<int> rammed = () => { User.Instance.GetSetting("enemies_rammed", out int n); return n; };
+		int before = rammed();
+		for (int i = 0; i < 6 && rammed() == before; i++)
+		{
+			Assert.True(Until(() => pc.m_jumpLeftPoint.IsValid && EnemyTrolleyHelper.CollidingWithEnemy(new Sphere(pc.m_jumpLeftPoint.position, 1.7f)) != null, 600));
+			Do("swipe left");
+			Assert.Equal(PlayerController.JumpState.RammingLeft, pc.CurrentJumpState);
+			Ride(0.5f);
+		}
+		Assert.Equal(before + 1, rammed());
+		Assert.True(Until(() => Field<int>(FlyingCoinManager.Instance, "_current") == 0, 60));
+		NoErrors();
+	}
+
+	// J41/J48/J50: staying in the right lane, the first barrier stuns and the next one inside the stun window ends the run
+	// (death by obstacle logged); the death art gives way to game over on a tap, and Replay starts a new run.
+	[Fact]
+	public void HitsEndTheRunIntoTheDeathSequenceAndGameOver()
+	{
+		PlayerController pc = Play();
+		int deaths = User.Instance.GetDeathsOfType(DeathType.obstacle);
+		Do("swipe right");
+		Assert.True(Until(() => Field<float>(pc, "_vunerableOnHitTime") > 0f));
+		Assert.Equal(0, pc.CurrentHealth);
+		Assert.True(Until(() => !pc.enabled));
+		Assert.Equal("obstacle", pc.ReasonForRunEnd);
+		Assert.Equal(deaths + 1, User.Instance.GetDeathsOfType(DeathType.obstacle));
+		Assert.True(Until(() => Open("DeathAnimPanel") && Open("DeathAnimClicker"), 60));
+		Assert.False(Open("GameHUD"));
+		Do("tap DeathAnimClicker ClickedOn");
+		Assert.True(Open("GameOverPanel"));
+		GameOverPanel over = UIController.Instance.GetPanel("GameOverPanel").GetComponent<GameOverPanel>();
+		Assert.Equal(pc.distanceAsDisplayString, Field<UILabel>(over, "m_Meters").text);
+		Assert.Equal(pc.gold.ToString(), Field<UILabel>(over, "m_Coins").text);
+		Do("tap GameOverPanel PressedReplay");
+		Assert.True(Until(() => pc.enabled && pc.distance == 0f && Open("GameHUD"), 90));
+		Assert.True(Until(() => pc.currentState is TrolleySpeedUp, 120));
+		NoErrors();
+	}
+
+	// A hit stuns (2 s immune, 10 s window); a second hit in the window costs a helmet; with none left the run ends.
+	[Fact]
+	public void SecondHitWithinTheStunWindowCostsAHelmet()
+	{
+		PlayerController pc = Play(before: () => User.Instance.UtilityPurchased(new Helmet { Value = 1 }));
+		Assert.Equal(1, pc.CurrentHealth);
+		GameObject stars = Field<GameObject>(pc, "m_HeadStars");
+		pc.TakeHit(DeathType.obstacle);
+		Assert.Equal(1, pc.CurrentHealth);
+		Assert.True(stars.activeSelf);
+		pc.TakeHit(DeathType.obstacle);
+		Assert.Equal(1, pc.CurrentHealth);
+		Ride(2.5f);
+		pc.TakeHit(DeathType.obstacle);
+		Assert.Equal(0, pc.CurrentHealth);
+		Assert.Equal(0, User.Instance.GetUtilityCount<Helmet>());
+		Assert.True(Field<GameObject>(pc, "m_HelmAnim").activeSelf);
+		Ride(11f);
+		Assert.False(stars.activeSelf);
+		pc.TakeHit(DeathType.obstacle);
+		Assert.Equal(0, pc.CurrentHealth);
+		Assert.True(pc.enabled);
+		Ride(2.5f);
+		pc.TakeHit(DeathType.dynomite);
+		Assert.False(pc.enabled);
+		Assert.Equal("dynomite", pc.ReasonForRunEnd);
+		NoErrors();
+	}
+
+	// J42: below 50 energy the fork offers the pit stop, where the right lane stops the cart for a full refill (200 gold);
+	// energy drains 0.75/s; at empty a spare battery refills it; without one the cart stops and the refill costs 200 gold.
+	[Fact]
+	public void EnergyRefillsByPitStopBatteryAndGold()
+	{
+		PlayerController pc = Play(before: () => User.Instance.UtilityPurchased(new Battery { Value = 1 }));
+		World.SetField(pc, "_currentEnergy", 40f);
+		Generator.Instance.ChoseNextScenes();
+		Assert.Equal("Pitstop", Field<Scene>(Generator.Instance, "p_NextScene0").m_name);
+		Assert.True(Until(() => Array.Exists(pc.m_playerTraveler.current.piece.m_tracks.m_deckObjects, d => d.Animation == "pitstopStopMarker")));
+		pc.AddGoldRaw(250 - pc.gold);
+		Do("swipe right");
+		Assert.True(Until(() => Open("PitStopPanel"), 300));
+		Assert.IsType<TrolleyStopped>(pc.currentState);
+		Do("tap GameHUD PitStopRefill");
+		Assert.InRange(pc.CurrentEnergy, 149.9f, 150f);
+		Assert.Equal(50, pc.gold);
+		Assert.IsType<TrolleySpeedUp>(pc.currentState);
+
+		Ride(10f);
+		Assert.InRange(pc.CurrentEnergy, 142.4f, 142.6f);
+		World.SetField(pc, "_currentEnergy", 0.01f);
+		Ride(0.1f);
+		Assert.InRange(pc.CurrentEnergy, 149.9f, 150f);
+		Assert.Equal(0, User.Instance.GetUtilityCount<Battery>());
+		int empties = User.Instance.TotalTimeRunOutOfEnergry;
+		World.SetField(pc, "_currentEnergy", 0.01f);
+		Assert.True(Until(() => Open("OutOfEnergyPanel"), 150));
+		Assert.IsType<TrolleyStopped>(pc.currentState);
+		Assert.Equal(empties + 1, User.Instance.TotalTimeRunOutOfEnergry);
+		User.Instance.AddGold(100);
+		int bank = User.Instance.CurrentGold;
+		pc.AddGoldRaw(150 - pc.gold);
+		float energy = pc.CurrentEnergy;
+		Do("tap GameHUD OutOfEnergyRefill");
+		Assert.Equal(0, pc.gold);
+		Assert.Equal(bank - 50, User.Instance.CurrentGold);
+		Assert.InRange(pc.CurrentEnergy, energy + 37f, energy + 38f);
+		Assert.False(Open("OutOfEnergyPanel"));
+		Assert.IsType<TrolleySpeedUp>(pc.currentState);
+		NoErrors();
+	}
+
+	// J43: pause freezes the run, continue counts down and resumes; from pause, restart banks the run and starts anew, and
+	// quit banks it and returns to the menu.
+	[Fact]
+	public void PauseContinueRestartAndQuit()
+	{
+		PlayerController pc = Play();
+		Ride(4f);
+		Do("tap GameHUD PausePressed");
+		Assert.True(Open("PausePanel"));
+		float distance = pc.distance;
+		Ride(1f);
+		Assert.Equal(distance, pc.distance);
+		Do("tap GameHUD ContinuePressed");
+		Assert.False(Open("PausePanel"));
+		Assert.True(Until(() => pc.enabled, 120));
+		Ride(0.5f);
+		Assert.True(pc.distance > distance);
+		Do("tap GameHUD PausePressed");
+		int gold = User.Instance.CurrentGold, run = pc.gold;
+		Do("tap GameHUD RestartPressed");
+		Assert.True(Until(() => pc.distance == 0f, 60));
+		Assert.Equal(gold + run, User.Instance.CurrentGold);
+		Assert.True(Until(() => pc.currentState is TrolleySpeedUp, 120));
+		Ride(4f);
+		Do("tap GameHUD PausePressed");
+		gold = User.Instance.CurrentGold;
+		run = pc.gold;
+		Do("tap GameHUD QuitPressed");
+		Assert.True(Until(() => Open("MainMenu"), 60));
+		Assert.False(Open("GameHUD"));
+		Assert.Equal(gold + run, User.Instance.CurrentGold);
+		User.Instance.GetSetting(User.CURRENT_RUN_DISTANCE, out int banked);
+		Assert.Equal(Mathf.FloorToInt(pc.distance), banked);
+		NoErrors();
+	}
+
+	// J46: the tutorial shows its prompts, counts no distance or energy, gives the tutorial helmet and ends at the fork.
+	[Fact]
+	public void TutorialPromptsAndEndsAtTheFork()
+	{
+		PlayerController pc = Play(tutorial: true);
+		Assert.True(Generator.Instance.onTutorial);
+		UILabel prompt = Field<UILabel>(GameHUD.Instance, "m_WhitePopupText");
+		Assert.True(Until(() => prompt.text == LocalisationManager.Instance.GetLocalisation(LocalisationEnum.tutorial_swipe1)));
+		Assert.True(Until(() => User.Instance.TutorialHelmetCollected));
+		Assert.Equal(1, pc.CurrentHealth);
+		Assert.Equal(0f, pc.distance);
+		Assert.Equal(150f, pc.CurrentEnergy);
+		Assert.True(Until(() => !Generator.Instance.onTutorial));
+		Assert.False(SettingsMenu.ShowTutorial);
+		Ride(1f);
+		Assert.True(pc.distance > 0f);
+		NoErrors();
+	}
+
+	// J47: the camera follows behind the cart and blends to the run offset; the first piece's fog is applied; the character
+	// plays its idle rig; the trolley shows its configured parts; the high-score marker stands at the record ahead; the debug
+	// console's free camera takes over and gives back.
+	[Fact]
+	public void CameraEnvironmentCharacterTrolleyAndMarker()
+	{
+		PlayerController pc = Play(before: () => User.Instance.SetRunDistance(300, 0f));
+		Ride(3f);
+		Transform cam = GameCam.Instance.transform;
+		Assert.InRange(cam.position.z, pc.transform.position.z - 9f, pc.transform.position.z - 6f);
+		Assert.Equal(new Vector3(0f, 4.5f, -7.75f), GameCam.Instance._currentOffset);
+		Assert.Equal(cam.position, Billboard.s_CameraPosition);
+		Assert.Equal(0.8f, RenderSettings.fogColor.r, 3);
+		CharacterController character = pc.GetComponentsInChildren<CharacterController>()[0];
+		Assert.True(character.transform.Find("idle").gameObject.activeSelf);
+		Assert.True(pc.GetComponentsInChildren<TrolleyModel>()[0].transform.Find("body_default1").gameObject.activeSelf);
+		GameObject marker = Field<GameObject>(HighScoreMarker.Instance, "m_VisibleMarker");
+		Assert.True(marker.activeInHierarchy);
+		Assert.InRange(marker.transform.position.z, 290f, 310f);
+		Input.SetTouches(new Touch { position = new Vector2(10, 640) }, new Touch { position = new Vector2(710, 640) }, new Touch { position = new Vector2(360, 10) });
+		PlayerLoop.Step(HostInput.Step);
+		Do("gui User");
+		Do("gui Toggle Freecam");
+		Assert.True(FreeCam.Instance.gameObject.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Do("gui Toggle Freecam");
+		Assert.False(FreeCam.Instance.gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		NoErrors();
+	}
+
+	// J49/J50: with a wheel token the death leads to the wheel; pressing stops it, the prize is granted and, with no spins
+	// left, game over follows; the record distance is kept and shown as a new high score.
+	[Fact]
+	public void WheelOfFortuneThenGameOverKeepsTheHighScore()
+	{
+		PlayerController pc = Play(before: () => User.Instance.CollectWheelOfFortuneToken());
+		Ride(3f);
+		pc.Die(DeathType.wall);
+		Assert.True(Until(() => Open("DeathAnimPanel"), 60));
+		Do("tap DeathAnimClicker ClickedOn");
+		Assert.True(Open("WheelOfFortune"));
+		WheelOfFortunePanel wheel = UIController.Instance.GetPanel("WheelOfFortune").GetComponent<WheelOfFortunePanel>();
+		Ride(1f);
+		Do("press m_ButtonListener");
+		Assert.Equal(0, User.Instance.NumWheelOfFortuneTokens);
+		UILabel prize = Field<UILabel>(wheel, "m_WotUGotLabel");
+		Assert.True(Until(() => prize.text != ""));
+		Assert.True(Until(() => Open("GameOverPanel"), 120));
+		Assert.False(Open("WheelOfFortune"));
+		GameOverPanel over = UIController.Instance.GetPanel("GameOverPanel").GetComponent<GameOverPanel>();
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.newhiscore_text), Field<UILabel>(over, "m_CongratsText").text);
+		Do("tap GameOverPanel PressedBack");
+		Assert.True(Until(() => Open("MainMenu"), 60));
+		Assert.Equal(Mathf.FloorToInt(pc.distance), User.Instance.FurthestDistance);
+		NoErrors();
+	}
+
+	// The wheel pays by the angle it stops at: 12 segments of 30 degrees.
+	[Fact]
+	public void WheelPaysThePrizeOfTheSegmentItStopsAt()
+	{
+		Play();
+		User user = User.Instance;
+		UIController.Instance.DisplayPanel("WheelOfFortune");
+		Wheel wheel = UIController.Instance.GetPanel("WheelOfFortune").GetComponentsInChildren<Wheel>()[0];
+		Ride(0.1f);
+		Func<int[]> state = () => new[] { user.CurrentGold, user.GetUtilityCount<StartRocket>(), user.GetUtilityCount<SuperStartRocket>(),
+			user.GetUtilityCount<Battery>(), user.GetUtilityCount<Helmet>(), user.NumWheelOfFortuneTokens };
+		foreach (var (angle, won) in new (float, int[])[] {
+			(0, new[] { 200, 0, 0, 0, 0, 0 }), (30, new[] { 0, 1, 0, 0, 0, 0 }), (60, new[] { 0, 0, 0, 1, 0, 0 }), (90, new[] { 0, 0, 1, 0, 0, 0 }),
+			(120, new int[6]), (150, new[] { 200, 0, 0, 0, 0, 0 }), (175, new[] { 0, 1, 0, 0, 0, 0 }), (-175, new[] { 0, 1, 0, 0, 0, 0 }),
+			(-150, new[] { 0, 0, 0, 0, 1, 0 }), (-120, new[] { 200, 0, 0, 0, 0, 0 }), (-90, new[] { 750, 0, 0, 0, 0, 0 }), (-60, new int[6]),
+			(-30, new[] { 0, 0, 0, 0, 0, 1 }) })
+		{
+			int[] before = state();
+			wheel.transform.localEulerAngles = new Vector3(0f, 0f, angle);
+			World.SetField(wheel, "_spinRate", 0f);
+			World.SetField(wheel, "_stopped", false);
+			PlayerLoop.Step(HostInput.Step);
+			Assert.Equal(won, state().Zip(before, (a, b) => a - b).ToArray());
+		}
+		NoErrors();
+	}
+
+	// Gold arrives halved; an odd unit is carried into the next amount.
+	[Fact]
+	public void GoldIsHalvedWithTheOddUnitCarried()
+	{
+		PlayerController pc = Play();
+		int gold = pc.gold;
+		foreach (var (add, total) in new[] { (5, 2), (5, 5), (1, 5), (1, 6), (3, 7), (1, 8) })
+		{
+			pc.AddGold(add);
+			Assert.Equal(gold + total, pc.gold);
+		}
+	}
+
+	// Speed = min(2 + 40·log10(0.003·d + 3), 55) × the scene's multiplier, approached at 5/s less a 5%/s drag.
+	[Fact]
+	public void SpeedFollowsTheLogCurveUpToTheCap()
+	{
+		PlayerController pc = Play();
+		Ride(6f);
+		float curve = Mathf.Min(2f + 40f * (float)Math.Log10(0.003 * pc.distance + 3), 55f);
+		Assert.InRange(TrolleyState.Speed, curve - 0.2f, curve + 0.05f);
+		pc.distance = 20000f;
+		float max = 0f, before = TrolleyState.Speed;
+		for (int i = 0; i < 360; i++)
+		{
+			PlayerLoop.Step(HostInput.Step);
+			max = Mathf.Max(max, TrolleyState.Speed);
+			if (i == 29) Assert.InRange(TrolleyState.Speed - before, 5f - 0.06f * before, 5f - 0.04f * before);
+		}
+		Assert.InRange(max, 54.99f, 55f);
+		Assert.IsType<TrolleyIdle>(pc.currentState);
+		foreach (Scene scene in Generator.Instance.m_SceneDefinitions.m_scenes) scene.m_playerSpeedMultiplier = 1.2f;
+		Ride(7f);
+		Assert.InRange(TrolleyState.Speed, 65.9f, 66.01f);
+		NoErrors();
+	}
+}

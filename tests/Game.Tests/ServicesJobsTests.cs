@@ -1,0 +1,271 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using BrivaRo.Adverts;
+using StubServer;
+using Unibill;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Issue 8: J14, J18-J20 and J51-J55 from the host's start, against the stand-in server and the SDK stand-ins.
+public class ServicesJobsTests : IDisposable
+{
+	const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+	readonly StringBuilder m_Log = new StringBuilder();
+	GameServer m_Server;
+	HostInput m_Host;
+
+	public void Dispose()
+	{
+		m_Server?.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		FB.Logout();
+	}
+
+	// A new install on a new process: the statics of the ad stack, the SDK stand-ins and the identifier start empty.
+	static void ResetStatics()
+	{
+		foreach (Type t in new[] { typeof(SelnoRelAdManager), typeof(FFFlurry), typeof(FFAdMob), typeof(FFSuperSonic), typeof(FFFlurryAds), typeof(FFChartBoostSuperSonic), typeof(FFFacebookAudience), typeof(Unibiller), typeof(SupersonicEvents), typeof(FlurryAndroidManager), typeof(Prime31.AdMob), typeof(FB), typeof(AnonymousIdentifierManager) })
+			foreach (FieldInfo f in t.GetFields(Statics))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		object agent = Supersonic.Agent;
+		foreach (FieldInfo f in agent.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) f.SetValue(agent, false);
+		((List<Action>)typeof(SdkLater).GetField("s_Queue", Statics).GetValue(null)).Clear();
+		((HashSet<string>)typeof(FFChartboostPlugin).GetField("s_Cached", Statics).GetValue(null)).Clear();
+		FlurryAndroid.Events.Clear();
+		GoogleAnalyticsV3.Hits.Clear();
+		Social.Progress.Clear();
+	}
+
+	// The stand-in server on its own copy of the data (edited), then the host from "preload" to the main menu with the store ready.
+	void Boot(Func<string, string> edit = null)
+	{
+		m_Server?.Stop();
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		string data = Path.Combine(dir, "server");
+		foreach (string f in new[] { "Resources", "Data" }.SelectMany(d => Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, d), "*", SearchOption.AllDirectories)))
+		{
+			string to = Path.Combine(data, Path.GetRelativePath(AppContext.BaseDirectory, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.WriteAllText(to, (edit ?? (s => s))(File.ReadAllText(f)));
+		}
+		Directory.CreateDirectory(Path.Combine(dir, "save"));
+		ResetStatics();
+		m_Server = new GameServer(data, 0);
+		m_Server.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER", m_Server.Address);
+		m_Host = new HostInput(Path.Combine(dir, "save"));
+		Run("boot");
+		Until(() => Shows("[MainMenu]") && Logged("Unibill succesfully started") && MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL), 3000);
+	}
+
+	string Run(string line)
+	{
+		string o = m_Host.Run(line);
+		m_Log.Append(o);
+		return o;
+	}
+
+	void Until(Func<bool> done, int frames = 600)
+	{
+		for (int i = 0; i < frames && !done(); i++)
+		{
+			Run("wait 1");
+			Thread.Sleep(3);
+		}
+		Assert.True(done(), m_Log.ToString().Substring(Math.Max(0, m_Log.Length - 3000)));
+	}
+
+	bool Logged(string text) { return m_Log.ToString().Contains(text); }
+	static bool Shows(string text) { return HostInput.Screen().Contains(text); }
+	static int Gold { get { return User.Instance.CurrentGold; } }
+	static bool Setting(string key) { bool b; User.Instance.GetSetting(key, out b); return b; }
+
+	// A menu and back to the main menu, which runs MainMenu.PostFadeInterstitial after the fade.
+	void Visit(string open, string panel)
+	{
+		Run("tap MainMenu " + open);
+		Until(() => Shows("[" + panel + "]"));
+		Run("wait 12");
+		Run("tap " + panel + " BackPressed");
+		Until(() => Shows("[MainMenu]") && !Shows("[" + panel + "]"));
+		Run("wait 20");
+	}
+
+	// J20, J14, J53, J52: the first return to the main menu shows an interstitial (the plan's cooldown blocks the second);
+	// the cross-promo bundle comes from the stand-in server and the popup shows on every third visit; its Install button opens the link.
+	[Fact]
+	public void ReturnToMenuShowsAnInterstitialThenTheCrossPromoFromTheBundle()
+	{
+		Boot();
+		Assert.True(FFBundleManager.Initialized);
+		Assert.False(Logged("Failed downloading bundle"));
+		string id = AnonymousIdentifierManager.AnonymousIdentifier;
+		Visit("SettingsButtonPressed", "Settings");
+		Assert.Contains("[Advert]Shwoing advert with provider: AdMob", m_Log.ToString());
+		Assert.Contains(FlurryAndroid.Events, e => e.StartsWith("AdvertShown") && e.Contains("[Network, AdMob]"));
+		Until(() => DalraLor.CrossPromoPopup.Instance.ReadyToShow);
+		Visit("WaterfallPressed", "Waterfall");
+		Assert.False(Shows("PromoPopup"));
+		Visit("SettingsButtonPressed", "Settings");
+		Assert.True(Shows("[PromoPopup(Clone)]"));
+		int count;
+		User.Instance.GetSetting("CrossPromoIntervalCount", out count);
+		Assert.Equal(0, count);
+		Assert.Single(Lines("Shwoing advert with provider"));
+		Assert.Equal(id, AnonymousIdentifierManager.AnonymousIdentifier);
+		Run("tap Install");
+		Assert.Contains("Application.OpenURL: https://www.example.com/", m_Log.ToString());
+		Until(() => !Shows("PromoPopup"), 5);
+	}
+
+	string[] Lines(string what) { return m_Log.ToString().Split('\n').Where(l => l.Contains(what)).ToArray(); }
+
+	// J51, J52: the video ladder pays its first step and moves on, the offer wall's credits reach the gold;
+	// the offer wall button (DisableWithoutSector) and the flashing ladder button (FlashIfVideoAvailable) follow availability.
+	[Fact]
+	public void VideoLadderAndOfferWallPayAndIndicatorsFollowAvailability()
+	{
+		Boot();
+		GameObject button = ((GameObject[])World.Field(Object.FindObjectOfType<DisableWithoutSector>(), "m_TargetObjects"))[0];
+		TweenAlpha flash = (TweenAlpha)World.Field(Object.FindObjectOfType<FlashIfVideoAvailable>(), "m_Tween");
+		Until(() => button.activeSelf && flash.enabled, 90);
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Until(() => !button.activeSelf && !flash.enabled, 90);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Until(() => button.activeSelf && flash.enabled, 90);
+
+		int gold = Gold;
+		Run("tap MainMenu WaterfallPressed");
+		Until(() => Shows("WaterfallRow"));
+		Run("tap WaterfallRow PlayPressed");
+		Until(() => Gold == gold + 250, 30);
+		int step;
+		User.Instance.GetSetting("WaterfallIndex", out step);
+		Assert.Equal(1, step);
+		Assert.Contains("m_UserGoldLabel=" + (gold + 250), HostInput.Screen());
+		Run("tap Waterfall FreeGoldPressed");
+		Until(() => Gold == gold + 350, 30);
+		Assert.Contains("Free Gold Pressed [MenuName, Waterfall]", FlurryAndroid.Events);
+		Assert.Contains("event category=Free Gold;action=Pressed;label=Pressed;value=1;", GoogleAnalyticsV3.Hits);
+	}
+
+	// J18, J52, J54: Google Play sign-in at start, the achievements and leaderboard UIs; a run sets the crash check flag
+	// (the plan's CRASH_TEST_INDEX_1) and clears it 5 s later; quitting the run reports each achievement's progress
+	// and sends the run's events to Flurry and Google Analytics.
+	[Fact]
+	public void RunReportsAchievementsAndMetricsAndTheCrashCheckClears()
+	{
+		Boot(s => s.Replace("AdFlags\\\":\\\"\\\"", "AdFlags\\\":\\\"CRASH_TEST_INDEX_1\\\""));
+		Assert.True(FAchievementManager.Instance.LoggedIn);
+		Run("tap MainMenu AcheivementsPressed");
+		Assert.Contains("[Social] achievements UI", m_Log.ToString());
+		Run("tap MainMenu _LeaderboardRequest true");
+		Assert.Contains("[Social] leaderboard UI", m_Log.ToString());
+		Assert.False(Setting("CrashCheckActive"));
+		User.Instance.SetSetting("ShowTutorial", false);
+
+		Run("tap MainMenu PlayButtonPressed");
+		Until(() => Shows("[GameHUD]") && Setting("CrashCheckActive"), 60);
+		int armed;
+		User.Instance.GetSetting("LocalTriggerIndex", out armed);
+		Assert.Equal(1, armed);
+		Until(() => !Setting("CrashCheckActive"), 200);
+		Run("tap GameHUD PausePressed");
+		Run("tap GameHUD QuitPressed");
+		Until(() => Shows("[MainMenu]") && !Shows("[GameHUD]"));
+
+		int total;
+		User.Instance.GetSetting("distance_total", out total);
+		Assert.True(total > 10, m_Log.ToString().Substring(Math.Max(0, m_Log.Length - 6000)));
+		Assert.Equal(100, Social.Progress["achievement_distance_1"]);
+		Assert.Equal(total / 100.0, Social.Progress["achievement_distance_total"], 3);
+		Assert.Contains("achievement_coins_collected", Social.Progress.Keys);
+		Assert.DoesNotContain("achievement_jackpot", Social.Progress.Keys);
+		Assert.Contains("event category=Run_Complete;action=Complete;label=Complete;value=1;", GoogleAnalyticsV3.Hits);
+		Assert.Contains(FlurryAndroid.Events, e => e.StartsWith("Runs ") && e.Contains("[EndReason,"));
+	}
+
+	// J19: the Facebook button logs in as the stand-in user, whose id becomes the identifier the server signs in,
+	// and pays 3000 once; the settings toggle logs out (a new anonymous identifier) and in again (no second reward).
+	[Fact]
+	public void FacebookLoginPaysOnceAndTheToggleLogsOutAndIn()
+	{
+		Boot();
+		var sessions = (Dictionary<string, string>)typeof(GameServer).GetField("m_Sessions", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Server);
+		Assert.True(FacebookInit.isInit);
+		int gold = Gold;
+		Run("tap MainMenu FacebookPressed");
+		Until(() => Gold == gold + 3000);
+		Assert.Equal("standin-user", AnonymousIdentifierManager.AnonymousIdentifier);
+		Assert.Contains("standin-user", sessions.Values);
+		Assert.True(FacebookLoginManager.Instance.HasEverConnected);
+
+		Run("tap MainMenu SettingsButtonPressed");
+		Until(() => Shows("[Settings]"));
+		Run("wait 12");
+		Run("slide FacebookToggle/Slider 0");
+		Until(() => !FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier != "standin-user");
+		Until(() => sessions.ContainsValue(AnonymousIdentifierManager.AnonymousIdentifier) && !AnonymousIdentifierManager.AnonymousIdentifierIsProvisional);
+		Run("slide FacebookToggle/Slider 1");
+		Until(() => FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier == "standin-user");
+		Run("tap Settings BackPressed");
+		Until(() => Shows("[MainMenu]") && !Shows("[Settings]"));
+		Run("wait 5");
+		Assert.Equal(gold + 3000, Gold);
+	}
+
+	// Test-only: what a paid Unibill would report, on the frame the biller answers (the stand-in itself answers unpaid).
+	static void PaidOnNextAnswer(string productId)
+	{
+		SdkLater.Run(() => ((Action<PurchaseEvent>)typeof(Unibiller).GetField("onPurchaseCompleteEvent", Statics).GetValue(null))(
+			new PurchaseEvent { PurchasedItem = Unibiller.AllPurchasableItems.First(i => i.Id == productId), Receipt = "test-receipt" }));
+	}
+
+	// J55: a gold pack tap is answered unpaid and grants nothing; a paid one goes to the server's verification, which rejects it;
+	// with verification off in the remote configuration the pack reaches User and the shop's gold; restore reports its result.
+	[Fact]
+	public void GoldPackIsUnpaidOrVerifiedAndRestoreReportsItsResult()
+	{
+		Boot();
+		int gold = Gold, failures = 0;
+		InAppPurchaseManager.Instance.OnPurchaseFailure += () => failures++;
+		Run("tap MainMenu ShopsButtonPressed");
+		Until(() => Shows("[Shop]"));
+		Run("tap Shop SetStoreGold");
+		Until(() => Shows("GoldRow"));
+		Run("tap GoldRow@5000 BuyPressed");
+		Until(() => failures == 1, 10);
+		PaidOnNextAnswer("gold_pack_1");
+		Run("tap GoldRow@5000 BuyPressed");
+		Until(() => Logged("receipt verification check is not properly signed"));
+		Assert.Equal(gold, Gold);
+
+		Boot(s => s.Replace("\"AndroidReceiptVerification\":true", "\"AndroidReceiptVerification\":false"));
+		Assert.False(GooglePlayInAppPurchasePlatform.UseVerification);
+		gold = Gold;
+		Run("tap MainMenu ShopsButtonPressed");
+		Until(() => Shows("[Shop]"));
+		Run("tap Shop SetStoreGold");
+		Until(() => Shows("GoldRow"));
+		PaidOnNextAnswer("gold_pack_1");
+		Run("tap GoldRow@5000 BuyPressed");
+		Until(() => Gold == gold + 5000, 10);
+		Assert.Contains("m_UserGoldLabel=" + (gold + 5000), HostInput.Screen());
+		Run("wait 10");
+		Assert.Equal(gold + 5000, Gold);
+
+		Run("tap Shop BackPressed");
+		Until(() => Shows("[MainMenu]") && !Shows("[Shop]"));
+		Run("tap MainMenu SettingsButtonPressed");
+		Until(() => Shows("[Settings]"));
+		Run("tap Settings RestorePurchasesPressed");
+		Until(() => Shows("Your purchases have been restored."), 10);
+	}
+}

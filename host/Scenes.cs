@@ -28,6 +28,7 @@ public static class Scenes
 	public static void Boot(string dataPath)
 	{
 		PlayerLoop.Reset();
+		EnemyTrolleyHelper.Reset();
 		HashSet<Type> types = new HashSet<Type>();
 		foreach (Type t in s_Game.GetTypes())
 			for (Type b = t; b != null && b.Assembly == s_Game; b = b.BaseType) if (!b.ContainsGenericParameters) types.Add(b);
@@ -155,10 +156,6 @@ public static class Scenes
 		Transform run = RunScene.Build(hud, over).transform;
 		while ((object)run.parent != null) run = run.parent;
 		foreach (Transform t in run.GetComponentsInChildren<Transform>(true)) s_Made.Add(t.gameObject);
-		Make<OverlayTrolley>("OverlayTrolley", null);
-		Make<TrolleyOverlayController>("TrolleyOverlay", null);
-		Make<CharacterOverlayController>("CharacterOverlay", null);
-		Make<MainMenuUnderlay>("MainMenuUnderlay", null);
 	}
 
 	static FAchievementManager.FAchievement Achievement(string name, string counter, int target, bool progressive)

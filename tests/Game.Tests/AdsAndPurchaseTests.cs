@@ -26,19 +26,6 @@ public class AdsAndPurchaseTests : IDisposable
 		Application.RegisterLogCallback(null);
 	}
 
-	// A new process: the statics of the ad stack, the store and the SDK stand-ins start empty.
-	static void ResetStatics()
-	{
-		foreach (Type t in new[] { typeof(SelnoRelAdManager), typeof(FFFlurry), typeof(FFAdMob), typeof(FFSuperSonic), typeof(FFFlurryAds), typeof(FFChartBoostSuperSonic), typeof(FFFacebookAudience), typeof(StoreFrontManager), typeof(InAppPurchaseManager), typeof(ConnectivityMonitor), typeof(Unibiller), typeof(SupersonicEvents), typeof(FlurryAndroidManager), typeof(Prime31.AdMob) })
-			foreach (FieldInfo f in t.GetFields(Statics))
-				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		object agent = Supersonic.Agent;
-		foreach (FieldInfo f in agent.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) f.SetValue(agent, false);
-		((List<Action>)typeof(SdkLater).GetField("s_Queue", Statics).GetValue(null)).Clear();
-		((HashSet<string>)typeof(FFChartboostPlugin).GetField("s_Cached", Statics).GetValue(null)).Clear();
-		FlurryAndroid.Events.Clear();
-		GooglePlayInAppPurchasePlatform.UseVerification = true;
-	}
 
 	static void RunUntil(Func<bool> done, int frames = 600)
 	{
@@ -52,7 +39,7 @@ public class AdsAndPurchaseTests : IDisposable
 	void Build(string config = null, Action<User> first = null, bool online = true)
 	{
 		string dir = World.Fresh(), data = AppContext.BaseDirectory;
-		ResetStatics();
+		World.NewProcess();
 		if (config != null)
 		{
 			data = Path.Combine(dir, "server");

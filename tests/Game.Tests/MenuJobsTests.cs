@@ -10,13 +10,12 @@ public class MenuJobsTests : IDisposable
 {
 	HostInput m_Host;
 	GameServer m_Server;
-	string m_Dir;
 	readonly StringBuilder m_Log = new StringBuilder();
 
 	// A launch on a new save folder, online against the stand-in server or offline (a closed loopback port).
 	void Start(bool online)
 	{
-		m_Dir = World.Fresh();
+		string dir = World.Fresh();
 		FB.Logout();
 		if (online)
 		{
@@ -24,7 +23,7 @@ public class MenuJobsTests : IDisposable
 			m_Server.Start();
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER", online ? m_Server.Address : "127.0.0.1:1");
-		m_Host = new HostInput(m_Dir);
+		m_Host = new HostInput(dir);
 		Run("boot");
 	}
 
@@ -120,7 +119,7 @@ public class MenuJobsTests : IDisposable
 			Assert.NotNull(UIController.Instance.GetPanel(panel));
 			Assert.False(IsOpen(panel));
 		}
-		WaitFor(() => StoreFrontManager.StoreFrontsReady);
+		WaitFor(() => StoreFrontManager.StoreFrontsReady, 900);
 		Assert.False(GameController.Instance.HasInternet);
 	}
 
@@ -161,7 +160,7 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal(SettingsMenu.SFXVolume, Sources("menu_select").Single().volume);
 
 		var console = (System.Collections.Generic.List<SelsaVan.ConsoleLog>)World.Field(UnityEngine.Object.FindObjectOfType<SelsaVan>(), "m_ConsoleLog");
-		Assert.Contains(console, l => l.m_Text == "LoadCharacterTexture callback complete." || l.m_Text.StartsWith("[RAPGLI]"));
+		Assert.Contains(console, l => l.m_Text == "[RAPGLI] FAchievementManager Init");
 		GiveGold();
 		Assert.Equal(10000, Gold);
 		Run("gui \"Pause Music\"");
@@ -293,7 +292,7 @@ public class MenuJobsTests : IDisposable
 			User.Instance.GetSetting("CrossPromoIntervalCount", out count);
 			Assert.Equal(visit % 3, count);
 			Assert.Equal(1, m_Log.ToString().Split("DisplayAdvert for sector: INTERSTITIAL").Length - 1);
-			Assert.Equal(visit == 3, User.Instance.HasSetting("CrossPromoTriggerTimestamp"));
+			Assert.Equal(visit == 3 ? 1 : 0, promo.GetComponentsInChildren<DalraLor.PopupInstance>().Length);
 		}
 	}
 

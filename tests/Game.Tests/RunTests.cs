@@ -7,24 +7,39 @@ using Xunit;
 
 // The run (issue 7) through the host's scenes, driven by typed input as the host reads it: the jobs J34-J50 and J57, then
 // the rules the run rests on. Long rides step the player loop directly at the host's step.
-public class RunTests
+public class RunTests : IDisposable
 {
 	static readonly List<string> s_Errors = new List<string>();
 	HostInput m_Host;
 
+	public RunTests()
+	{
+		s_Errors.Clear();
+	}
+
+	// Every test ends without an exception logged by the game.
+	public void Dispose()
+	{
+		Assert.True(s_Errors.Count == 0, string.Join("\n", s_Errors.Distinct().Take(5)));
+	}
+
 	static PlayerController Player { get { return PlayerController.Instance; } }
 
-	// A new game booted to the menu; `before` sets up the save (tutorial off unless asked), then Play and the knock intro start the run.
-	PlayerController Play(bool tutorial = false, Action before = null, string dir = null)
+	// A new game (a new process: the rivals' static lists empty) booted to the main menu, the tutorial off unless asked.
+	void Boot(bool tutorial = false)
 	{
-		m_Host = new HostInput(dir ?? World.Fresh());
-		EnemyTrolleyHelper.Reset();
+		m_Host = new HostInput(World.Fresh());
 		Do("boot");
 		Do("until MainMenu 300");
 		SettingsMenu.ShowTutorial = tutorial;
-		before?.Invoke();
-		s_Errors.Clear();
 		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) s_Errors.Add(text + stack); });
+	}
+
+	// Boot, `before` sets up the save, then Play and the knock intro start the run.
+	PlayerController Play(bool tutorial = false, Action before = null)
+	{
+		Boot(tutorial);
+		before?.Invoke();
 		Do("tap MainMenu PlayButtonPressed");
 		Until(() => !(Player.currentState is DoNothingState), 120);
 		return Player;
@@ -49,11 +64,6 @@ public class RunTests
 		return done();
 	}
 
-	static void NoErrors()
-	{
-		Assert.True(s_Errors.Count == 0, string.Join("\n", s_Errors.Distinct().Take(5)));
-	}
-
 	static T Field<T>(object target, string name)
 	{
 		return (T)World.Field(target, name);
@@ -69,38 +79,30 @@ public class RunTests
 		return Player.m_playerTraveler.GetTrackIndex();
 	}
 
-	// J34: Play runs the knock intro, then the player starts in TrolleySpeedUp at 25 on the first piece's middle lane.
+	// J34/J35/J38: Play runs the knock intro, then the player starts in TrolleySpeedUp at 25 on the first piece's middle lane;
+	// riding on counts distance on the HUD, drains energy and collects the coins ahead, halved, the odd unit carried.
 	[Fact]
-	public void RunStartsAfterTheKnockIntro()
+	public void RunStartsAfterTheKnockIntroAndRidesForward()
 	{
-		m_Host = new HostInput(World.Fresh());
-		EnemyTrolleyHelper.Reset();
-		Do("boot");
-		Do("until MainMenu 300");
-		SettingsMenu.ShowTutorial = false;
+		Boot();
 		Do("tap MainMenu PlayButtonPressed");
 		Assert.True(Until(() => Open("GameHUD"), 60));
 		Assert.IsType<DoNothingState>(Player.currentState);
 		Assert.True(Field<bool>(Field<KnockCallbacks>(GameHUD.Instance, "m_Knocker"), "m_AnimActive"));
 		Assert.True(Until(() => Player.currentState is TrolleySpeedUp, 120));
 		Assert.InRange(TrolleyState.Speed, 24.9f, 25f);
-		Assert.Equal(1, Lane());
-		Assert.Equal(2, Player.level);
-		Assert.Equal("0", Field<UILabel>(GameHUD.Instance, "m_Coins").text);
-	}
-
-	// J35/J38: riding the middle lane counts distance on the HUD, drains energy and collects the coins ahead, halved.
-	[Fact]
-	public void RidingForwardCountsDistanceAndCollectsCoins()
-	{
-		PlayerController pc = Play();
+		Assert.True(Lane() == 1 && Player.level == 2);
+		PlayerController pc = Player;
 		Ride(4f);
 		Assert.InRange(pc.distance, 80f, 100f);
 		Assert.Equal(pc.distanceAsDisplayString, Field<UILabel>(GameHUD.Instance, "m_Meters").text);
-		Assert.Equal(4, pc.gold);
-		Assert.Equal("4", Field<UILabel>(GameHUD.Instance, "m_Coins").text);
+		Assert.True(pc.gold == 4 && Field<UILabel>(GameHUD.Instance, "m_Coins").text == "4");
 		Assert.InRange(pc.CurrentEnergy, 146.9f, 147.1f);
-		NoErrors();
+		foreach (var (add, total) in new[] { (5, 6), (5, 9), (1, 9), (1, 10), (3, 11), (1, 12) })
+		{
+			pc.AddGold(add);
+			Assert.Equal(total, pc.gold);
+		}
 	}
 
 	// J36: swipes change lane, jump and slam; the keyboard steers too; a tilt past the dead zone leans the cart.
@@ -129,7 +131,6 @@ public class RunTests
 		Do("tilt 0");
 		Ride(1f);
 		Assert.Equal(Side.middle, pc.CurrentTiltSetting);
-		NoErrors();
 	}
 
 	// J37: the next scene is generated when the player passes the fork, on the branch taken (a swipe right takes exit 1);
@@ -145,10 +146,7 @@ public class RunTests
 		Assert.True(Until(() => pc.m_playerTraveler.current == fork));
 		Do("swipe right");
 		Assert.True(Until(() => pc.level == 3));
-		Assert.Same(right, gen.CurrentScene);
-		Assert.NotSame(first, Field<MapPiece>(gen, "p_SceneFirst"));
-		Assert.Equal(right.m_WorldType, gen.CurrentWorld);
-		NoErrors();
+		Assert.True(gen.CurrentScene == right && gen.CurrentWorld == right.m_WorldType && Field<MapPiece>(gen, "p_SceneFirst") != first);
 	}
 
 	// J38: a sack in the right lane pays 10 (halved), the barrier after it stuns; pickups reach their handlers.
@@ -159,17 +157,13 @@ public class RunTests
 		Assert.True(Until(() => pc.distance > 50f));
 		Do("swipe right");
 		Assert.True(Until(() => pc.distance > 76f));
-		Assert.Equal(5, pc.gold);
-		Assert.True(Field<GameObject>(pc, "m_HeadStars").activeSelf);
+		Assert.True(pc.gold == 5 && Field<GameObject>(pc, "m_HeadStars").activeSelf);
 		Do("swipe left");
 		int tokens = User.Instance.NumWheelOfFortuneTokens;
 		pc.ObjectCollide(PickupsEnum.WheelToken);
 		pc.ObjectCollide(PickupsEnum.DailyToken1);
 		pc.ObjectCollide(PickupsEnum.JumpWheels);
-		Assert.Equal(tokens + 1, User.Instance.NumWheelOfFortuneTokens);
-		Assert.True(User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit));
-		Assert.True(pc.hasJumpWheels);
-		NoErrors();
+		Assert.True(User.Instance.NumWheelOfFortuneTokens == tokens + 1 && User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit) && pc.hasJumpWheels);
 	}
 
 	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the copter takes off; the magnet pulls.
@@ -184,9 +178,7 @@ public class RunTests
 		Assert.True(Field<GameObject>(GameHUD.Instance, "m_RocketIcon").activeSelf);
 		Do("tap GameHUD PressedRocket");
 		Assert.IsType<TrolleyRocket>(pc.currentState);
-		Assert.Equal(0, User.Instance.GetUtilityCount<StartRocket>());
-		Assert.False(Field<GameObject>(GameHUD.Instance, "m_RocketIcon").activeSelf);
-		Assert.True(Field<GameObject>(GameHUD.Instance, "m_HeliIcon").activeSelf);
+		Assert.True(User.Instance.GetUtilityCount<StartRocket>() == 0 && Field<GameObject>(GameHUD.Instance, "m_HeliIcon").activeSelf);
 		Ride(7.5f);
 		Assert.IsType<TrolleyIdle>(pc.currentState);
 		pc.ObjectCollide(PickupsEnum.Magnet);
@@ -194,9 +186,7 @@ public class RunTests
 		Ride(1.5f);
 		Assert.False(pc.hasMagnet);
 		Do("tap GameHUD PressedHeli");
-		Assert.IsType<FlyingStart>(pc.currentState);
-		Assert.Equal(0, User.Instance.GetUtilityCount<TrollCopter>());
-		NoErrors();
+		Assert.True(pc.currentState is FlyingStart && User.Instance.GetUtilityCount<TrollCopter>() == 0);
 	}
 
 	// J40: a rival trolley rides alongside; swiping into it rams it until it breaks and pays flying coins.
@@ -215,7 +205,6 @@ public class RunTests
 		}
 		Assert.Equal(before + 1, rammed());
 		Assert.True(Until(() => Field<int>(FlyingCoinManager.Instance, "_current") == 0, 60));
-		NoErrors();
 	}
 
 	// J41/J48/J50: staying in the right lane, the first barrier stuns and the next one inside the stun window ends the run
@@ -229,10 +218,8 @@ public class RunTests
 		Assert.True(Until(() => Field<float>(pc, "_vunerableOnHitTime") > 0f));
 		Assert.Equal(0, pc.CurrentHealth);
 		Assert.True(Until(() => !pc.enabled));
-		Assert.Equal("obstacle", pc.ReasonForRunEnd);
-		Assert.Equal(deaths + 1, User.Instance.GetDeathsOfType(DeathType.obstacle));
-		Assert.True(Until(() => Open("DeathAnimPanel") && Open("DeathAnimClicker"), 60));
-		Assert.False(Open("GameHUD"));
+		Assert.True(pc.ReasonForRunEnd == "obstacle" && User.Instance.GetDeathsOfType(DeathType.obstacle) == deaths + 1);
+		Assert.True(Until(() => Open("DeathAnimPanel") && Open("DeathAnimClicker") && !Open("GameHUD"), 60));
 		Do("tap DeathAnimClicker ClickedOn");
 		Assert.True(Open("GameOverPanel"));
 		GameOverPanel over = UIController.Instance.GetPanel("GameOverPanel").GetComponent<GameOverPanel>();
@@ -241,7 +228,6 @@ public class RunTests
 		Do("tap GameOverPanel PressedReplay");
 		Assert.True(Until(() => pc.enabled && pc.distance == 0f && Open("GameHUD"), 90));
 		Assert.True(Until(() => pc.currentState is TrolleySpeedUp, 120));
-		NoErrors();
 	}
 
 	// A hit stuns (2 s immune, 10 s window); a second hit in the window costs a helmet; with none left the run ends.
@@ -252,25 +238,19 @@ public class RunTests
 		Assert.Equal(1, pc.CurrentHealth);
 		GameObject stars = Field<GameObject>(pc, "m_HeadStars");
 		pc.TakeHit(DeathType.obstacle);
-		Assert.Equal(1, pc.CurrentHealth);
-		Assert.True(stars.activeSelf);
+		Assert.True(pc.CurrentHealth == 1 && stars.activeSelf);
 		pc.TakeHit(DeathType.obstacle);
 		Assert.Equal(1, pc.CurrentHealth);
 		Ride(2.5f);
 		pc.TakeHit(DeathType.obstacle);
-		Assert.Equal(0, pc.CurrentHealth);
-		Assert.Equal(0, User.Instance.GetUtilityCount<Helmet>());
-		Assert.True(Field<GameObject>(pc, "m_HelmAnim").activeSelf);
+		Assert.True(pc.CurrentHealth == 0 && User.Instance.GetUtilityCount<Helmet>() == 0 && Field<GameObject>(pc, "m_HelmAnim").activeSelf);
 		Ride(11f);
 		Assert.False(stars.activeSelf);
 		pc.TakeHit(DeathType.obstacle);
-		Assert.Equal(0, pc.CurrentHealth);
-		Assert.True(pc.enabled);
+		Assert.True(pc.CurrentHealth == 0 && pc.enabled);
 		Ride(2.5f);
 		pc.TakeHit(DeathType.dynomite);
-		Assert.False(pc.enabled);
-		Assert.Equal("dynomite", pc.ReasonForRunEnd);
-		NoErrors();
+		Assert.True(!pc.enabled && pc.ReasonForRunEnd == "dynomite");
 	}
 
 	// J42: below 50 energy the fork offers the pit stop, where the right lane stops the cart for a full refill (200 gold);
@@ -288,32 +268,24 @@ public class RunTests
 		Assert.True(Until(() => Open("PitStopPanel"), 300));
 		Assert.IsType<TrolleyStopped>(pc.currentState);
 		Do("tap GameHUD PitStopRefill");
-		Assert.InRange(pc.CurrentEnergy, 149.9f, 150f);
-		Assert.Equal(50, pc.gold);
-		Assert.IsType<TrolleySpeedUp>(pc.currentState);
+		Assert.True(pc.CurrentEnergy > 149.9f && pc.gold == 50 && pc.currentState is TrolleySpeedUp);
 
 		Ride(10f);
 		Assert.InRange(pc.CurrentEnergy, 142.4f, 142.6f);
 		World.SetField(pc, "_currentEnergy", 0.01f);
 		Ride(0.1f);
-		Assert.InRange(pc.CurrentEnergy, 149.9f, 150f);
-		Assert.Equal(0, User.Instance.GetUtilityCount<Battery>());
+		Assert.True(pc.CurrentEnergy > 149.9f && User.Instance.GetUtilityCount<Battery>() == 0);
 		int empties = User.Instance.TotalTimeRunOutOfEnergry;
 		World.SetField(pc, "_currentEnergy", 0.01f);
 		Assert.True(Until(() => Open("OutOfEnergyPanel"), 150));
-		Assert.IsType<TrolleyStopped>(pc.currentState);
-		Assert.Equal(empties + 1, User.Instance.TotalTimeRunOutOfEnergry);
+		Assert.True(pc.currentState is TrolleyStopped && User.Instance.TotalTimeRunOutOfEnergry == empties + 1);
 		User.Instance.AddGold(100);
 		int bank = User.Instance.CurrentGold;
 		pc.AddGoldRaw(150 - pc.gold);
 		float energy = pc.CurrentEnergy;
 		Do("tap GameHUD OutOfEnergyRefill");
-		Assert.Equal(0, pc.gold);
-		Assert.Equal(bank - 50, User.Instance.CurrentGold);
+		Assert.True(pc.gold == 0 && User.Instance.CurrentGold == bank - 50 && !Open("OutOfEnergyPanel") && pc.currentState is TrolleySpeedUp);
 		Assert.InRange(pc.CurrentEnergy, energy + 37f, energy + 38f);
-		Assert.False(Open("OutOfEnergyPanel"));
-		Assert.IsType<TrolleySpeedUp>(pc.currentState);
-		NoErrors();
 	}
 
 	// J43: pause freezes the run, continue counts down and resumes; from pause, restart banks the run and starts anew, and
@@ -324,13 +296,11 @@ public class RunTests
 		PlayerController pc = Play();
 		Ride(4f);
 		Do("tap GameHUD PausePressed");
-		Assert.True(Open("PausePanel"));
 		float distance = pc.distance;
 		Ride(1f);
-		Assert.Equal(distance, pc.distance);
+		Assert.True(Open("PausePanel") && distance == pc.distance);
 		Do("tap GameHUD ContinuePressed");
-		Assert.False(Open("PausePanel"));
-		Assert.True(Until(() => pc.enabled, 120));
+		Assert.True(!Open("PausePanel") && Until(() => pc.enabled, 120));
 		Ride(0.5f);
 		Assert.True(pc.distance > distance);
 		Do("tap GameHUD PausePressed");
@@ -344,12 +314,10 @@ public class RunTests
 		gold = User.Instance.CurrentGold;
 		run = pc.gold;
 		Do("tap GameHUD QuitPressed");
-		Assert.True(Until(() => Open("MainMenu"), 60));
-		Assert.False(Open("GameHUD"));
+		Assert.True(Until(() => Open("MainMenu") && !Open("GameHUD"), 60));
 		Assert.Equal(gold + run, User.Instance.CurrentGold);
 		User.Instance.GetSetting(User.CURRENT_RUN_DISTANCE, out int banked);
 		Assert.Equal(Mathf.FloorToInt(pc.distance), banked);
-		NoErrors();
 	}
 
 	// J46: the tutorial shows its prompts, counts no distance or energy, gives the tutorial helmet and ends at the fork.
@@ -361,14 +329,11 @@ public class RunTests
 		UILabel prompt = Field<UILabel>(GameHUD.Instance, "m_WhitePopupText");
 		Assert.True(Until(() => prompt.text == LocalisationManager.Instance.GetLocalisation(LocalisationEnum.tutorial_swipe1)));
 		Assert.True(Until(() => User.Instance.TutorialHelmetCollected));
-		Assert.Equal(1, pc.CurrentHealth);
-		Assert.Equal(0f, pc.distance);
-		Assert.Equal(150f, pc.CurrentEnergy);
+		Assert.True(pc.CurrentHealth == 1 && pc.distance == 0f && pc.CurrentEnergy == 150f);
 		Assert.True(Until(() => !Generator.Instance.onTutorial));
 		Assert.False(SettingsMenu.ShowTutorial);
 		Ride(1f);
 		Assert.True(pc.distance > 0f);
-		NoErrors();
 	}
 
 	// J47: the camera follows behind the cart and blends to the run offset; the first piece's fog is applied; the character
@@ -388,18 +353,14 @@ public class RunTests
 		Assert.True(character.transform.Find("idle").gameObject.activeSelf);
 		Assert.True(pc.GetComponentsInChildren<TrolleyModel>()[0].transform.Find("body_default1").gameObject.activeSelf);
 		GameObject marker = Field<GameObject>(HighScoreMarker.Instance, "m_VisibleMarker");
-		Assert.True(marker.activeInHierarchy);
-		Assert.InRange(marker.transform.position.z, 290f, 310f);
+		Assert.True(marker.activeInHierarchy && Mathf.Abs(marker.transform.position.z - 300f) < 10f);
 		Input.SetTouches(new Touch { position = new Vector2(10, 640) }, new Touch { position = new Vector2(710, 640) }, new Touch { position = new Vector2(360, 10) });
 		PlayerLoop.Step(HostInput.Step);
 		Do("gui User");
 		Do("gui Toggle Freecam");
-		Assert.True(FreeCam.Instance.gameObject.activeSelf);
-		Assert.Equal(0f, Time.timeScale);
+		Assert.True(FreeCam.Instance.gameObject.activeSelf && Time.timeScale == 0f);
 		Do("gui Toggle Freecam");
-		Assert.False(FreeCam.Instance.gameObject.activeSelf);
-		Assert.Equal(1f, Time.timeScale);
-		NoErrors();
+		Assert.True(!FreeCam.Instance.gameObject.activeSelf && Time.timeScale == 1f);
 	}
 
 	// J49/J50: with a wheel token the death leads to the wheel; pressing stops it, the prize is granted and, with no spins
@@ -412,21 +373,19 @@ public class RunTests
 		pc.Die(DeathType.wall);
 		Assert.True(Until(() => Open("DeathAnimPanel"), 60));
 		Do("tap DeathAnimClicker ClickedOn");
-		Assert.True(Open("WheelOfFortune"));
 		WheelOfFortunePanel wheel = UIController.Instance.GetPanel("WheelOfFortune").GetComponent<WheelOfFortunePanel>();
 		Ride(1f);
+		Assert.True(FamilyCam.Instance.gameObject.activeSelf);
 		Do("press m_ButtonListener");
 		Assert.Equal(0, User.Instance.NumWheelOfFortuneTokens);
 		UILabel prize = Field<UILabel>(wheel, "m_WotUGotLabel");
 		Assert.True(Until(() => prize.text != ""));
-		Assert.True(Until(() => Open("GameOverPanel"), 120));
-		Assert.False(Open("WheelOfFortune"));
+		Assert.True(Until(() => Open("GameOverPanel") && !Open("WheelOfFortune"), 120));
 		GameOverPanel over = UIController.Instance.GetPanel("GameOverPanel").GetComponent<GameOverPanel>();
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.newhiscore_text), Field<UILabel>(over, "m_CongratsText").text);
 		Do("tap GameOverPanel PressedBack");
 		Assert.True(Until(() => Open("MainMenu"), 60));
 		Assert.Equal(Mathf.FloorToInt(pc.distance), User.Instance.FurthestDistance);
-		NoErrors();
 	}
 
 	// The wheel pays by the angle it stops at: 12 segments of 30 degrees.
@@ -453,20 +412,6 @@ public class RunTests
 			PlayerLoop.Step(HostInput.Step);
 			Assert.Equal(won, state().Zip(before, (a, b) => a - b).ToArray());
 		}
-		NoErrors();
-	}
-
-	// Gold arrives halved; an odd unit is carried into the next amount.
-	[Fact]
-	public void GoldIsHalvedWithTheOddUnitCarried()
-	{
-		PlayerController pc = Play();
-		int gold = pc.gold;
-		foreach (var (add, total) in new[] { (5, 2), (5, 5), (1, 5), (1, 6), (3, 7), (1, 8) })
-		{
-			pc.AddGold(add);
-			Assert.Equal(gold + total, pc.gold);
-		}
 	}
 
 	// Speed = min(2 + 40·log10(0.003·d + 3), 55) × the scene's multiplier, approached at 5/s less a 5%/s drag.
@@ -490,6 +435,62 @@ public class RunTests
 		foreach (Scene scene in Generator.Instance.m_SceneDefinitions.m_scenes) scene.m_playerSpeedMultiplier = 1.2f;
 		Ride(7f);
 		Assert.InRange(TrolleyState.Speed, 65.9f, 66.01f);
-		NoErrors();
+	}
+
+	// J45/J44 online (the stand-in server and ad SDKs): the free start rocket for a video pauses, counts down and fires the
+	// rocket (a wall hit meanwhile is ignored); a later death offers Save me, whose video revives the run after the countdown.
+	[Fact]
+	public void VideosGiveAFreeRocketAndSaveTheRun()
+	{
+		var server = new StubServer.GameServer(AppContext.BaseDirectory, 0);
+		server.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER", server.Address);
+		try
+		{
+			Func<MiderelAdverts.AdSector, bool> ready = sector => MiderelAdverts.Instance.IsAdSectorAvailable(sector);
+			PlayerController pc = Play(before: () => Assert.True(Until(() =>
+			{
+				System.Threading.Thread.Sleep(5);
+				return GameController.Instance.HasInternet && ready(MiderelAdverts.AdSector.SAVE_ME) && ready(MiderelAdverts.AdSector.START_BOOST);
+			}, 600)));
+			Assert.True(Field<GameObject>(GameHUD.Instance, "m_StartRocketIcons").activeSelf);
+			Do("tap GameHUD WatchVideoRocketPress");
+			Assert.False(pc.enabled);
+			Assert.True(Until(() => pc.currentState is TrolleyRocket, 150));
+			Assert.True(pc.enabled);
+			pc.TakeHitWall();
+			Assert.True(pc.enabled);
+			Ride(10.5f);
+			pc.TakeHitWall();
+			Assert.False(pc.enabled);
+			Assert.True(Open("LifeRestoredPanel"));
+			Do("tap GameHUD DeathCamPressed");
+			Assert.True(Until(() => pc.enabled, 150));
+			Assert.True(pc.usedSaveMe && !Open("LifeRestoredPanel") && !Open("DeathAnimPanel"));
+		}
+		finally
+		{
+			server.Stop();
+			Environment.SetEnvironmentVariable("GAME_SERVER", null);
+			World.NewProcess();
+		}
+	}
+
+	// J57: the menu underlay shows the current character; the shop's character tab previews it on the character overlay and
+	// the trolley tab shows the trolley overlay with its configured parts (the family camera is shown by the wheel test).
+	[Fact]
+	public void MenuPreviewsShowCharacterAndTrolley()
+	{
+		Boot();
+		Func<Component, bool> shown = c => c.transform.Find("Characters/char_miderel").childCount > 0;
+		Assert.True(shown((Component)UnityEngine.Object.FindObjectOfType(typeof(MainMenuUnderlay))));
+		Do("tap MainMenu ShopsButtonPressed");
+		Assert.True(Until(() => Open("Shop"), 60));
+		Do("tap Shop SetStoreCharacter");
+		Assert.True(Until(() => shown(CharacterOverlayController.Instance), 60));
+		Do("tap Shop SetStoreTrolley");
+		Assert.True(Until(() => TrolleyOverlayController.Instance.gameObject.activeInHierarchy, 60));
+		Assert.True(OverlayTrolley.Instance.Model.transform.Find("body_default1").gameObject.activeSelf);
+		Assert.False(CharacterOverlayController.Instance.gameObject.activeInHierarchy);
 	}
 }

@@ -28,20 +28,6 @@ public class ServicesJobsTests : IDisposable
 		FB.Logout();
 	}
 
-	// A new install on a new process: the statics of the ad stack, the SDK stand-ins and the identifier start empty.
-	static void ResetStatics()
-	{
-		foreach (Type t in new[] { typeof(SelnoRelAdManager), typeof(FFFlurry), typeof(FFAdMob), typeof(FFSuperSonic), typeof(FFFlurryAds), typeof(FFChartBoostSuperSonic), typeof(FFFacebookAudience), typeof(Unibiller), typeof(SupersonicEvents), typeof(FlurryAndroidManager), typeof(Prime31.AdMob), typeof(FB), typeof(AnonymousIdentifierManager) })
-			foreach (FieldInfo f in t.GetFields(Statics))
-				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		object agent = Supersonic.Agent;
-		foreach (FieldInfo f in agent.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) f.SetValue(agent, false);
-		((List<Action>)typeof(SdkLater).GetField("s_Queue", Statics).GetValue(null)).Clear();
-		((HashSet<string>)typeof(FFChartboostPlugin).GetField("s_Cached", Statics).GetValue(null)).Clear();
-		FlurryAndroid.Events.Clear();
-		GoogleAnalyticsV3.Hits.Clear();
-		Social.Progress.Clear();
-	}
 
 	// The stand-in server on its own copy of the data (edited), then the host from "preload" to the main menu with the store ready.
 	void Boot(Func<string, string> edit = null)
@@ -56,13 +42,15 @@ public class ServicesJobsTests : IDisposable
 			File.WriteAllText(to, (edit ?? (s => s))(File.ReadAllText(f)));
 		}
 		Directory.CreateDirectory(Path.Combine(dir, "save"));
-		ResetStatics();
+		World.NewProcess();
 		m_Server = new GameServer(data, 0);
 		m_Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER", m_Server.Address);
 		m_Host = new HostInput(Path.Combine(dir, "save"));
+		m_Log.Clear();
 		Run("boot");
-		Until(() => Shows("[MainMenu]") && Logged("Unibill succesfully started") && MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL), 3000);
+		Until(() => Shows("[MainMenu]") && Logged("Unibill succesfully started") && User.Instance.HasSetting("CachedGenericConfiguration")
+			&& MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL), 3000);
 	}
 
 	string Run(string line)
@@ -83,6 +71,7 @@ public class ServicesJobsTests : IDisposable
 	}
 
 	bool Logged(string text) { return m_Log.ToString().Contains(text); }
+	string[] Lines(string what) { return m_Log.ToString().Split('\n').Where(l => l.Contains(what)).ToArray(); }
 	static bool Shows(string text) { return HostInput.Screen().Contains(text); }
 	static int Gold { get { return User.Instance.CurrentGold; } }
 	static bool Setting(string key) { bool b; User.Instance.GetSetting(key, out b); return b; }
@@ -124,8 +113,6 @@ public class ServicesJobsTests : IDisposable
 		Assert.Contains("Application.OpenURL: https://www.example.com/", m_Log.ToString());
 		Until(() => !Shows("PromoPopup"), 5);
 	}
-
-	string[] Lines(string what) { return m_Log.ToString().Split('\n').Where(l => l.Contains(what)).ToArray(); }
 
 	// J51, J52: the video ladder pays its first step and moves on, the offer wall's credits reach the gold;
 	// the offer wall button (DisableWithoutSector) and the flashing ladder button (FlashIfVideoAvailable) follow availability.
@@ -183,7 +170,7 @@ public class ServicesJobsTests : IDisposable
 
 		int total;
 		User.Instance.GetSetting("distance_total", out total);
-		Assert.True(total > 10, m_Log.ToString().Substring(Math.Max(0, m_Log.Length - 6000)));
+		Assert.InRange(total, 11, 100000);
 		Assert.Equal(100, Social.Progress["achievement_distance_1"]);
 		Assert.Equal(total / 100.0, Social.Progress["achievement_distance_total"], 3);
 		Assert.Contains("achievement_coins_collected", Social.Progress.Keys);
@@ -234,6 +221,7 @@ public class ServicesJobsTests : IDisposable
 	public void GoldPackIsUnpaidOrVerifiedAndRestoreReportsItsResult()
 	{
 		Boot();
+		Assert.True(GooglePlayInAppPurchasePlatform.UseVerification);
 		int gold = Gold, failures = 0;
 		InAppPurchaseManager.Instance.OnPurchaseFailure += () => failures++;
 		Run("tap MainMenu ShopsButtonPressed");

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using BrivaRo.Adverts;
 using UnityEngine;
 using Xunit;
 
@@ -42,5 +44,22 @@ static class World
 	public static void SetField(object target, string name, object value)
 	{
 		target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
+	}
+
+	// A new process: the statics of the ad stack, the store, the identifier and the SDK stand-ins start empty.
+	public static void NewProcess()
+	{
+		const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (Type t in new[] { typeof(SelnoRelAdManager), typeof(FFFlurry), typeof(FFAdMob), typeof(FFSuperSonic), typeof(FFFlurryAds), typeof(FFChartBoostSuperSonic), typeof(FFFacebookAudience), typeof(StoreFrontManager), typeof(InAppPurchaseManager), typeof(ConnectivityMonitor), typeof(Unibiller), typeof(SupersonicEvents), typeof(FlurryAndroidManager), typeof(Prime31.AdMob), typeof(FB), typeof(AnonymousIdentifierManager) })
+			foreach (FieldInfo f in t.GetFields(statics))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		object agent = Supersonic.Agent;
+		foreach (FieldInfo f in agent.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) f.SetValue(agent, false);
+		((List<Action>)typeof(SdkLater).GetField("s_Queue", statics).GetValue(null)).Clear();
+		((HashSet<string>)typeof(FFChartboostPlugin).GetField("s_Cached", statics).GetValue(null)).Clear();
+		FlurryAndroid.Events.Clear();
+		GoogleAnalyticsV3.Hits.Clear();
+		Social.Progress.Clear();
+		GooglePlayInAppPurchasePlatform.UseVerification = true;
 	}
 }

@@ -54,6 +54,7 @@ namespace UnityEngine
 				}
 				RunRoutines(false);
 				Call("LateUpdate");
+				foreach (MonoBehaviour b in s_Scripts.ToArray()) if (b.m_On && b.m_Started && !b.m_Doomed && (object)b.GetComponent<Camera>() != null) Send(b, "OnPreRender");
 				GUI.changed = false;
 				Call("OnGUI");
 				Flush();

@@ -243,7 +243,7 @@ public static class RunScene
 		Func<string, bool, CharacterAnimation> rig = (name, body) =>
 		{
 			GameObject r = Go(name, prefab.transform);
-			r.AddComponent<Animation>().clip = new AnimationClip();
+			r.AddComponent<Animation>().clip = new AnimationClip { length = 1.5f };
 			return CharacterAnimation.Create(r, body ? new List<GameObject> { Go("HeadSlot", r.transform) } : none,
 				body ? new List<GameObject> { Go("Helmet", r.transform) } : none, none, none, none);
 		};

@@ -166,7 +166,7 @@ public class RunTests : IDisposable
 		Assert.True(User.Instance.NumWheelOfFortuneTokens == tokens + 1 && User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit) && pc.hasJumpWheels);
 	}
 
-	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the copter takes off; the magnet pulls.
+	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the copter takes off (its one-shot launch ends); the magnet pulls.
 	[Fact]
 	public void HudPowerupsRunTheirStates()
 	{
@@ -187,6 +187,7 @@ public class RunTests : IDisposable
 		Assert.False(pc.hasMagnet);
 		Do("tap GameHUD PressedHeli");
 		Assert.True(pc.currentState is FlyingStart && User.Instance.GetUtilityCount<TrollCopter>() == 0);
+		Assert.True(Until(() => pc.currentState is FlyingIdle, 120));
 	}
 
 	// J40: a rival trolley rides alongside; swiping into it rams it until it breaks and pays flying coins.

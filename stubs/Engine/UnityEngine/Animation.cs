@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's legacy Animation types (Unity engine, not available outside Unity); they keep state and animate nothing.
+// Stand-in for UnityEngine's legacy Animation types (Unity engine, not available outside Unity); they animate nothing, but a one-shot clip ends after its length.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,9 +6,20 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		AnimationClip playing;
+		float start;
+		bool running;
 
 		public AnimationClip clip { get; set; }
-		public bool isPlaying { get; private set; }
+		public bool isPlaying
+		{
+			get
+			{
+				WrapMode m = playing == null ? WrapMode.Loop : playing.wrapMode == WrapMode.Default ? wrapMode : playing.wrapMode;
+				if (running && m != WrapMode.Loop && m != WrapMode.ClampForever && Time.s_Time - start > playing.length) running = false;
+				return running;
+			}
+		}
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 
@@ -22,13 +33,14 @@ namespace UnityEngine
 			}
 		}
 
-		public bool Play() { isPlaying = clip != null; return isPlaying; }
-		public bool Play(string animation) { isPlaying = true; return true; }
-		public void Stop() { isPlaying = false; }
+		public bool Play() { playing = clip; start = Time.s_Time; return running = clip != null; }
+		public bool Play(string animation) { playing = null; return running = true; }
+		public void Stop() { running = false; }
 	}
 
 	public sealed class AnimationClip : Object
 	{
+		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public void SampleAnimation(GameObject go, float time) { }
 	}

@@ -42,7 +42,7 @@ public class PitstopPanel : MonoBehaviour
 			storeFront = StoreFrontManager.GetStoreFront("Characters");
 			rand = Random.Range(0, storeFront.Items.Length);
 			EvneDor.MiderelTrollRace.StoreItems.CharacterRewardPackage reward = storeFront.Items[rand].Rewards[0] as EvneDor.MiderelTrollRace.StoreItems.CharacterRewardPackage;
-			if (User.Instance.IsCharacterUnlocked(reward.NameKey))
+			if (User.Instance.IsCharacterUnlocked(reward.Character))
 				break;
 			_selectedItem = true;
 			m_UpgradeLabelTitle.text = LocalisationManager.Instance.GetLocalisation(reward.GetNameLocalizationKey());

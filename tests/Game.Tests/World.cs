@@ -29,6 +29,8 @@ static class World
 					b.GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(SelsaVan).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Application.persistentDataPath = dir;
+		// No test reaches the seed server: without a stand-in server the game is pointed at a closed loopback port.
+		if (Environment.GetEnvironmentVariable("GAME_SERVER") == null) Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");
 	}
 
 	public static T Make<T>(string name) where T : Component

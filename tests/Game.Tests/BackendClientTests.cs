@@ -41,6 +41,9 @@ public class BackendClientTests
 		Assert.True(back.Entries[0].IsMe);
 		Assert.IsType<BasicSocialUserInformation>(back.Entries[0].User);
 		Assert.Contains("\"$classname\":\"EvneDor.Session.Simple.SimpleSignIn\"", new SimpleSignIn("abc").Serialise());
+		var friend = new EvneDor.Facebook.Friends.FacebookFriend { UserId = "f1", Identifiers = new[] { new EvneDor.Facebook.Friends.IdentifierMapping { Identifier = "id1" } } };
+		var friendBack = (EvneDor.Facebook.Friends.FacebookFriend)EvneDorTools.ConvertObject((Dictionary<string, object>)EvneDor.MiniJSON.Json.Deserialize(friend.Serialise()));
+		Assert.Equal("id1", friendBack.Identifiers[0].Identifier);
 	}
 
 	// A listener on 127.0.0.1 that answers each batch with the given reply and records the session header.

@@ -93,6 +93,10 @@ namespace EvneDor
                     return new EvneDor.Bulletin.Core.GetActiveBulletinsResponse();
                 case "EvneDor.Facebook.Friends.GetFacebookFriendsResponse":
                     return new EvneDor.Facebook.Friends.GetFacebookFriendsResponse();
+                case "EvneDor.Facebook.Friends.FacebookFriend":
+                    return new EvneDor.Facebook.Friends.FacebookFriend();
+                case "EvneDor.Facebook.Friends.IdentifierMapping":
+                    return new EvneDor.Facebook.Friends.IdentifierMapping();
                 case "EvneDor.Facebook.SignIn.ConnectFacebookResponse":
                     return new EvneDor.Facebook.SignIn.ConnectFacebookResponse();
                 case "EvneDor.Facebook.SignIn.FacebookRequiresLogin":

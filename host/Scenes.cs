@@ -24,8 +24,18 @@ public static class Scenes
 		PlayerLoop.SceneBuilder = Build;
 	}
 
-	// A fresh start of the game: engine emptied, the game's objects, callbacks and run-time state dropped, then "preload" loaded.
+	// A fresh start of the game: everything a new process starts without dropped, then "preload" loaded.
 	public static void Boot(string dataPath)
+	{
+		Forget();
+		Application.persistentDataPath = dataPath;
+		Application.quitRequested = false;
+		Register();
+		PlayerLoop.LoadScene("preload");
+	}
+
+	// As a new process: engine emptied, the game's objects, callbacks and run-time state dropped, the SDK stand-ins' events unsubscribed.
+	public static void Forget()
 	{
 		PlayerLoop.Reset();
 		EnemyTrolleyHelper.Reset();
@@ -36,14 +46,9 @@ public static class Scenes
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!f.IsLiteral && !f.IsInitOnly && (typeof(Object).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType) || Array.IndexOf(s_State, f.Name) >= 0))
 					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		// The SDK stand-ins' events lose the last run's subscribers, as a new process would.
 		foreach (Type t in typeof(PlayerLoop).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!t.ContainsGenericParameters && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
-		Application.persistentDataPath = dataPath;
-		Application.quitRequested = false;
-		Register();
-		PlayerLoop.LoadScene("preload");
 	}
 
 	static void Build(string name)

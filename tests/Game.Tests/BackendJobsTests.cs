@@ -53,10 +53,6 @@ public class BackendJobsTests
 		if (dir == null) World.Fresh(); else World.Restart(dir);
 		SetStatic(typeof(AnonymousIdentifierManager), "_anonymousIdentifier", null);
 		SetStatic(typeof(SelnoRelTime), "_needsCacheRetrieval", true);
-		SetStatic(typeof(StoreFrontManager), "m_StoreFronts", null);
-		SetStatic(typeof(StoreFrontManager), "m_StoreFrontsReady", false);
-		SetStatic(typeof(WaterfallManager), "m_WaterfallData", null);
-		ConnectivityMonitor.Primary = null;
 		GooglePlayInAppPurchasePlatform.UseVerification = IOSInAppPurchasePlatform.UseVerification = true;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		World.Make<SelsaVan>("SelsaVan").m_PageList = new System.Collections.Generic.List<string>();

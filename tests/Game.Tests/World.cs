@@ -19,15 +19,10 @@ static class World
 		return dir;
 	}
 
-	// A restart of the game: everything unloaded, singletons gone, unsaved prefs lost.
+	// A restart of the game: everything unloaded, singletons and run-time state gone, unsaved prefs lost.
 	public static void Restart(string dir)
 	{
-		PlayerLoop.Reset();
-		foreach (Type t in typeof(User).Assembly.GetTypes())
-			for (Type b = t.BaseType; b != null; b = b.BaseType)
-				if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>) && !b.ContainsGenericParameters)
-					b.GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(SelsaVan).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Scenes.Forget();
 		Application.persistentDataPath = dir;
 		// No test reaches the seed server: without a stand-in server the game is pointed at a closed loopback port.
 		if (Environment.GetEnvironmentVariable("GAME_SERVER") == null) Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");

@@ -29,8 +29,7 @@ public class AdsAndPurchaseTests : IDisposable
 
 	static void RunUntil(Func<bool> done, int frames = 600)
 	{
-		for (int i = 0; i < frames && !done(); i++) { PlayerLoop.Step(1 / 60f); System.Threading.Thread.Sleep(2); }
-		Assert.True(done());
+		Assert.True(World.RunUntil(done, frames));
 	}
 
 	// The scene's objects for these jobs on the stand-in server: the debug console (its list empty, as Unity loads it), User,

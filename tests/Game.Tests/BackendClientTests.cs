@@ -79,11 +79,6 @@ public class BackendClientTests
 		public void Dispose() { m_Http.Stop(); }
 	}
 
-	static void RunUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 600 && !done(); i++) { PlayerLoop.Step(1 / 60f); System.Threading.Thread.Sleep(5); }
-	}
-
 	// The relter completes on a later frame, sends the session with all but the sign-in, and a batch may be held back.
 	[Fact]
 	public void RelterCompletesLaterSendsSessionAndLetsABatchBeHeld()
@@ -100,7 +95,7 @@ public class BackendClientTests
 			bool done = false;
 			signIn.selnorelRequestCompleteCallback = r => done = true;
 			Assert.False(done);
-			RunUntil(() => done);
+			World.RunUntil(() => done);
 			Assert.Equal("s1", ((SimpleSignInResponse)signIn.selnorelResponse).SessionId);
 
 			relter.Session = (SimpleSignInResponse)signIn.selnorelResponse;
@@ -110,7 +105,7 @@ public class BackendClientTests
 			bool listDone = false;
 			list.selnorelRequestCompleteCallback = r => listDone = true;
 			relter.Send(list);
-			RunUntil(() => held != null);
+			World.RunUntil(() => held != null);
 			Assert.False(listDone);
 			held(new SelnoRelRequest[] { list });
 			Assert.True(listDone);
@@ -131,7 +126,7 @@ public class BackendClientTests
 		plain.selnorelRequestCompleteCallback = flagged.selnorelRequestCompleteCallback = r => done++;
 		relter.Send(plain);
 		relter.Send(flagged, new BasicSelnoRelter.Options { networkErrorAsSelnoRelError = true });
-		RunUntil(() => done == 2);
+		World.RunUntil(() => done == 2);
 		Assert.Null(plain.selnorelError);
 		Assert.Null(plain.selnorelResponse);
 		Assert.IsType<SelnorelNetworkAccessError>(flagged.selnorelError);

@@ -71,17 +71,6 @@ public class BackendJobsTests
 		type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 	}
 
-	static bool RunUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 600; i++)
-		{
-			if (done()) return true;
-			PlayerLoop.Step(1 / 60f);
-			System.Threading.Thread.Sleep(5);
-		}
-		return done();
-	}
-
 	static int FirstGoldPack()
 	{
 		return ((GoldRewardPackage)StoreFrontManager.GetStoreFront("Gold").Items[0].Rewards[0]).GoldAmount;
@@ -96,15 +85,15 @@ public class BackendJobsTests
 		{
 			GameController game = Boot();
 			SelnoRelTime.ServerDeltaMillis = 3600000;
-			Assert.True(RunUntil(() => game.HasInternet));
+			Assert.True(World.RunUntil(() => game.HasInternet));
 			Assert.Equal(new[] { backend.Server.Address }, game.SelnoRelter.endPointUrls);
 			Assert.InRange(SelnoRelTime.ServerDeltaMillis, -5000, 5000);
 
 			backend.Server.Stop();
 			PlayerLoop.SendApplicationPause(false);
-			Assert.True(RunUntil(() => !game.HasInternet));
+			Assert.True(World.RunUntil(() => !game.HasInternet));
 			backend.Server.Start();
-			Assert.True(RunUntil(() => game.HasInternet));
+			Assert.True(World.RunUntil(() => game.HasInternet));
 		}
 	}
 
@@ -118,7 +107,7 @@ public class BackendJobsTests
 			GameController game = Boot();
 			string id = AnonymousIdentifierManager.AnonymousIdentifier;
 			Assert.True(AnonymousIdentifierManager.AnonymousIdentifierIsProvisional);
-			Assert.True(RunUntil(() => game.HasInternet));
+			Assert.True(World.RunUntil(() => game.HasInternet));
 			Assert.NotNull(game.SelnoRelter.Session);
 			Assert.False(AnonymousIdentifierManager.AnonymousIdentifierIsProvisional);
 			Assert.Equal(id, AnonymousIdentifierManager.AnonymousIdentifier);
@@ -127,9 +116,9 @@ public class BackendJobsTests
 			PlayerPrefs.SetString("AnonymousIdentifierIsProvisional", "true");
 			game.SelnoRelter.Session.SessionId = "expired";
 			PlayerLoop.SendApplicationPause(false);
-			Assert.True(RunUntil(() => !AnonymousIdentifierManager.AnonymousIdentifierIsProvisional));
+			Assert.True(World.RunUntil(() => !AnonymousIdentifierManager.AnonymousIdentifierIsProvisional));
 			Assert.NotEqual(id, AnonymousIdentifierManager.AnonymousIdentifier);
-			Assert.True(RunUntil(() => game.SelnoRelter.Session.SessionId != "expired" && game.HasInternet));
+			Assert.True(World.RunUntil(() => game.SelnoRelter.Session.SessionId != "expired" && game.HasInternet));
 		}
 	}
 
@@ -141,13 +130,13 @@ public class BackendJobsTests
 		{
 			string dir = World.Fresh();
 			Boot(dir);
-			Assert.True(RunUntil(() => StoreFrontManager.StoreFrontsReady));
+			Assert.True(World.RunUntil(() => StoreFrontManager.StoreFrontsReady));
 			Assert.Equal(6000, FirstGoldPack());
 			Assert.Equal(2, PlayerPrefs.GetInt("CachedStoreData_Version"));
 
 			backend.Server.Stop();
 			GameController game = Boot(dir);
-			Assert.True(RunUntil(() => StoreFrontManager.StoreFrontsReady));
+			Assert.True(World.RunUntil(() => StoreFrontManager.StoreFrontsReady));
 			Assert.False(game.HasInternet);
 			Assert.Equal(6000, FirstGoldPack());
 		}
@@ -165,7 +154,7 @@ public class BackendJobsTests
 				Boot(dir);
 				World.Make<TR1GenericConfig>("TR1GenericConfig");
 				GooglePlayInAppPurchasePlatform.UseVerification = IOSInAppPurchasePlatform.UseVerification = false;
-				Assert.True(RunUntil(() => GooglePlayInAppPurchasePlatform.UseVerification && IOSInAppPurchasePlatform.UseVerification));
+				Assert.True(World.RunUntil(() => GooglePlayInAppPurchasePlatform.UseVerification && IOSInAppPurchasePlatform.UseVerification));
 				Assert.True(User.Instance.HasSetting("CachedGenericConfiguration"));
 				backend.Server.Stop();
 			}
@@ -182,7 +171,7 @@ public class BackendJobsTests
 			Boot(dir);
 			PlayerLoop.Run(1);
 			Assert.Equal(250, WaterfallManager.GetWaterfallPrizeAmount(0));
-			Assert.True(RunUntil(() => WaterfallManager.GetWaterfallPrizeAmount(0) == 300));
+			Assert.True(World.RunUntil(() => WaterfallManager.GetWaterfallPrizeAmount(0) == 300));
 			Assert.Equal(8, WaterfallManager.GetWaterfallCount());
 			PlayerLoop.Run(1);
 
@@ -264,17 +253,17 @@ public class BackendJobsTests
 		{
 			GameController game = Boot();
 			World.Make<LocalisationManager>("LocalisationManager");
-			Assert.True(RunUntil(() => game.HasInternet));
+			Assert.True(World.RunUntil(() => game.HasInternet));
 			bool submitted = false;
 			game.SelnoRelter.OnResponseReceivedForRequests += (requests, next) => submitted |= requests.Any(r => r is SubmitScore && r.selnorelResponse != null);
 			MakeGameOverPanel(1234.6f).SetActive(true);
 			FB.Login();
-			Assert.True(RunUntil(() => submitted && FB.IsLoggedIn));
+			Assert.True(World.RunUntil(() => submitted && FB.IsLoggedIn));
 
 			UITable table;
 			MakeLeaderboardsMenu(out table).SetActive(true);
 			Func<LeaderboardItem[]> rows = () => table.GetComponentsInChildren<LeaderboardItem>();
-			Assert.True(RunUntil(() => rows().Length > 1));
+			Assert.True(World.RunUntil(() => rows().Length > 1));
 			LeaderboardItem me = rows().Single(r => ((GameObject)World.Field(r, "m_PlayerHighlight")).activeSelf);
 			Assert.Equal("1234", ((UILabel)World.Field(me, "m_ScoreLabel")).text);
 			FB.Logout();
@@ -289,7 +278,7 @@ public class BackendJobsTests
 		{
 			Boot();
 			World.Make<MiderelAdverts>("MiderelAdverts");
-			Assert.True(RunUntil(() => User.Instance.HasSetting("CachedAdvertPriorityList")));
+			Assert.True(World.RunUntil(() => User.Instance.HasSetting("CachedAdvertPriorityList")));
 			int version;
 			Assert.True(User.Instance.GetSetting("CachedAdvertPriorityListVersion", out version));
 			Assert.Equal(1, version);
@@ -305,7 +294,7 @@ public class BackendJobsTests
 		{
 			Boot();
 			World.Make<CrossPromoPopup>("CrossPromoPopup");
-			Assert.True(RunUntil(() => CrossPromoPopup.Instance.PromoConfig != null));
+			Assert.True(World.RunUntil(() => CrossPromoPopup.Instance.PromoConfig != null));
 			Assert.Equal(24f, CrossPromoPopup.Instance.PromoConfig.MinFrequencyHours);
 			Assert.Equal(3, CrossPromoPopup.Instance.PromoConfig.FixedVisitInterval);
 			Assert.Equal("ExamplePromo", CrossPromoPopup.Instance.Promos.Single().Name);

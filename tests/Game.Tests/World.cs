@@ -28,6 +28,13 @@ static class World
 		if (Environment.GetEnvironmentVariable("GAME_SERVER") == null) Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");
 	}
 
+	// Frames at 1/60 s, with real time between them for replies over HTTP, until done (at most `frames`); says whether it got there.
+	public static bool RunUntil(Func<bool> done, int frames = 600)
+	{
+		for (int i = 0; i < frames && !done(); i++) { PlayerLoop.Step(1 / 60f); System.Threading.Thread.Sleep(5); }
+		return done();
+	}
+
 	public static T Make<T>(string name) where T : Component
 	{
 		return new GameObject(name).AddComponent<T>();

@@ -8,7 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public static class RunScene
@@ -46,7 +45,7 @@ public static class RunScene
 		GameObject cam = Go("GameCamera", root);
 		EnvironmentController env = cam.AddComponent<EnvironmentController>();
 		Go("Skybox", cam.transform);
-		Set(env, "m_SkyboxSurf", Go("SkyboxSurf", cam.transform), "m_TrolleyLight", Add<Light>("TrolleyLight", cam.transform), "m_SunLight", Add<Light>("SunLight", cam.transform));
+		Scenes.Set(env, "m_SkyboxSurf", Go("SkyboxSurf", cam.transform), "m_TrolleyLight", Add<Light>("TrolleyLight", cam.transform), "m_SunLight", Add<Light>("SunLight", cam.transform));
 		Add<FreeCam>("FreeCam", root).gameObject.AddComponent<Camera>();
 
 		PlayerController pc = Add<PlayerController>("Player", root);
@@ -54,19 +53,19 @@ public static class RunScene
 		Transform p = pc.transform, tilter = Go("Tilter", p).transform, trolley = Go("TrolleyBase", tilter).transform, chars = Go("CharParent", p).transform;
 		Go("LandingSparks", trolley).SetActive(false);
 		ModelProxy proxy = Add<ModelProxy>("TrolleyProxy", trolley);
-		Set(proxy, "m_ModelPrefab", Prefab("Trolley", Parts).AddComponent<TrolleyModel>());
-		Set(pc, "m_TiltTransform", tilter, "m_Trolley", trolley, "m_TrolleyProxy", proxy, "m_LeftTiltAnchor", Go("LeftTiltAnchor", trolley).transform,
+		Scenes.Set(proxy, "m_ModelPrefab", Prefab("Trolley", Parts).AddComponent<TrolleyModel>());
+		Scenes.Set(pc, "m_TiltTransform", tilter, "m_Trolley", trolley, "m_TrolleyProxy", proxy, "m_LeftTiltAnchor", Go("LeftTiltAnchor", trolley).transform,
 			"m_RightTiltAnchor", Go("RightTiltAnchor", trolley).transform, "m_CharParent", chars, "m_CharacterAnchor", Go("CharacterAnchor", chars).transform,
 			"m_CoinEffect", Prefab("CoinEffect"), "m_Explosion", Prefab("Explosion"), "m_EnviromentSettings", env, "m_CameraController", cam.AddComponent<GameCam>(),
 			"m_HUD", hud, "m_GOPanel", gameOver);
 		foreach (string f in "EffectPoint CoinPoint ExplosionPoint RocketAnim MiniRocketAnim SuperRocketAnim SweatAnim MagnetSparks HeadStars HelmAnim".Split(' '))
-			Set(pc, "m_" + f, Go(f, p));
+			Scenes.Set(pc, "m_" + f, Go(f, p));
 		foreach (string f in "DustParticles SnowParticles CarParticles1 CarParticles2 CopterParticles1 CopterParticles2".Split(' '))
-			Set(pc, "m_" + f, Add<ParticleSystem>(f, p));
+			Scenes.Set(pc, "m_" + f, Add<ParticleSystem>(f, p));
 		foreach (string f in "_jumpCurve _duckCurve _ramCurve".Split(' '))
-			Set(pc, f, new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.5f, 1, 0, 0), new Keyframe(1, 0, 0, 0)));
+			Scenes.Set(pc, f, new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.5f, 1, 0, 0), new Keyframe(1, 0, 0, 0)));
 		foreach (string f in "_audioDuck _audioJump _audioLand _audioRam _audioRamDestroy".Split(' '))
-			Set(pc, f, Cue(pc.gameObject));
+			Scenes.Set(pc, f, Cue(pc.gameObject));
 		Panels(hud, gameOver);
 
 		Add<GameInput>("GameInput", root);
@@ -79,23 +78,23 @@ public static class RunScene
 		coins.m_coinAudio = Cue(coins.gameObject);
 		coins.m_curve = new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(1, 1, 0, 0));
 		HighScoreMarker marker = Add<HighScoreMarker>("HighScoreMarker", root);
-		Set(marker, "m_VisibleMarker", Go("Marker", marker.transform), "m_SpriteRenderer", Add<SpriteRenderer>("Sprite", marker.transform));
+		Scenes.Set(marker, "m_VisibleMarker", Go("Marker", marker.transform), "m_SpriteRenderer", Add<SpriteRenderer>("Sprite", marker.transform));
 
 		FamilyCam family = Add<FamilyCam>("FamilyCam", root);
 		family.gameObject.AddComponent<Camera>();
 		foreach (string f in "Container ButtonNormal ButtonPressed ContainerAll".Split(' '))
-			Set(family, "m_" + f, Go(f, family.transform));
-		Set(family, "m_FamilyAnim", Add<Animation>("FamilyAnim", family.transform), "m_CharactersRoot", Anchors(family.transform), "m_FadeTween", Add<TweenAlpha>("Fade", family.transform),
+			Scenes.Set(family, "m_" + f, Go(f, family.transform));
+		Scenes.Set(family, "m_FamilyAnim", Add<Animation>("FamilyAnim", family.transform), "m_CharactersRoot", Anchors(family.transform), "m_FadeTween", Add<TweenAlpha>("Fade", family.transform),
 			"m_HugolineAndKids", new AnimationClip { name = "HugolineAndKids" }, "m_MiderelAndKids", new AnimationClip { name = "MiderelAndKids" });
 		CharacterOverlayController overlay = Add<CharacterOverlayController>("CharacterOverlay", root);
-		Set(overlay, "m_CharacterAnchors", Anchors(overlay.transform), "m_ForegroundMaterial", new Material(), "m_BackgroundMaterial", new Material(),
+		Scenes.Set(overlay, "m_CharacterAnchors", Anchors(overlay.transform), "m_ForegroundMaterial", new Material(), "m_BackgroundMaterial", new Material(),
 			"m_Spinner", Add<TweenRotation>("Spinner", overlay.transform), "m_CharBackground", Go("Background", overlay.transform));
 		MainMenuUnderlay underlay = Add<MainMenuUnderlay>("MainMenuUnderlay", root);
-		Set(underlay, "m_CharacterAnchors", Anchors(underlay.transform));
+		Scenes.Set(underlay, "m_CharacterAnchors", Anchors(underlay.transform));
 		OverlayTrolley shown = Add<OverlayTrolley>("OverlayTrolley", Add<TrolleyOverlayController>("TrolleyOverlay", root).transform);
 		TrolleyModel model = Add<TrolleyModel>("Trolley", shown.transform);
 		foreach (string part in Parts) Go(part, model.transform);
-		Set(shown, "m_RotationTweener", shown.gameObject.AddComponent<TweenRotation>(), "m_TrolleyModel", model);
+		Scenes.Set(shown, "m_RotationTweener", shown.gameObject.AddComponent<TweenRotation>(), "m_TrolleyModel", model);
 
 		foreach (string c in Enum.GetNames(typeof(CharacterEnum)))
 			Character(Resources.Load<GameObject>("GameCharacters/char_" + c));
@@ -109,28 +108,24 @@ public static class RunScene
 	static void Panels(GameHUD hud, GameOverPanel gameOver)
 	{
 		foreach (var (f, end) in new[] { ("m_PopTextAnim", "OnTextFadeEnd"), ("m_WhitePopTextAnim", "OnWhiteTextFadeEnd"), ("m_ReadySteadyAnim", "OnReadySteadyFadeEnd") })
-			if (Get(hud, f) == null) Set(hud, f, Tween(hud, f, end));
+			if (Get(hud, f) == null) Scenes.Set(hud, f, Tween(hud, f, end));
 		foreach (WheelOfFortunePanel w in hud.transform.parent.GetComponentsInChildren<WheelOfFortunePanel>(true))
-			if (Get(w, "m_LabelTween") == null) Set(w, "m_LabelTween", Tween(w, "LabelTween", "TweenComplete"));
-		if (Get(gameOver, "m_DoubleCoinsButton") == null) Set(gameOver, "m_DoubleCoinsButton", Add<BoxCollider>("DoubleCoins", gameOver.transform).gameObject.AddComponent<UIWidget>());
+			if (Get(w, "m_LabelTween") == null) Scenes.Set(w, "m_LabelTween", Tween(w, "LabelTween", "TweenComplete"));
+		if (Get(gameOver, "m_DoubleCoinsButton") == null) Scenes.Set(gameOver, "m_DoubleCoinsButton", Add<BoxCollider>("DoubleCoins", gameOver.transform).gameObject.AddComponent<UIWidget>());
 		if (Get(hud, "m_Knocker") != null) return;
 		GameObject k = Go("Knocker", hud.transform);
 		k.AddComponent<Animation>().clip = new AnimationClip();
 		KnockCallbacks knock = k.AddComponent<KnockCallbacks>();
 		Animation mouth = Add<Animation>("Mouth", k.transform);
 		mouth.clip = new AnimationClip();
-		Set(knock, "_knockSound", Cue(k), "_introSpeak", Cue(k), "_introSpeakHugoline", Cue(k), "_knockMaterial", new Material(),
+		Scenes.Set(knock, "_knockSound", Cue(k), "_introSpeak", Cue(k), "_introSpeakHugoline", Cue(k), "_knockMaterial", new Material(),
 			"m_ExitTween", Add<TweenPosition>("Exit", k.transform), "_mouthAnimation", mouth);
-		Set(hud, "m_Knocker", knock);
+		Scenes.Set(hud, "m_Knocker", knock);
 	}
 
 	static TweenAlpha Tween(MonoBehaviour target, string name, string method)
 	{
-		TweenAlpha t = Add<TweenAlpha>(name, target.transform);
-		t.duration = 0.5f;
-		t.enabled = false;
-		t.onFinished.Add(new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), target, method)));
-		return t;
+		return Scenes.Tween<TweenAlpha>(Go(name, target.transform), 0.5f, target, method);
 	}
 
 	// Scenes under the names the Generator looks up, each a straight in-piece, body pieces with decks and a two-way fork.
@@ -145,17 +140,17 @@ public static class RunScene
 			MiderelGameObject g = ScriptableObject.CreateInstance<MiderelGameObject>();
 			g.name = g.m_name = o.f.Substring(2);
 			bool rival = Rivals.Contains(g.name);
-			Set(g, "m_Model", rival ? Prefab(g.name, "EffectAnchor") : Prefab(g.name), "m_EndEffect", rival ? Prefab("Crash") : null, "m_EndEffectScale", 1f,
+			Scenes.Set(g, "m_Model", rival ? Prefab(g.name, "EffectAnchor") : Prefab(g.name), "m_EndEffect", rival ? Prefab("Crash") : null, "m_EndEffectScale", 1f,
 				"m_EndSound", Cue(gen.gameObject), "m_BillboardSprites", new BillboardSprite[0], "m_CollisionRadius", o.r, "m_HeightMask", o.mask,
 				"m_deathType", o.d, "m_Animation", "", "m_Text", "", "p_PoolSize", o.gold > 0 ? 64 : 8);
 			if (o.gold > 0 || o.p != 0 || o.e != 0)
 			{
 				TrackObject rules = g.m_ObjectRules = ScriptableObject.CreateInstance<TrackObject>();
-				Set(rules, "m_name", g.name, "m_Gold", o.gold, "m_IncreasePitch", o.gold > 0, "m_IsPowerUp", o.p != 0, "m_PowerupType", o.p,
+				Scenes.Set(rules, "m_name", g.name, "m_Gold", o.gold, "m_IncreasePitch", o.gold > 0, "m_IsPowerUp", o.p != 0, "m_PowerupType", o.p,
 					"m_EnemyEvent", o.e, "m_HurtsOnPickup", o.d != 0 && o.d != DeathType.wall, "m_RequiredUpgrade", "");
 			}
 			pooled.Add(g);
-			if (char.IsUpper(o.f[2])) Set(gen, o.f, g);
+			if (char.IsUpper(o.f[2])) Scenes.Set(gen, o.f, g);
 			else shared[o.f] = g;
 		}
 		gen.m_MiderelGameObjects = ScriptableObject.CreateInstance<GameObjectGroup>();
@@ -164,7 +159,7 @@ public static class RunScene
 		Func<string, float, EnvironmentSetting> env = (name, fog) =>
 		{
 			EnvironmentSetting e = ScriptableObject.CreateInstance<EnvironmentSetting>();
-			Set(e, "m_name", name, "m_fogColour", new Vector3(fog, fog, fog), "m_ambientColour", new Vector3(fog, fog, fog), "m_sunColour", Vector3.one,
+			Scenes.Set(e, "m_name", name, "m_fogColour", new Vector3(fog, fog, fog), "m_ambientColour", new Vector3(fog, fog, fog), "m_sunColour", Vector3.one,
 				"m_trolleyLightColour", Vector3.one, "m_fogStart", 0.1f, "m_fogDistanceMult", 1f, "m_dustSprite", "");
 			return e;
 		};
@@ -175,10 +170,10 @@ public static class RunScene
 			bool fork = name == "Fork";
 			GameObject m = fork ? Prefab(name, "signpost0", "signpost1") : Prefab(name);
 			for (int i = 0; i < m.transform.childCount; i++) m.transform.GetChild(i).gameObject.AddComponent<Renderer>();
-			Set(t, "m_name", name, "m_modelString", "", "m_inTag", "", "m_outTag", "", "m_model", m, "m_enviromnet", e, "fixedCameraDirection", false,
+			Scenes.Set(t, "m_name", name, "m_modelString", "", "m_inTag", "", "m_outTag", "", "m_model", m, "m_enviromnet", e, "fixedCameraDirection", false,
 				"m_exits", Array.ConvertAll(fork ? new[] { ahead + Vector3.left * 3f, ahead + Vector3.right * 3f } : new[] { ahead }, x => new Exit { m_position = x, m_rotation = Quaternion.identity }),
 				"m_paths", Array.ConvertAll(Lanes, x => Path(new Vector3(x, 0f, 0f), fork && x < 3f ? -3f : 0f)));
-			foreach (var kv in shared) Set(t, kv.Key, kv.Value);
+			foreach (var kv in shared) Scenes.Set(t, kv.Key, kv.Value);
 			return new Piece { m_name = t, m_weight = 1f, m_tracks = new Deck { m_pickA = deck.Length, m_pickB = deck.Length, m_deckObjects = deck }, m_decks = new Deck[0] };
 		};
 		EnvironmentSetting yard = env("Trainyard", 0.8f), mine = env("Mine", 0.3f), pit = env("Pitstop", 0.6f);
@@ -191,7 +186,7 @@ public static class RunScene
 		Scene transition = Scene("Transition", WorldsEnum.transition, 0, SceneType.jungle, piece("Straight", yard, none), piece("Straight", yard, none), 0, left, right);
 		transition.m_sections[1].m_piecesGroup[0].m_pieces = new[] { left, right, piece("Straight", yard, none) };
 		gen.m_SceneDefinitions = ScriptableObject.CreateInstance<SceneGroup>();
-		Set(gen.m_SceneDefinitions, "m_maxPieces", 32, "m_maxSections", 8, "m_scenes", new[]
+		Scenes.Set(gen.m_SceneDefinitions, "m_maxPieces", 32, "m_maxSections", 8, "m_scenes", new[]
 		{
 			Scene("Trainyard", WorldsEnum.trainyard, 1, SceneType.jungle, piece("Straight", yard, none), piece("Fork", yard, none), 2, piece("Body", yard, body)),
 			Scene("Mine", WorldsEnum.mine, 1, SceneType.cave, piece("Straight", mine, none), piece("Fork", mine, none), 2, piece("Body", mine, body)),
@@ -290,25 +285,9 @@ public static class RunScene
 		return Go(name, parent).AddComponent<T>();
 	}
 
-	// Serialized fields as the editor sets them, private ones included: name, value, name, value...
-	static void Set(object target, params object[] values)
-	{
-		for (int i = 0; i < values.Length; i += 2) Field(target, (string)values[i]).SetValue(target, values[i + 1]);
-	}
-
 	static object Get(object target, string field)
 	{
-		object v = Field(target, field).GetValue(target);
+		object v = Scenes.Field(target, field).GetValue(target);
 		return v is UnityEngine.Object o && !o ? null : v;
-	}
-
-	static FieldInfo Field(object target, string field)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return f;
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
 	}
 }

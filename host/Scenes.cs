@@ -295,7 +295,7 @@ public static class Scenes
 	}
 
 	// A tween on `on` whose finish calls `target.method`, as the scene's onFinished entry would.
-	static T Tween<T>(object on, float duration, object target, string method) where T : UITweener
+	internal static T Tween<T>(object on, float duration, object target, string method) where T : UITweener
 	{
 		T t = (T)Add(on as GameObject ?? ((Component)on).gameObject, typeof(T));
 		t.duration = duration;
@@ -310,14 +310,20 @@ public static class Scenes
 		return new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), target, m));
 	}
 
-	static void Set(object o, params object[] kv)
+	// Serialized fields as the editor sets them, private ones included: name, value, name, value...
+	internal static void Set(object target, params object[] values)
 	{
-		for (int i = 0; i < kv.Length; i += 2)
+		for (int i = 0; i < values.Length; i += 2) Field(target, (string)values[i]).SetValue(target, values[i + 1]);
+	}
+
+	internal static FieldInfo Field(object target, string field)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
 		{
-			FieldInfo f = null;
-			for (Type t = o.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField((string)kv[i], F);
-			f.SetValue(o, kv[i + 1]);
+			FieldInfo f = t.GetField(field, F);
+			if (f != null) return f;
 		}
+		throw new MissingFieldException(target.GetType().Name, field);
 	}
 
 	// Unity's loading defaults for what the scene leaves unset: empty arrays, lists and strings, new serializable objects,

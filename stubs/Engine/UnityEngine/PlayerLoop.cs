@@ -54,7 +54,7 @@ namespace UnityEngine
 				}
 				RunRoutines(false);
 				Call("LateUpdate");
-				foreach (MonoBehaviour b in s_Scripts.ToArray()) if (b.m_On && b.m_Started && !b.m_Doomed && (object)b.GetComponent<Camera>() != null) Send(b, "OnPreRender");
+				Call("OnPreRender", b => (object)b.GetComponent<Camera>() != null);
 				GUI.changed = false;
 				Call("OnGUI");
 				Flush();
@@ -158,9 +158,9 @@ namespace UnityEngine
 			}
 		}
 
-		static void Call(string message)
+		static void Call(string message, Func<MonoBehaviour, bool> only = null)
 		{
-			foreach (MonoBehaviour b in s_Scripts.ToArray()) if (b.m_On && b.m_Started && !b.m_Doomed) Send(b, message);
+			foreach (MonoBehaviour b in s_Scripts.ToArray()) if (b.m_On && b.m_Started && !b.m_Doomed && (only == null || only(b))) Send(b, message);
 		}
 
 		static void RunRoutines(bool endOfFrame)

@@ -73,9 +73,8 @@ public class DailyChallenge : FadeableMenu<DailyChallenge>
 	{
 		while (true)
 		{
-			// The reset falls one day after the anchor. Days are not shown, so anything over 24
-			// hours shows only its hours remainder.
-			System.TimeSpan lRemaining = m_CurrentTimeAnchor.AddDays(1) - DateTime.Now;
+			// The reset falls at the midnight after the anchor.
+			System.TimeSpan lRemaining = m_CurrentTimeAnchor.Date.AddDays(1) - DateTime.Now;
 			// Pads each field to two digits, so 3h 5m 9s reads "03:05:09". Negative values once
 			// the time has passed are not padded.
 			string lHours 	= (lRemaining.Hours < 10)		? "0" + lRemaining.Hours : lRemaining.Hours.ToString();

@@ -41,7 +41,6 @@ public class MotionCubic : Motion
 		{
 			t = 0f;
 		}
-		// The linear term c is not added, so this is not the exact derivative of Get.
-		return 3f * a * t * t + 2f * b * t;
+		return 3f * a * t * t + 2f * b * t + c;
 	}
 }

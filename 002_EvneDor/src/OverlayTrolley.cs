@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class OverlayTrolley : SingletonMonoBehaviour<OverlayTrolley>
@@ -37,5 +38,12 @@ public class OverlayTrolley : SingletonMonoBehaviour<OverlayTrolley>
 	
 	public void DragStopped()
 	{
+		StartCoroutine("_RestartAutoRotation");
+	}
+	
+	private IEnumerator _RestartAutoRotation()
+	{
+		yield return new WaitForSeconds(RETURN_DELAY);
+		m_RotationTweener.enabled = true;
 	}
 }

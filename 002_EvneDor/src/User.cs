@@ -339,8 +339,7 @@ public class User : UserBase<User>
     }
 
     /// <summary>
-    /// Returns midnight today when no start point is stored. Otherwise it returns the stored start
-    /// point as it was read, even if this call has just advanced it.
+    /// Returns the start point stored once this call has advanced it (or stamped it on first run).
     /// </summary>
     public DateTime GetCurrentDailyStartPoint()
     {
@@ -410,7 +409,8 @@ public class User : UserBase<User>
         }
 
 
-        return currentTransistion;
+        GetSetting(CURRENT_DAILY, out lastTime);
+        return DateTime.ParseExact(lastTime, DAILY_TIME_FORMAT, CultureInfo.InvariantCulture);
     }
 
     /// <summary>

@@ -338,6 +338,10 @@ public class MenuJobsTests : IDisposable
 		Run("drag m_TrolleyDrager -50 0");
 		Assert.False(turn.enabled);
 		Assert.Equal(20f, OverlayTrolley.Instance.transform.localEulerAngles.y, 1);
+		Run("wait 140");
+		Assert.False(turn.enabled);
+		Run("wait 20");
+		Assert.True(turn.enabled);
 
 		Run("tap PartRow@Flames Select");
 		Assert.True(((GameObject)World.Field(TrolleyShop.Instance, "m_PreviewLabel")).activeSelf);
@@ -448,18 +452,30 @@ public class MenuJobsTests : IDisposable
 
 	// J31: the daily screen shows the five days with their prizes, no tokens yet and the time to the next daily reset. The three
 	// tokens (picked up in a run) complete the day and pay its prize; the next day starts with no tokens and the next prize.
+	// The countdown runs to the next midnight on a first boot, a same-day boot, a day rollover and a streak reset.
 	[Fact]
 	public void DailyChallengePaysTheDaysPrizeForAllThreeTokens()
 	{
+		Action countsToMidnight = () =>
+		{
+			Open("MainMenu DailyPressed", "DailyChallenge");
+			TimeSpan left = TimeSpan.Parse(Row("m_TimeLabel=").Split('=')[1]);
+			Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - left).TotalSeconds, -2, 2);
+		};
+		Action<int> bootDaysAfterStart = days =>
+		{
+			User.Instance.SetSetting(User.CURRENT_DAILY, DateTime.Now.AddDays(-days).ToString(User.DAILY_TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture));
+			Run("wait 1");
+			Run("restart");
+			Until("[MainMenu]");
+		};
 		Boot();
-		Open("MainMenu DailyPressed", "DailyChallenge");
+		countsToMidnight();
 		DailyChallenge daily = DailyChallenge.Instance;
 		var tiles = (DailyChallengeDisplay[])World.Field(daily, "m_DailyChallengeTiles");
 		for (int i = 0; i < 5; i++) Assert.Contains("m_RewardLabel=" + Text("daily_challenge_prize" + (i + 1)), Row("Day" + (i + 1) + ":"));
 		Func<object, string, bool> shown = (o, f) => ((GameObject)World.Field(o, f)).activeSelf;
 		Assert.False(shown(World.Field(daily, "m_RitToken"), "m_RitCar"));
-		TimeSpan left = TimeSpan.Parse(Row("m_TimeLabel=").Split('=')[1]);
-		Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - left).TotalSeconds, -2, 2);
 
 		User.Instance.CollectDailyToken(DailyChallenge.TokenType.Rit);
 		User.Instance.CollectDailyToken(DailyChallenge.TokenType.Rat);
@@ -470,15 +486,18 @@ public class MenuJobsTests : IDisposable
 		Assert.True(shown(tiles[0], "m_CollectedSprite") && !shown(tiles[1], "m_CollectedSprite"));
 		Assert.True(shown(World.Field(daily, "m_RutToken"), "m_RutCar"));
 
-		User.Instance.SetSetting(User.CURRENT_DAILY, DateTime.Now.AddDays(-1).ToString(User.DAILY_TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture));
-		Run("wait 1");
-		Run("restart");
-		Until("[MainMenu]");
+		bootDaysAfterStart(0);
+		countsToMidnight();
+		bootDaysAfterStart(1);
 		Assert.Equal(1, User.Instance.CurrentDailyIndex());
 		Assert.True(User.Instance.DidCompleteDaily(0));
 		Assert.False(User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit));
 		foreach (DailyChallenge.TokenType t in Enum.GetValues(typeof(DailyChallenge.TokenType))) User.Instance.CollectDailyToken(t);
 		Assert.Equal(500 + 750, Gold);
+		countsToMidnight();
+		bootDaysAfterStart(3);
+		Assert.Equal(0, User.Instance.CurrentDailyIndex());
+		countsToMidnight();
 	}
 
 	// J32: the video ladder lists the waterfall's prizes with only the first step open; a watched video pays that step's prize

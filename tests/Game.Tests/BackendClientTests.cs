@@ -14,18 +14,6 @@ using Xunit;
 
 public class BackendClientTests
 {
-	// J4: texts by enum and by key, a daily prize that parses, and MISSING TEXT for an unknown key.
-	[Fact]
-	public void LocalisationGivesTextsPrizesAndMissingText()
-	{
-		World.Fresh();
-		LocalisationManager texts = World.Make<LocalisationManager>("LocalisationManager");
-		PlayerLoop.Run(1);
-		Assert.NotEqual("MISSING TEXT", texts.GetLocalisation(LocalisationEnum.achievement_distance_1_desc));
-		Assert.True(int.Parse(texts.GetLocalisation("daily_challenge_prize1")) > 0);
-		Assert.Equal("MISSING TEXT", texts.GetLocalisation("no_such_key"));
-	}
-
 	// J15: a reply with nested objects and arrays round-trips through Serialise, JSON and the creator by "$classname".
 	[Fact]
 	public void ReplyRoundTripsByClassname()

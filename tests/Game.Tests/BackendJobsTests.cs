@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BrivaRo.Adverts;
-using DalraLor;
 using EvneDor.Leaderboards.Standard;
 using EvneDor.MiderelTrollRace.StoreItems;
 using StubServer;
@@ -283,22 +282,6 @@ public class BackendJobsTests
 			Assert.True(User.Instance.GetSetting("CachedAdvertPriorityListVersion", out version));
 			Assert.Equal(1, version);
 			Assert.NotNull(SelnoRelAdManager.Instance.FindSector("GeneralInterstitial"));
-		}
-	}
-
-	// J14: the cross-promo document configures the popup.
-	[Fact]
-	public void CrossPromoDocumentConfiguresThePopup()
-	{
-		using (new Backend())
-		{
-			Boot();
-			World.Make<CrossPromoPopup>("CrossPromoPopup");
-			Assert.True(World.RunUntil(() => CrossPromoPopup.Instance.PromoConfig != null));
-			Assert.Equal(24f, CrossPromoPopup.Instance.PromoConfig.MinFrequencyHours);
-			Assert.Equal(3, CrossPromoPopup.Instance.PromoConfig.FixedVisitInterval);
-			Assert.Equal("ExamplePromo", CrossPromoPopup.Instance.Promos.Single().Name);
-			Assert.Equal("url", CrossPromoPopup.Instance.Promos[0].Buttons["install"].Action);
 		}
 	}
 }

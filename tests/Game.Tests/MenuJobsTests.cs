@@ -5,7 +5,7 @@ using StubServer;
 using UnityEngine;
 using Xunit;
 
-// J1-J6 and J16-J33: each test boots the host's scenes ("preload", then "scene") and drives the menus with the host's typed input.
+// J1-J6, J16, J17, J21-J31 and J33: each test boots the host's scenes ("preload", then "scene") and drives the menus with the host's typed input.
 public class MenuJobsTests : IDisposable
 {
 	HostInput m_Host;
@@ -119,46 +119,17 @@ public class MenuJobsTests : IDisposable
 			Assert.NotNull(UIController.Instance.GetPanel(panel));
 			Assert.False(IsOpen(panel));
 		}
+		Assert.Null(UIController.Instance.GetPanel("NoSuchPanel"));
 		WaitFor(() => StoreFrontManager.StoreFrontsReady, 900);
 		Assert.False(GameController.Instance.HasInternet);
 	}
 
-	// J2: online, the server's store data reach the store, the purchase manager (Unibill ready) and the reward manager.
-	// J28: a gold pack goes to billing, which answers unpaid: no gold. J30: restore purchases answers with a message.
-	[Fact]
-	public void OnlineStoreIsPreparedAndUnpaidPacksGiveNothing()
-	{
-		Boot(true);
-		Assert.True(GameController.Instance.HasInternet);
-		WaitFor(() => Unibiller.Initialised && (bool)World.Field(InAppPurchaseManager.Instance, "preparationIsComplete"));
-		Assert.NotNull(World.Field(InAppPurchaseRewardManager.Instance, "m_RewardMappings"));
-		Shop("SetStoreGold", "GoldRow");
-		Run("tap GoldRow@5000 BuyPressed");
-		Run("wait 10");
-		Assert.Equal(0, Gold);
-		Assert.False(IsOpen("MessagePopup"));
-
-		Open("Shop BackPressed", "MainMenu");
-		Open("MainMenu SettingsButtonPressed", "Settings");
-		Run("tap Settings RestorePurchasesPressed");
-		Until("m_MessageLabel=" + Text(LocalisationEnum.RestoreSuccess), 30);
-		Run("tap MessagePopup ConfirmCallback");
-		WaitFor(() => !IsOpen("MessagePopup"), 60);
-	}
-
 	// J3: the console keeps the log, opens on the three-corner touch and runs what User and AudioManager registered.
-	// J5: the menu music plays looped at the music volume, a button plays its cue at the sfx volume.
 	[Fact]
 	public void ConsoleRunsRegisteredFunctionsAndMenuMusicPlays()
 	{
 		Boot();
 		AudioSource music = Sources("Menu").Single();
-		Assert.True(music.loop);
-		WaitFor(() => Math.Abs(music.volume - SettingsMenu.MusicVolume) < 0.01f, 90);
-		Assert.Equal(0.5f, SettingsMenu.MusicVolume);
-		Run("tap MainMenu DailyPressed");
-		Assert.Equal(SettingsMenu.SFXVolume, Sources("menu_select").Single().volume);
-
 		var console = (System.Collections.Generic.List<SelsaVan.ConsoleLog>)World.Field(UnityEngine.Object.FindObjectOfType<SelsaVan>(), "m_ConsoleLog");
 		Assert.Contains(console, l => l.m_Text == "[RAPGLI] FAchievementManager Init");
 		GiveGold();
@@ -170,6 +141,7 @@ public class MenuJobsTests : IDisposable
 	}
 
 	// J23-J25: an upgrade's next level, a utility and the Mystery Box are bought with gold, a short balance buys nothing;
+	// J30: the music slider sets the playing music's volume at once and the toggle turns the tutorial off;
 	// J6: gold, levels, counts, one-off purchases and settings are there again after a restart.
 	[Fact]
 	public void UpgradesAreBoughtWithGoldAndSurviveARestart()
@@ -195,6 +167,7 @@ public class MenuJobsTests : IDisposable
 		Open("Shop BackPressed", "MainMenu");
 		Open("MainMenu SettingsButtonPressed", "Settings");
 		Run("slide MusicSlider 0.25");
+		Assert.Equal(0.25f, Sources("Menu").Single().volume);
 		Run("slide TutorialToggle/Slider 0");
 		WaitFor(() => !SettingsMenu.ShowTutorial, 60);
 
@@ -244,56 +217,6 @@ public class MenuJobsTests : IDisposable
 		}
 		Run("key Escape");
 		WaitFor(() => m_Host.Quit, 60);
-	}
-
-	// J18: MainMenu signs in through the Social stand-in at start; Achievements then opens the achievements UI.
-	[Fact]
-	public void AchievementsOpenAfterTheSocialSignIn()
-	{
-		Boot();
-		Assert.True(FAchievementManager.Instance.LoggedIn);
-		Assert.Contains("[Social] achievements UI", Run("tap MainMenu AcheivementsPressed"));
-	}
-
-	// J19: the Facebook button logs in through the SDK stand-in and pays 3000 gold once; the next press opens the page.
-	// The settings toggle logs out and in again, and that login pays nothing more.
-	[Fact]
-	public void FacebookLoginPaysOnce()
-	{
-		Boot(true);
-		Run("tap MainMenu FacebookPressed");
-		WaitFor(() => Gold == 3000, 120);
-		Assert.True(FB.IsLoggedIn && FacebookLoginManager.Instance.HasEverConnected);
-		Assert.Contains("Application.OpenURL", Run("tap MainMenu FacebookPressed"));
-		Open("MainMenu SettingsButtonPressed", "Settings");
-		Run("slide FacebookToggle/Slider 0");
-		WaitFor(() => !FB.IsLoggedIn, 60);
-		Run("slide FacebookToggle/Slider 1");
-		WaitFor(() => FB.IsLoggedIn, 60);
-		Open("Settings BackPressed", "MainMenu");
-		Run("wait 30");
-		Assert.Equal(3000, Gold);
-	}
-
-	// J20: each return to the main menu counts a visit; the first shows an interstitial (then resting for its 180 s cooldown),
-	// the third (the server document's interval) shows the cross-promo, whose bundle the first visit loaded, and resets the count.
-	[Fact]
-	public void ReturningToTheMainMenuShowsAnInterstitialOrTheCrossPromoByTheirRules()
-	{
-		Boot(true);
-		DalraLor.CrossPromoPopup promo = DalraLor.CrossPromoPopup.Instance;
-		WaitFor(() => promo.Promos != null && promo.Promos.Count > 0 && MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.INTERSTITIAL));
-		Assert.Equal(3, promo.PromoConfig.FixedVisitInterval);
-		for (int visit = 1; visit <= 3; visit++)
-		{
-			Open("MainMenu SettingsButtonPressed", "Settings");
-			Open("Settings BackPressed", "MainMenu");
-			int count;
-			User.Instance.GetSetting("CrossPromoIntervalCount", out count);
-			Assert.Equal(visit % 3, count);
-			Assert.Equal(1, m_Log.ToString().Split("DisplayAdvert for sector: INTERSTITIAL").Length - 1);
-			Assert.Equal(visit == 3 ? 1 : 0, promo.GetComponentsInChildren<DalraLor.PopupInstance>().Length);
-		}
 	}
 
 	// J21: each tab shows its own store and hides the others. J4: every text comes from the localisation file, unknown keys
@@ -384,6 +307,7 @@ public class MenuJobsTests : IDisposable
 		Assert.Contains("m_HeadingLabel=" + Text(LocalisationEnum.menu_store_cannot_afford_title), HostInput.Screen());
 		Assert.Contains("m_ConfirmLabel=" + Text(LocalisationEnum.menu_store_buy_button_yes), HostInput.Screen());
 		Run("tap MessagePopup CancelCallback");
+		Assert.True(IsOpen("MessagePopup"));
 		WaitFor(() => !IsOpen("MessagePopup"), 60);
 		Assert.True(WorldsMenu.Instance.gameObject.activeSelf);
 		Assert.False(User.Instance.IsWorldUnlocked(WorldsEnum.paris));
@@ -396,9 +320,9 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal(0, Gold);
 	}
 
-	// J28: offline a gold pack cannot be bought (the store's error message, OK answers it); the offer wall's credits add gold.
+	// J28: offline a gold pack cannot be bought (the store's error message, OK answers it).
 	[Fact]
-	public void GoldPackOfflineShowsTheErrorAndTheOfferWallPays()
+	public void GoldPackOfflineShowsTheError()
 	{
 		Boot();
 		Shop("SetStoreGold", "GoldRow");
@@ -407,12 +331,10 @@ public class MenuJobsTests : IDisposable
 		Run("tap MessagePopup ConfirmCallback");
 		WaitFor(() => !IsOpen("MessagePopup"), 60);
 		Assert.Equal(0, Gold);
-		Run("tap GoldShop FreeGoldPressed");
-		WaitFor(() => Gold == 100, 60);
 	}
 
-	// J30: the settings show the version, their sliders set the music volume (at once) and the cue volume, the toggle turns the
-	// tutorial off; Stats lists the player's stats, Credits scroll (faster while pressed) and return by themselves.
+	// J30: the settings show the version, the sfx slider sets the cue volume; Stats lists the player's stats, Credits scroll
+	// (faster while pressed) and return by themselves. J5: the menu music plays looped at the music volume.
 	[Fact]
 	public void SettingsSetVolumesAndOpenStatsAndCredits()
 	{
@@ -420,13 +342,9 @@ public class MenuJobsTests : IDisposable
 		Open("MainMenu SettingsButtonPressed", "Settings");
 		Assert.Contains("m_BambooLabel=Ver: 1.03.02.1801, Config: Android", Row("Settings:"));
 		AudioSource music = Sources("Menu").Single();
+		Assert.True(music.loop);
 		WaitFor(() => music.volume == 0.5f, 60);
-		Run("slide MusicSlider 0.2");
-		Assert.Equal(0.2f, SettingsMenu.MusicVolume);
-		Assert.Equal(0.2f, music.volume);
 		Run("slide SFXSlider 0.3");
-		Run("slide TutorialToggle/Slider 0.2");
-		WaitFor(() => !SettingsMenu.ShowTutorial, 60);
 
 		Open("Settings StatsPressed", "PlayerStats");
 		Assert.Equal(0.3f, Sources("menu_select").Last().volume);
@@ -479,29 +397,5 @@ public class MenuJobsTests : IDisposable
 		Assert.False(User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit));
 		foreach (DailyChallenge.TokenType t in Enum.GetValues(typeof(DailyChallenge.TokenType))) User.Instance.CollectDailyToken(t);
 		Assert.Equal(500 + 750, Gold);
-	}
-
-	// J32: the video ladder lists the waterfall's prizes with only the first step open; a watched video pays that step's prize
-	// and opens the next.
-	[Fact]
-	public void VideoLadderPaysEachStepAndOpensTheNext()
-	{
-		Boot();
-		Open("MainMenu WaterfallPressed", "Waterfall");
-		Assert.Contains("m_IndexLabel=1, m_RewardLabel=250", HostInput.Screen());
-		var steps = (System.Collections.Generic.List<WaterfallListItem>)World.Field(WaterfallMenu.Instance, "m_WaterfallItems");
-		Func<int, string, bool> shown = (i, f) => ((GameObject)World.Field(steps[i], f)).activeSelf;
-		Assert.True(shown(0, "m_ButtonEnabled") && !shown(1, "m_ButtonEnabled") && shown(1, "m_LockSprite"));
-		WaitFor(() => MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL));
-
-		Run("tap WaterfallRow@250 PlayPressed");
-		WaitFor(() => Gold == 250, 120);
-		Assert.True(!shown(0, "m_ButtonEnabled") && !shown(1, "m_LockSprite") && shown(2, "m_LockSprite"));
-		WaitFor(() => shown(1, "m_ButtonEnabled"), 120);
-		Run("tap WaterfallRow:1 PlayPressed");
-		WaitFor(() => User.Instance.GetUtilityCount(typeof(EvneDor.MiderelTrollRace.StoreItems.Battery)) == 1, 120);
-		int step;
-		User.Instance.GetSetting("WaterfallIndex", out step);
-		Assert.Equal(2, step);
 	}
 }

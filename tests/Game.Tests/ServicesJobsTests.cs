@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 8: J14, J18-J20 and J51-J55 from the host's start, against the stand-in server and the SDK stand-ins.
+// Issue 8: J14, J18-J20, J32 and J51-J55 from the host's start, against the stand-in server and the SDK stand-ins.
 public class ServicesJobsTests : IDisposable
 {
 	const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
@@ -87,14 +87,16 @@ public class ServicesJobsTests : IDisposable
 		Run("wait 20");
 	}
 
-	// J20, J14, J53, J52: the first return to the main menu shows an interstitial (the plan's cooldown blocks the second);
-	// the cross-promo bundle comes from the stand-in server and the popup shows on every third visit; its Install button opens the link.
+	// J20, J14, J53, J52, J51: each return to the main menu counts a visit; the first shows an interstitial (the plan's 180 s
+	// cooldown blocks the next until it has passed); the cross-promo document and bundle come from the stand-in server and the
+	// popup shows on every third visit, resetting the count; its Install button opens the link.
 	[Fact]
 	public void ReturnToMenuShowsAnInterstitialThenTheCrossPromoFromTheBundle()
 	{
 		Boot();
 		Assert.True(FFBundleManager.Initialized);
 		Assert.False(Logged("Failed downloading bundle"));
+		Assert.Equal(24f, DalraLor.CrossPromoPopup.Instance.PromoConfig.MinFrequencyHours);
 		string id = AnonymousIdentifierManager.AnonymousIdentifier;
 		Visit("SettingsButtonPressed", "Settings");
 		Assert.Contains("[Advert]Shwoing advert with provider: AdMob", m_Log.ToString());
@@ -102,9 +104,11 @@ public class ServicesJobsTests : IDisposable
 		Until(() => DalraLor.CrossPromoPopup.Instance.ReadyToShow);
 		Visit("WaterfallPressed", "Waterfall");
 		Assert.False(Shows("PromoPopup"));
+		int count;
+		User.Instance.GetSetting("CrossPromoIntervalCount", out count);
+		Assert.Equal(2, count);
 		Visit("SettingsButtonPressed", "Settings");
 		Assert.True(Shows("[PromoPopup(Clone)]"));
-		int count;
 		User.Instance.GetSetting("CrossPromoIntervalCount", out count);
 		Assert.Equal(0, count);
 		Assert.Single(Lines("Shwoing advert with provider"));
@@ -112,10 +116,14 @@ public class ServicesJobsTests : IDisposable
 		Run("tap Install");
 		Assert.Contains("Application.OpenURL: https://www.example.com/", m_Log.ToString());
 		Until(() => !Shows("PromoPopup"), 5);
+		User.Instance.SetSetting("FuzzyAds_Cooldown_GeneralInterstitial", DateTime.Now.AddSeconds(-181).Ticks);
+		Visit("SettingsButtonPressed", "Settings");
+		Assert.Equal(2, Lines("Shwoing advert with provider").Length);
 	}
 
-	// J51, J52: the video ladder pays its first step and moves on, the offer wall's credits reach the gold;
-	// the offer wall button (DisableWithoutSector) and the flashing ladder button (FlashIfVideoAvailable) follow availability.
+	// J32, J51, J52, J28: the video ladder lists the waterfall's prizes with only the first step open; a watched video pays that
+	// step's prize and opens the next; the offer wall's credits reach the gold; the offer wall button (DisableWithoutSector)
+	// and the flashing ladder button (FlashIfVideoAvailable) follow availability.
 	[Fact]
 	public void VideoLadderAndOfferWallPayAndIndicatorsFollowAvailability()
 	{
@@ -131,12 +139,20 @@ public class ServicesJobsTests : IDisposable
 		int gold = Gold;
 		Run("tap MainMenu WaterfallPressed");
 		Until(() => Shows("WaterfallRow"));
+		Assert.True(Shows("m_IndexLabel=1, m_RewardLabel=250"));
+		var steps = (List<WaterfallListItem>)World.Field(WaterfallMenu.Instance, "m_WaterfallItems");
+		Func<int, string, bool> shown = (i, f) => ((GameObject)World.Field(steps[i], f)).activeSelf;
+		Assert.True(shown(0, "m_ButtonEnabled") && !shown(1, "m_ButtonEnabled") && shown(1, "m_LockSprite"));
 		Run("tap WaterfallRow PlayPressed");
 		Until(() => Gold == gold + 250, 30);
+		Assert.True(!shown(0, "m_ButtonEnabled") && !shown(1, "m_LockSprite") && shown(2, "m_LockSprite"));
+		Assert.Contains("m_UserGoldLabel=" + (gold + 250), HostInput.Screen());
+		Until(() => shown(1, "m_ButtonEnabled"), 120);
+		Run("tap WaterfallRow:1 PlayPressed");
+		Until(() => User.Instance.GetUtilityCount(typeof(EvneDor.MiderelTrollRace.StoreItems.Battery)) == 1, 120);
 		int step;
 		User.Instance.GetSetting("WaterfallIndex", out step);
-		Assert.Equal(1, step);
-		Assert.Contains("m_UserGoldLabel=" + (gold + 250), HostInput.Screen());
+		Assert.Equal(2, step);
 		Run("tap Waterfall FreeGoldPressed");
 		Until(() => Gold == gold + 350, 30);
 		Assert.Contains("Free Gold Pressed [MenuName, Waterfall]", FlurryAndroid.Events);
@@ -180,7 +196,8 @@ public class ServicesJobsTests : IDisposable
 	}
 
 	// J19: the Facebook button logs in as the stand-in user, whose id becomes the identifier the server signs in,
-	// and pays 3000 once; the settings toggle logs out (a new anonymous identifier) and in again (no second reward).
+	// and pays 3000 once; the next press opens the page; the settings toggle logs out (a new anonymous identifier) and in
+	// again (no second reward).
 	[Fact]
 	public void FacebookLoginPaysOnceAndTheToggleLogsOutAndIn()
 	{
@@ -192,7 +209,8 @@ public class ServicesJobsTests : IDisposable
 		Until(() => Gold == gold + 3000);
 		Assert.Equal("standin-user", AnonymousIdentifierManager.AnonymousIdentifier);
 		Assert.Contains("standin-user", sessions.Values);
-		Assert.True(FacebookLoginManager.Instance.HasEverConnected);
+		Assert.True(FB.IsLoggedIn && FacebookLoginManager.Instance.HasEverConnected);
+		Assert.Contains("Application.OpenURL", Run("tap MainMenu FacebookPressed"));
 
 		Run("tap MainMenu SettingsButtonPressed");
 		Until(() => Shows("[Settings]"));
@@ -215,13 +233,16 @@ public class ServicesJobsTests : IDisposable
 			new PurchaseEvent { PurchasedItem = Unibiller.AllPurchasableItems.First(i => i.Id == productId), Receipt = "test-receipt" }));
 	}
 
-	// J55: a gold pack tap is answered unpaid and grants nothing; a paid one goes to the server's verification, which rejects it;
-	// with verification off in the remote configuration the pack reaches User and the shop's gold; restore reports its result.
+	// J2, J28, J55: online the store data, Unibill and the purchase managers are ready; a gold pack tap is answered unpaid and
+	// grants nothing (no message); a paid one goes to the server's verification, which rejects it; a network error during
+	// verification counts as verified and grants it; with verification off in the remote configuration the pack reaches User
+	// and the shop's gold once; J30: restore reports its result.
 	[Fact]
 	public void GoldPackIsUnpaidOrVerifiedAndRestoreReportsItsResult()
 	{
 		Boot();
 		Assert.True(GooglePlayInAppPurchasePlatform.UseVerification);
+		Assert.True(GameController.Instance.HasInternet && (bool)World.Field(InAppPurchaseManager.Instance, "preparationIsComplete"));
 		int gold = Gold, failures = 0;
 		InAppPurchaseManager.Instance.OnPurchaseFailure += () => failures++;
 		Run("tap MainMenu ShopsButtonPressed");
@@ -230,10 +251,17 @@ public class ServicesJobsTests : IDisposable
 		Until(() => Shows("GoldRow"));
 		Run("tap GoldRow@5000 BuyPressed");
 		Until(() => failures == 1, 10);
+		Run("wait 10");
+		Assert.False(Shows("[MessagePopup]"));
 		PaidOnNextAnswer("gold_pack_1");
 		Run("tap GoldRow@5000 BuyPressed");
 		Until(() => Logged("receipt verification check is not properly signed"));
 		Assert.Equal(gold, Gold);
+		m_Server.Stop();
+		failures = 0;
+		PaidOnNextAnswer("gold_pack_1");
+		Until(() => Gold == gold + 5000);
+		Assert.Equal(0, failures);
 
 		Boot(s => s.Replace("\"AndroidReceiptVerification\":true", "\"AndroidReceiptVerification\":false"));
 		Assert.False(GooglePlayInAppPurchasePlatform.UseVerification);

@@ -8,13 +8,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EvneDor.MiderelTrollRace.StoreItems;
+using EvneDor.MiniJSON;
+using EvneDor.Store.Core;
 using UnityEngine;
 
 public static class RunScene
 {
 	const float Length = 60f;
 	static readonly float[] Lanes = { -3f, 0f, 3f };
-	static readonly string[] Parts = { "body_default1", "wheel_default", "rear_default", "accessory_default" };
 
 	// MiderelGameObject fields (Generator's capitalised, Track's not): radius, height mask (ground 7, air 14, slam 3, magnet 16),
 	// gold, pickup, death, enemy event. The pick-ups (m_PowerUp*) and the rivals are listed below it.
@@ -53,13 +55,19 @@ public static class RunScene
 		Transform p = pc.transform, tilter = Go("Tilter", p).transform, trolley = Go("TrolleyBase", tilter).transform, chars = Go("CharParent", p).transform;
 		Go("LandingSparks", trolley).SetActive(false);
 		ModelProxy proxy = Add<ModelProxy>("TrolleyProxy", trolley);
-		Scenes.Set(proxy, "m_ModelPrefab", Prefab("Trolley", Parts).AddComponent<TrolleyModel>());
+		string[] parts = Parts();
+		Scenes.Set(proxy, "m_ModelPrefab", Prefab("Trolley", parts).AddComponent<TrolleyModel>());
 		Scenes.Set(pc, "m_TiltTransform", tilter, "m_Trolley", trolley, "m_TrolleyProxy", proxy, "m_LeftTiltAnchor", Go("LeftTiltAnchor", trolley).transform,
 			"m_RightTiltAnchor", Go("RightTiltAnchor", trolley).transform, "m_CharParent", chars, "m_CharacterAnchor", Go("CharacterAnchor", chars).transform,
 			"m_CoinEffect", Prefab("CoinEffect"), "m_Explosion", Prefab("Explosion"), "m_EnviromentSettings", env, "m_CameraController", cam.AddComponent<GameCam>(),
 			"m_HUD", hud, "m_GOPanel", gameOver);
-		foreach (string f in "EffectPoint CoinPoint ExplosionPoint RocketAnim MiniRocketAnim SuperRocketAnim SweatAnim MagnetSparks HeadStars HelmAnim".Split(' '))
+		foreach (string f in "EffectPoint CoinPoint ExplosionPoint RocketAnim MiniRocketAnim SuperRocketAnim SweatAnim MagnetSparks HeadStars".Split(' '))
 			Scenes.Set(pc, "m_" + f, Go(f, p));
+		// The helmet-loss effect, hidden until a helmet is lost; its clip's end hides it again.
+		GameObject helm = Go("HelmAnim", p);
+		helm.SetActive(false);
+		Scenes.Anim(helm, 1f, "OnFinish");
+		Scenes.Set(pc, "m_HelmAnim", helm.AddComponent<HelmetScript>().gameObject);
 		foreach (string f in "DustParticles SnowParticles CarParticles1 CarParticles2 CopterParticles1 CopterParticles2".Split(' '))
 			Scenes.Set(pc, "m_" + f, Add<ParticleSystem>(f, p));
 		foreach (string f in "_jumpCurve _duckCurve _ramCurve".Split(' '))
@@ -93,7 +101,7 @@ public static class RunScene
 		Scenes.Set(underlay, "m_CharacterAnchors", Anchors(underlay.transform));
 		OverlayTrolley shown = Add<OverlayTrolley>("OverlayTrolley", Add<TrolleyOverlayController>("TrolleyOverlay", root).transform);
 		TrolleyModel model = Add<TrolleyModel>("Trolley", shown.transform);
-		foreach (string part in Parts) Go(part, model.transform);
+		foreach (string part in parts) Go(part, model.transform);
 		Scenes.Set(shown, "m_RotationTweener", shown.gameObject.AddComponent<TweenRotation>(), "m_TrolleyModel", model);
 
 		foreach (string c in Enum.GetNames(typeof(CharacterEnum)))
@@ -135,13 +143,18 @@ public static class RunScene
 			.Concat(Rivals.Select(r => ("m_" + r, 1f, 0, 0, (PickupsEnum)0, (DeathType)0, (EnemyEvent)0)));
 		var pooled = new List<MiderelGameObject>();
 		var shared = new Dictionary<string, MiderelGameObject>();
+		// The pick-ups are drawn as a billboarded sprite.
+		GameObject billboard = Prefab("Sprite");
+		billboard.AddComponent<SpriteRenderer>();
+		billboard.AddComponent<Billboard>();
+		BillboardSprite[] sprite = { new BillboardSprite { m_name = "Sprite", m_AnimPrefab = billboard, m_Scale = 1f } };
 		foreach (var o in all)
 		{
 			MiderelGameObject g = ScriptableObject.CreateInstance<MiderelGameObject>();
 			g.name = g.m_name = o.f.Substring(2);
 			bool rival = Rivals.Contains(g.name);
 			Scenes.Set(g, "m_Model", rival ? Prefab(g.name, "EffectAnchor") : Prefab(g.name), "m_EndEffect", rival ? Prefab("Crash") : null, "m_EndEffectScale", 1f,
-				"m_EndSound", Cue(gen.gameObject), "m_BillboardSprites", new BillboardSprite[0], "m_CollisionRadius", o.r, "m_HeightMask", o.mask,
+				"m_EndSound", Cue(gen.gameObject), "m_BillboardSprites", o.e == EnemyEvent.pickup ? sprite : new BillboardSprite[0], "m_CollisionRadius", o.r, "m_HeightMask", o.mask,
 				"m_deathType", o.d, "m_Animation", "", "m_Text", "", "p_PoolSize", o.gold > 0 ? 64 : 8);
 			if (o.gold > 0 || o.p != 0 || o.e != 0)
 			{
@@ -244,7 +257,17 @@ public static class RunScene
 		};
 		var rigs = new List<CharacterAnimation>();
 		for (CharAnim a = CharAnim.idle; a < CharAnim.none; a++) rigs.Add(rig(a.ToString(), true));
+		foreach (CharacterAnimation r in rigs.Skip(1)) r.SetActive(false);
 		prefab.AddComponent<CharacterController>().Init(rigs.ToArray(), rig("Head", false));
+	}
+
+	// One blank part per part ID the store's trolley fronts sell, named as TrolleyConfiguration.Apply looks them up.
+	static string[] Parts()
+	{
+		GetStoreFrontsResponse fronts = new GetStoreFrontsResponse();
+		fronts.Deserialise(Json.Deserialize(CacheManager.Instance.LoadCachedFile("PreCached_StoreFronts").text) as Dictionary<string, object>);
+		return fronts.StoreFronts.SelectMany(f => f.Items).SelectMany(i => i.Rewards).OfType<TrolleyPart>()
+			.Select(t => (t is TrolleyBody ? "body_" : t is TrolleyWheels ? "wheel_" : t is TrolleyRear ? "rear_" : "accessory_") + t.ID.ToLower()).ToArray();
 	}
 
 	static Transform Anchors(Transform parent)

@@ -140,23 +140,39 @@ public static class Scenes
 	static void Run()
 	{
 		GameHUD hud = Panel<GameHUD>("GameHUD");
-		Set(hud, "m_CarIcons", Blanks<GameObject>(hud, "CarIcon", 5), "m_BatterySegments", Blanks<UISprite>(hud, "Battery", 10),
-			"m_BatteryCols", new[] { Color.green, Color.red }, "m_TutorialPanel", Panel<TutorialPanel>("TutorialPanel"));
+		GameObject tutorial = Go("TutorialPanel", hud, typeof(UIPanel), typeof(TutorialPanel));
+		tutorial.SetActive(false);
+		Set(hud, "m_CarIcons", Array.ConvertAll(Blanks<UISprite>(hud, "CarIcon", 5), c => c.gameObject), "m_BatterySegments", Blanks<UISprite>(hud, "Battery", 10),
+			"m_BatteryCols", new[] { Color.green, Color.red }, "m_TutorialPanel", tutorial.GetComponent<TutorialPanel>());
 		Panel<UIPanel>("PausePanel");
 		Panel<UIPanel>("OutOfEnergyPanel");
 		Panel<PitstopPanel>("PitStopPanel");
 		Panel<UIPanel>("LifeRestoredPanel");
 		DeathPanel death = Panel<DeathPanel>("DeathAnimPanel");
 		Set(death, "Backgrounds", Blanks<GameObject>(death, "Background", 6), "KnockerBackgrounds", Blanks<GameObject>(death, "KnockerBackground", 6));
+		// The death art, hidden until the panel shows one: its clip plays on enable, speaks, and at its end hands over to the
+		// knocker (the cart art of a wall death to the wall art).
+		foreach (var (art, cue) in new[] { ("TrainDeath", "PlayExplosion"), ("FlyDeath", "PlayWooah"), ("CartDeath", "PlayCrash"), ("WallDeath", "PlayExplosion"),
+			("ThirstDeath", "PlayBreathe"), ("DizzyDeath", "PlayDizzy"), ("MammutDeath", "PlayMammoth") })
+		{
+			GameObject g = Go(art, death);
+			g.SetActive(false);
+			Anim(g, 3f, cue, art == "CartDeath" ? "ShowWallHit" : "ShowKnock");
+			Set(death, art, Add(g, typeof(DeathAnim)).gameObject);
+		}
 		KnockCallbacks knock = Knocker(Panel<UIPanel>("DeathKnocker").gameObject);
 		Set(knock, "_deathKnocker", true);
 		Set(death, "m_Knocker", knock);
 		Panel<DeathAnimClicker>("DeathAnimClicker");
 		WheelOfFortunePanel wheel = Panel<WheelOfFortunePanel>("WheelOfFortune");
 		Wheel w = Make<Wheel>("Wheel", wheel);
-		Set(wheel, "m_Wheel", w);
+		UIEventListener stop = Make<UIEventListener>("StopButton", wheel);
+		Set(wheel, "m_Wheel", w, "m_Button", stop.gameObject, "m_ButtonListener", stop);
 		Set(w, "m_WheelPanel", wheel);
 		GameOverPanel over = Panel<GameOverPanel>("GameOverPanel");
+		// The screen effects the run shows by panel name: a fade whose end hides the panel.
+		foreach (MonoBehaviour fx in new MonoBehaviour[] { Panel<CrackEffect>("CrackEffect"), Panel<InGameSplashEffect>("SplashEffect") })
+			Tween<TweenAlpha>(fx, 1f, fx, "Hide").to = 0f;
 
 		Transform run = RunScene.Build(hud, over).transform;
 		while ((object)run.parent != null) run = run.parent;
@@ -181,11 +197,13 @@ public static class Scenes
 		foreach (string b in new[] { "Install", "Close" }) new GameObject(b).AddComponent<UIButton>().transform.parent = promo.transform;
 	}
 
-	// An Animation with its (blank) clip, as the scene's animated objects have.
-	static Animation Anim(GameObject g)
+	// An Animation with its (blank) clip, as the scene's animated objects have; the clip's events (methods of the object's
+	// scripts) come evenly spaced over its length, the last at its end.
+	internal static Animation Anim(GameObject g, float length = 0f, params string[] events)
 	{
 		Animation a = (Animation)Add(g, typeof(Animation));
-		a.clip = new AnimationClip { name = g.name };
+		a.clip = new AnimationClip { name = g.name, length = length };
+		for (int i = 0; i < events.Length; i++) a.clip.AddEvent(new AnimationEvent { time = length * (i + 1) / events.Length, functionName = events[i] });
 		return a;
 	}
 

@@ -166,7 +166,8 @@ public class RunTests : IDisposable
 		Assert.True(User.Instance.NumWheelOfFortuneTokens == tokens + 1 && User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit) && pc.hasJumpWheels);
 	}
 
-	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the copter takes off (its one-shot launch ends); the magnet pulls.
+	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the magnet pulls; the McTroll car drives
+	// (start, 24 s, end); the copter takes off (its one-shot launch ends).
 	[Fact]
 	public void HudPowerupsRunTheirStates()
 	{
@@ -174,6 +175,7 @@ public class RunTests : IDisposable
 		{
 			User.Instance.UtilityPurchased(new StartRocket { Value = 1 });
 			User.Instance.UtilityPurchased(new TrollCopter { Value = 1 });
+			User.Instance.UtilityPurchased(new McTrollT1 { Value = 1 });
 		});
 		Assert.True(Field<GameObject>(GameHUD.Instance, "m_RocketIcon").activeSelf);
 		Do("tap GameHUD PressedRocket");
@@ -185,6 +187,9 @@ public class RunTests : IDisposable
 		Assert.True(pc.hasMagnet);
 		Ride(1.5f);
 		Assert.False(pc.hasMagnet);
+		Do("tap GameHUD PressedCar");
+		Assert.True(pc.currentState is DrivingStart && User.Instance.GetUtilityCount<McTrollT1>() == 0);
+		Assert.True(Until(() => pc.currentState is DrivingIdle, 60) && Until(() => pc.currentState is TrolleyIdle));
 		Do("tap GameHUD PressedHeli");
 		Assert.True(pc.currentState is FlyingStart && User.Instance.GetUtilityCount<TrollCopter>() == 0);
 		Assert.True(Until(() => pc.currentState is FlyingIdle, 120));
@@ -237,16 +242,17 @@ public class RunTests : IDisposable
 	{
 		PlayerController pc = Play(before: () => User.Instance.UtilityPurchased(new Helmet { Value = 1 }));
 		Assert.Equal(1, pc.CurrentHealth);
-		GameObject stars = Field<GameObject>(pc, "m_HeadStars");
+		GameObject stars = Field<GameObject>(pc, "m_HeadStars"), helm = Field<GameObject>(pc, "m_HelmAnim");
+		Assert.False(helm.activeSelf);
 		pc.TakeHit(DeathType.obstacle);
-		Assert.True(pc.CurrentHealth == 1 && stars.activeSelf);
+		Assert.True(pc.CurrentHealth == 1 && stars.activeSelf && Open("CrackEffect"));
 		pc.TakeHit(DeathType.obstacle);
 		Assert.Equal(1, pc.CurrentHealth);
 		Ride(2.5f);
 		pc.TakeHit(DeathType.obstacle);
-		Assert.True(pc.CurrentHealth == 0 && User.Instance.GetUtilityCount<Helmet>() == 0 && Field<GameObject>(pc, "m_HelmAnim").activeSelf);
+		Assert.True(pc.CurrentHealth == 0 && User.Instance.GetUtilityCount<Helmet>() == 0 && helm.activeSelf);
 		Ride(11f);
-		Assert.False(stars.activeSelf);
+		Assert.False(stars.activeSelf || helm.activeSelf);
 		pc.TakeHit(DeathType.obstacle);
 		Assert.True(pc.CurrentHealth == 0 && pc.enabled);
 		Ride(2.5f);
@@ -316,6 +322,7 @@ public class RunTests : IDisposable
 		run = pc.gold;
 		Do("tap GameHUD QuitPressed");
 		Assert.True(Until(() => Open("MainMenu") && !Open("GameHUD"), 60));
+		Assert.False(Open("TutorialPanel"));
 		Assert.Equal(gold + run, User.Instance.CurrentGold);
 		User.Instance.GetSetting(User.CURRENT_RUN_DISTANCE, out int banked);
 		Assert.Equal(Mathf.FloorToInt(pc.distance), banked);
@@ -337,22 +344,30 @@ public class RunTests : IDisposable
 		Assert.True(pc.distance > 0f);
 	}
 
-	// J47: the camera follows behind the cart and blends to the run offset; the first piece's fog is applied; the character
-	// plays its idle rig; the trolley shows its configured parts; the high-score marker stands at the record ahead; the debug
-	// console's free camera takes over and gives back.
+	// J47: the camera follows behind the cart and blends to the run offset; the first piece's fog is applied; the pick-ups'
+	// billboards are sorted; the character shows its idle rig only; the trolley shows its configured parts, a bought body
+	// included; the high-score marker stands at the record ahead; the debug console's free camera takes over and gives back.
 	[Fact]
 	public void CameraEnvironmentCharacterTrolleyAndMarker()
 	{
-		PlayerController pc = Play(before: () => User.Instance.SetRunDistance(300, 0f));
+		PlayerController pc = Play(before: () =>
+		{
+			User.Instance.SetRunDistance(300, 0f);
+			TrolleyConfiguration.UnlockBody("metal");
+			TrolleyConfiguration trolley = User.Instance.LoadTrolleyConfig();
+			trolley.Body = "metal";
+			User.Instance.SaveTrolleyConfig(trolley);
+		});
 		Ride(3f);
 		Transform cam = GameCam.Instance.transform;
 		Assert.InRange(cam.position.z, pc.transform.position.z - 9f, pc.transform.position.z - 6f);
 		Assert.Equal(new Vector3(0f, 4.5f, -7.75f), GameCam.Instance._currentOffset);
 		Assert.Equal(cam.position, Billboard.s_CameraPosition);
 		Assert.Equal(0.8f, RenderSettings.fogColor.r, 3);
-		CharacterController character = pc.GetComponentsInChildren<CharacterController>()[0];
-		Assert.True(character.transform.Find("idle").gameObject.activeSelf);
-		Assert.True(pc.GetComponentsInChildren<TrolleyModel>()[0].transform.Find("body_default1").gameObject.activeSelf);
+		Assert.NotEqual(0, ((Billboard)UnityEngine.Object.FindObjectOfType(typeof(Billboard))).GetComponent<SpriteRenderer>().sortingOrder);
+		Transform character = pc.GetComponentsInChildren<CharacterController>()[0].transform;
+		Assert.True(character.Find("idle").gameObject.activeSelf && Enumerable.Range(0, character.childCount).Count(i => character.GetChild(i).gameObject.activeSelf) == 1);
+		Assert.True(pc.GetComponentsInChildren<TrolleyModel>()[0].transform.Find("body_metal").gameObject.activeSelf);
 		GameObject marker = Field<GameObject>(HighScoreMarker.Instance, "m_VisibleMarker");
 		Assert.True(marker.activeInHierarchy && Mathf.Abs(marker.transform.position.z - 300f) < 10f);
 		Input.SetTouches(new Touch { position = new Vector2(10, 640) }, new Touch { position = new Vector2(710, 640) }, new Touch { position = new Vector2(360, 10) });
@@ -364,8 +379,9 @@ public class RunTests : IDisposable
 		Assert.True(!FreeCam.Instance.gameObject.activeSelf && Time.timeScale == 1f);
 	}
 
-	// J49/J50: with a wheel token the death leads to the wheel; pressing stops it, the prize is granted and, with no spins
-	// left, game over follows; the record distance is kept and shown as a new high score.
+	// J49/J50: with a wheel token a wall death plays its art (the cart, then the wall) and the knocker by itself, then the wheel;
+	// a press (and its release) spends one spin and stops it, the prize is granted and, with no spins left, game over follows;
+	// the record distance is kept and shown as a new high score.
 	[Fact]
 	public void WheelOfFortuneThenGameOverKeepsTheHighScore()
 	{
@@ -373,12 +389,17 @@ public class RunTests : IDisposable
 		Ride(3f);
 		pc.Die(DeathType.wall);
 		Assert.True(Until(() => Open("DeathAnimPanel"), 60));
-		Do("tap DeathAnimClicker ClickedOn");
+		DeathPanel death = DeathPanel.Instance;
+		Assert.True(death.CartDeath.activeSelf && !death.WallDeath.activeSelf && !death.FlyDeath.activeSelf);
+		Assert.True(Until(() => death.WallDeath.activeSelf && !death.CartDeath.activeSelf) && Until(() => Open("DeathKnocker")));
+		Assert.True(Until(() => Open("WheelOfFortune")));
 		WheelOfFortunePanel wheel = UIController.Instance.GetPanel("WheelOfFortune").GetComponent<WheelOfFortunePanel>();
 		Ride(1f);
 		Assert.True(FamilyCam.Instance.gameObject.activeSelf);
-		Do("press m_ButtonListener");
-		Assert.Equal(0, User.Instance.NumWheelOfFortuneTokens);
+		string button = Field<UIEventListener>(wheel, "m_ButtonListener").name;
+		Do("press " + button);
+		Do("press " + button + " up");
+		Assert.True(User.Instance.NumWheelOfFortuneTokens == 0 && Field<UILabel>(wheel, "m_SpinsLabel").text == "0");
 		UILabel prize = Field<UILabel>(wheel, "m_WotUGotLabel");
 		Assert.True(Until(() => prize.text != ""));
 		Assert.True(Until(() => Open("GameOverPanel") && !Open("WheelOfFortune"), 120));

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's legacy Animation types (Unity engine, not available outside Unity); they animate nothing, but a one-shot clip ends after its length.
+// Stand-in for UnityEngine's legacy Animation types (Unity engine, not available outside Unity); they animate nothing, but a one-shot clip ends after its length,
+// an Animation with playAutomatically plays its clip when enabled, and a playing clip's events are sent (SendMessage) as its time passes them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +10,7 @@ namespace UnityEngine
 		AnimationClip playing;
 		float start;
 		bool running;
+		int sent;
 
 		public AnimationClip clip { get; set; }
 		public bool isPlaying
@@ -33,16 +35,47 @@ namespace UnityEngine
 			}
 		}
 
-		public bool Play() { playing = clip; start = Time.s_Time; return running = clip != null; }
+		public bool Play()
+		{
+			playing = clip;
+			start = Time.s_Time;
+			sent = 0;
+			if (clip != null && clip.m_Events.Count > 0 && !PlayerLoop.s_Animations.Contains(this)) PlayerLoop.s_Animations.Add(this);
+			return running = clip != null;
+		}
 		public bool Play(string animation) { playing = null; return running = true; }
-		public void Stop() { running = false; }
+		public void Stop() { running = false; playing = null; }
+
+		// Turned on or off by its object (PlayerLoop): on, it plays its clip if it plays automatically; off, it stops.
+		internal void Enabled(bool on)
+		{
+			if (!on) Stop();
+			else if (playAutomatically) Play();
+		}
+
+		// Each frame: the events of the clip playing (once per play) whose time has passed; says whether any are left.
+		internal bool Tick()
+		{
+			while (Left() && playing.m_Events[sent].time <= Time.s_Time - start) gameObject.SendMessage(playing.m_Events[sent++].functionName);
+			return Left();
+		}
+
+		bool Left() { return playing != null && !m_Dead && sent < playing.m_Events.Count; }
 	}
 
 	public sealed class AnimationClip : Object
 	{
+		internal readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public void SampleAnimation(GameObject go, float time) { }
+		public void AddEvent(AnimationEvent evt) { m_Events.Insert(m_Events.FindLastIndex(e => e.time <= evt.time) + 1, evt); }
+	}
+
+	public sealed class AnimationEvent
+	{
+		public float time { get; set; }
+		public string functionName { get; set; }
 	}
 
 	public sealed class AnimationState : TrackedReference

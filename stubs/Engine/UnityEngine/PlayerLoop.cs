@@ -23,6 +23,7 @@ namespace UnityEngine
 		internal static List<Coroutine> s_Routines = new List<Coroutine>();
 		internal static List<Invocation> s_Invokes = new List<Invocation>();
 		internal static List<Object> s_Doomed = new List<Object>();
+		internal static List<Animation> s_Animations = new List<Animation>();
 		static Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static bool s_InStep, s_Loading;
 		static string s_NextScene;
@@ -53,6 +54,7 @@ namespace UnityEngine
 					Send(i.m_Target, i.m_Name);
 				}
 				RunRoutines(false);
+				foreach (Animation a in s_Animations.ToArray()) if (!a.Tick()) s_Animations.Remove(a);
 				Call("LateUpdate");
 				Call("OnPreRender", b => (object)b.GetComponent<Camera>() != null);
 				GUI.changed = false;
@@ -107,6 +109,7 @@ namespace UnityEngine
 			s_Routines.Clear();
 			s_Invokes.Clear();
 			s_Doomed.Clear();
+			s_Animations.Clear();
 			s_NextScene = LoadedLevelName = null;
 			s_InStep = s_Loading = false;
 			Time.frameCount = 0;
@@ -234,6 +237,7 @@ namespace UnityEngine
 			bool on = active && b.m_Enabled;
 			if (on == b.m_On) return;
 			b.m_On = on;
+			if (b is Animation a) a.Enabled(on);
 			if (mb == null) return;
 			if (on && !b.m_Started) s_Starts.Add(mb);
 			Send(mb, on ? "OnEnable" : "OnDisable");

@@ -5,7 +5,7 @@ using StubServer;
 using UnityEngine;
 using Xunit;
 
-// J1-J6, J16, J17, J21-J31 and J33: each test boots the host's scenes ("preload", then "scene") and drives the menus with the host's typed input.
+// J1-J6, J17, J21-J31 and J33: each test boots the host's scenes ("preload", then "scene") and drives the menus with the host's typed input.
 public class MenuJobsTests : IDisposable
 {
 	HostInput m_Host;
@@ -181,20 +181,6 @@ public class MenuJobsTests : IDisposable
 		Shop("SetStoreUpgrades", "Battery");
 		Assert.Contains("m_Count=1", Row("=Battery"));
 		Assert.DoesNotContain("m_SoftPriceLabel", Row("=Mystery Box"));
-	}
-
-	// J16: Play fades to the run: the HUD shows 0 coins and 0 meters, the main menu is gone, player and generator run.
-	[Fact]
-	public void PlayStartsARun()
-	{
-		Boot();
-		Run("tap MainMenu PlayButtonPressed");
-		Until("[GameHUD]", 90);
-		Run("wait 5");
-		Assert.Contains("m_Meters=0, m_Coins=0", Row("GameHUD:"));
-		Assert.False(IsOpen("MainMenu"));
-		Assert.False(IsOpen("Loading"));
-		Assert.True(PlayerController.Instance.enabled && Generator.Instance.enabled);
 	}
 
 	// J17: each menu opens over the main menu and Back or Escape returns to it (Escape in the shop reaches both the shop

@@ -5,7 +5,7 @@ using EvneDor.MiderelTrollRace.StoreItems;
 using UnityEngine;
 using Xunit;
 
-// The run (issue 7) through the host's scenes, driven by typed input as the host reads it: the jobs J34-J50 and J57, then
+// The run (issue 7) through the host's scenes, driven by typed input as the host reads it: the jobs J16, J34-J50 and J57, then
 // the rules the run rests on. Long rides step the player loop directly at the host's step.
 public class RunTests : IDisposable
 {
@@ -79,7 +79,8 @@ public class RunTests : IDisposable
 		return Player.m_playerTraveler.GetTrackIndex();
 	}
 
-	// J34/J35/J38: Play runs the knock intro, then the player starts in TrolleySpeedUp at 25 on the first piece's middle lane;
+	// J16/J34/J35/J38: Play fades to the run (the HUD shows 0 coins and 0 meters, the main menu is gone, player and generator run)
+	// and runs the knock intro, then the player starts in TrolleySpeedUp at 25 on the first piece's middle lane;
 	// riding on counts distance on the HUD, drains energy and collects the coins ahead, halved, the odd unit carried.
 	[Fact]
 	public void RunStartsAfterTheKnockIntroAndRidesForward()
@@ -87,6 +88,10 @@ public class RunTests : IDisposable
 		Boot();
 		Do("tap MainMenu PlayButtonPressed");
 		Assert.True(Until(() => Open("GameHUD"), 60));
+		Do("wait 5");
+		Assert.Contains("m_Meters=0, m_Coins=0", Do("screen"));
+		Assert.False(Open("MainMenu") || Open("Loading"));
+		Assert.True(Player.enabled && Generator.Instance.enabled);
 		Assert.IsType<DoNothingState>(Player.currentState);
 		Assert.True(Field<bool>(Field<KnockCallbacks>(GameHUD.Instance, "m_Knocker"), "m_AnimActive"));
 		Assert.True(Until(() => Player.currentState is TrolleySpeedUp, 120));

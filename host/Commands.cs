@@ -14,7 +14,7 @@ public class HostInput
 {
 	public const float Step = 1f / 30f;
 	public const string Help = "commands: boot | restart | wait N | until TEXT [N] | screen | tap OBJ [METHOD [ARG]] | slide OBJ VALUE | press OBJ [up] | drag OBJ DX DY"
-		+ " | swipe left|right|up|down | touch X Y [X Y...] | tilt X | key KEY... | gui LABEL | quit   (OBJ: Name, Name@label-text, Name:index, Parent/Name)";
+		+ " | swipe left|right|up|down | touch X Y [X Y...] | tilt X | key KEY... | gui LABEL | pause | resume | quit   (OBJ: Name, Name@label-text, Name:index, Parent/Name)";
 
 	readonly string m_DataPath;
 
@@ -117,7 +117,13 @@ public class HostInput
 				Frames(1);
 				for (int i = 1; i < a.Count; i++) Input.SetKey(a[i], false);
 				break;
-			case "gui": GUI.pressed = string.Join(" ", a.GetRange(1, a.Count - 1)); Frames(1); break;
+			case "gui":
+				GUI.pressed = string.Join(" ", a.GetRange(1, a.Count - 1));
+				Frames(1);
+				if (GUI.pressed != null) w.WriteLine("[host] no console control \"" + GUI.pressed + "\"");
+				GUI.pressed = null;
+				break;
+			case "pause": case "resume": PlayerLoop.SendApplicationPause(a[0] == "pause"); Frames(1); break;
 			case "quit": Quit = true; break;
 			default: w.WriteLine(Help); break;
 		}
@@ -152,17 +158,20 @@ public class HostInput
 		List<GameObject> order = new List<GameObject>();
 		foreach (UIPanel p in (UIPanel[])Object.FindObjectsOfType(typeof(UIPanel)))
 			if (IsPanel(p.gameObject)) Group(p.gameObject, lines, order);
-		UILabel last = null;
+		Dictionary<Transform, int> rows = new Dictionary<Transform, int>();
 		foreach (UILabel l in (UILabel[])Object.FindObjectsOfType(typeof(UILabel)))
 		{
 			if (l.text == "") continue;
-			Transform t = l.transform;
+			Transform t = l.transform, owner = (object)t.parent != null ? t.parent : t;
 			while ((object)t.parent != null && !IsPanel(t.gameObject)) t = t.parent;
 			List<string> g = Group(t.gameObject, lines, order);
 			string item = l.name + "=" + l.text.Replace("\n", " ");
-			if (last != null && (object)last.transform.parent == l.transform.parent && g.Count > 0) g[g.Count - 1] += ", " + item;
-			else g.Add("  " + Bare(((object)l.transform.parent != null ? l.transform.parent : l.transform).name) + ": " + item);
-			last = l;
+			if (rows.TryGetValue(owner, out int row)) g[row] += ", " + item;
+			else
+			{
+				rows[owner] = g.Count;
+				g.Add("  " + Bare(owner.name) + ": " + item);
+			}
 		}
 		foreach (GameObject g in order)
 		{

@@ -84,7 +84,7 @@ public static class RunScene
 		family.gameObject.AddComponent<Camera>();
 		foreach (string f in "Container ButtonNormal ButtonPressed ContainerAll".Split(' '))
 			Scenes.Set(family, "m_" + f, Go(f, family.transform));
-		Scenes.Set(family, "m_FamilyAnim", Add<Animation>("FamilyAnim", family.transform), "m_CharactersRoot", Anchors(family.transform), "m_FadeTween", Add<TweenAlpha>("Fade", family.transform),
+		Scenes.Set(family, "m_FamilyAnim", Add<Animation>("FamilyAnim", family.transform), "m_CharactersRoot", Anchors(family.transform), "m_FadeTween", Tween(family, "Fade", "FadeComplete"),
 			"m_HugolineAndKids", new AnimationClip { name = "HugolineAndKids" }, "m_MiderelAndKids", new AnimationClip { name = "MiderelAndKids" });
 		CharacterOverlayController overlay = Add<CharacterOverlayController>("CharacterOverlay", root);
 		Scenes.Set(overlay, "m_CharacterAnchors", Anchors(overlay.transform), "m_ForegroundMaterial", new Material(), "m_BackgroundMaterial", new Material(),
@@ -94,7 +94,12 @@ public static class RunScene
 		OverlayTrolley shown = Add<OverlayTrolley>("OverlayTrolley", Add<TrolleyOverlayController>("TrolleyOverlay", root).transform);
 		TrolleyModel model = Add<TrolleyModel>("Trolley", shown.transform);
 		foreach (string part in Parts) Go(part, model.transform);
-		Scenes.Set(shown, "m_RotationTweener", shown.gameObject.AddComponent<TweenRotation>(), "m_TrolleyModel", model);
+		// The preview's auto-rotation: a full turn, over and over; a drag turns it within the same range.
+		TweenRotation turn = shown.gameObject.AddComponent<TweenRotation>();
+		turn.to = new Vector3(0f, 360f, 0f);
+		turn.style = UITweener.Style.Loop;
+		turn.duration = 10f;
+		Scenes.Set(shown, "m_RotationTweener", turn, "m_TrolleyModel", model);
 
 		foreach (string c in Enum.GetNames(typeof(CharacterEnum)))
 			Character(Resources.Load<GameObject>("GameCharacters/char_" + c));

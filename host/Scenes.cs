@@ -16,7 +16,7 @@ public static class Scenes
 	// A slider's onChange entries as the scene wires them (the slider stand-in keeps no list); the host's "slide" runs them.
 	public static readonly Dictionary<UIProgressBar, EventDelegate> OnChange = new Dictionary<UIProgressBar, EventDelegate>();
 	// Run-time state the game keeps in static fields besides its objects and callbacks, cleared by a restart.
-	static readonly string[] s_State = { "Primary", "m_StoreFrontsReady", "m_StoreFronts", "m_WaterfallData", "m_WaterfallReady", "<Initialized>k__BackingField", "m_SelnoRel",
+	static readonly string[] s_State = { "Primary", "m_StoreFrontsReady", "m_StoreFronts", "m_WaterfallData", "<Initialized>k__BackingField", "m_SelnoRel",
 		"m_BodyUnlocks", "m_WheelUnlocks", "m_RearUnlocks", "m_AccessoryUnlocks" };
 
 	public static void Register()
@@ -49,6 +49,9 @@ public static class Scenes
 		foreach (Type t in typeof(PlayerLoop).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!t.ContainsGenericParameters && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+		// A new process starts with receipt verification on and no asset bundles loaded.
+		GooglePlayInAppPurchasePlatform.UseVerification = IOSInAppPurchasePlatform.UseVerification = true;
+		AssetBundles.AssetBundleManager.ClearAll();
 	}
 
 	static void Build(string name)
@@ -100,7 +103,8 @@ public static class Scenes
 		fa.to = 1f;
 		Set(fade, "m_AlphaTweener", fa, "m_TargetSprite", fa.GetComponent<UISprite>());
 
-		s_UI = Go("UI Root", null);
+		// The UI root's camera (Camera with UICamera) holds the panels, so turning it off (the console's "Toggle UI") hides them.
+		s_UI = Go("Camera", Go("UI Root", null), typeof(Camera), typeof(UICamera));
 		Go("UIController", s_UI, typeof(UIController));
 		MainMenu menu = Panel<MainMenu>("MainMenu");
 		// The offer wall button shows only while its sector is available; the waterfall button flashes while a video is.
@@ -108,13 +112,25 @@ public static class Scenes
 		FlashIfVideoAvailable flash = Make<FlashIfVideoAvailable>("WaterfallButton", menu);
 		TweenAlpha ta = (TweenAlpha)Add(flash.gameObject, typeof(TweenAlpha));
 		ta.enabled = false;
+		ta.style = UITweener.Style.PingPong;
+		ta.to = 0.2f;
 		Set(flash, "m_Tween", ta, "m_SpriteTarget", Add(flash.gameObject, typeof(UISprite)), "_videoSector", MiderelAdverts.AdSector.WATERFALL);
 		Panel<UIPanel>("Loading");
 		CombinedShop shop = Panel<CombinedShop>("Shop");
 		UpgradesMenu upgrades = Store<UpgradesMenu, WideItemDisplay>("UpgradesMenu", shop, "UpgradeRow");
-		Set(shop, "m_WorldMenu", Store<WorldsMenu, WorldItem>("WorldsMenu", shop, "WorldRow"), "m_TrolleyMenu", Store<TrolleyShop, AlertableListItem>("TrolleyShop", shop, "PartRow"),
+		WorldsMenu worlds = Store<WorldsMenu, WorldItem>("WorldsMenu", shop, "WorldRow");
+		GoldShop gold = Store<GoldShop, GoldListItem>("GoldShop", shop, "GoldRow");
+		Set(shop, "m_WorldMenu", worlds, "m_TrolleyMenu", Store<TrolleyShop, AlertableListItem>("TrolleyShop", shop, "PartRow"),
 			"m_CharacterMenu", Store<CharacterSelect, AlertableListItem>("CharacterSelect", shop, "CharacterRow"), "m_UpgradesMenu", upgrades,
-			"m_GoldShop", Store<GoldShop, GoldListItem>("GoldShop", shop, "GoldRow"), "m_DefaultStore", upgrades.gameObject);
+			"m_GoldShop", gold, "m_DefaultStore", upgrades.gameObject);
+		// A world row's "purchased" tick, hidden until SetPurchased shows it; the gold list's free-gold row, whose button opens the offer wall.
+		WorldItem world = (WorldItem)Field(worlds, "m_ItemTemplate").GetValue(worlds);
+		GameObject tick = Go("PurchasedTick", world, typeof(UISprite));
+		tick.SetActive(false);
+		Set(world, "m_PurchasedTick", tick);
+		UIButton free = Make<UIButton>("FreeGoldRow", gold);
+		free.onClick.Add(Call(gold, "FreeGoldPressed"));
+		Set(gold, "m_FreeGoldObject", free.gameObject);
 		SettingsMenu settings = Panel<SettingsMenu>("Settings");
 		Set(settings, "m_MusicVolumeSlider", Slider("MusicSlider", settings, "OnMusicVolumeChanged"), "m_SFXVolumeSlider", Slider("SFXSlider", settings, "OnSFXVolumeChanged"),
 			"m_TutorialToggle", Toggle("TutorialToggle", settings, "OnTutorialToggleChanged"), "m_FacebookToggle", Toggle("FacebookToggle", settings, "OnFacebookToggleChanged"));
@@ -128,7 +144,7 @@ public static class Scenes
 		Lists(boards, Template<LeaderboardItem>("ScoreRow"));
 		Set(boards, "m_Spacer", Template<SelectableListItem>("Spacer"));
 		Credits credits = Panel<Credits>("Credits");
-		Set(credits, "m_CreditsFile", new TextAsset("{\"Title\":\"\",\"Subtitle\":\"\",\"Groups\":[],\"Footer\":\"\"}"), "m_NormalSpeed", 100f, "m_PressedSpeed", 400f,
+		Set(credits, "m_CreditsFile", Resources.Load<TextAsset>("Credits"), "m_NormalSpeed", 100f, "m_PressedSpeed", 400f,
 			"m_Fonts", new[] { Make<UIFont>("Header", credits), Make<UIFont>("Header2", credits), Make<UIFont>("Body", credits) });
 		PlayerStats stats = Panel<PlayerStats>("PlayerStats");
 		Set(stats, "m_StatsLabelPrefab", Template<LabelPair>("StatRow"), "m_LabelGrid", Make<UIGrid>("Grid", Go("ScrollView", stats, typeof(UIScrollView))));

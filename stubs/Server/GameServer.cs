@@ -1,4 +1,4 @@
-// Stand-in game server: answers the game's backend requests in the client's wire format (docs-wire.md), from the precache seeds and Data/.
+// Stand-in game server: answers the game's backend requests in the client's wire format (README.md, "Backend wire format"), from the precache seeds and Data/.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -103,6 +103,7 @@ public class AdsAndPurchaseTests : IDisposable
 		Show(MiderelAdverts.AdSector.INTERSTITIAL);
 		Assert.True(Shown("AdMob"));
 		Assert.False(Available(MiderelAdverts.AdSector.INTERSTITIAL));
+		RunUntil(() => FFAdMob.Instance.isAvailable(FFAdSector.AdType.Interstitial), 5);
 		foreach (var sector in new[] { MiderelAdverts.AdSector.SAVE_ME, MiderelAdverts.AdSector.START_BOOST, MiderelAdverts.AdSector.WATERFALL, MiderelAdverts.AdSector.DOUBLE_VIDEO })
 		{
 			RunUntil(() => Available(sector), 10);
@@ -202,7 +203,7 @@ public class AdsAndPurchaseTests : IDisposable
 
 	// The first ready provider in the plan's order shows the ad: with AdMob off Chartboost (whose result now arrives), then
 	// Facebook; with SuperSonic off Flurry's video; with none ready the caller gets Failed. An ad that never reports
-	// (the offer wall) fails three frames after the resume.
+	// (the offer wall) fails three frames after the resume as it closes (once the earlier ads' resumes have settled).
 	[Fact]
 	public void FirstReadyProviderShowsAndResumeFallsBackToFailed()
 	{
@@ -225,14 +226,11 @@ public class AdsAndPurchaseTests : IDisposable
 		Assert.Equal(AdvertDisplayResult.Failed, m_Results.Last());
 
 		FFSuperSonic.Instance.setEnabled(true);
-		m_Ads.DisplayAdvert(MiderelAdverts.AdSector.OFFERWALL, m_Results.Add);
 		PlayerLoop.Run(5);
+		m_Ads.DisplayAdvert(MiderelAdverts.AdSector.OFFERWALL, m_Results.Add);
+		PlayerLoop.Run(3);
 		Assert.True(m_Ads.isTakeoverAdActive);
-		PlayerLoop.SendApplicationPause(true);
-		PlayerLoop.SendApplicationPause(false);
-		PlayerLoop.Run(2);
-		Assert.True(m_Ads.isTakeoverAdActive);
-		PlayerLoop.Run(2);
+		PlayerLoop.Run(1);
 		Assert.False(m_Ads.isTakeoverAdActive);
 		Assert.Equal(new[] { AdvertDisplayResult.Complete, AdvertDisplayResult.Complete, AdvertDisplayResult.Complete, AdvertDisplayResult.Failed, AdvertDisplayResult.Failed }, m_Results);
 	}

@@ -53,7 +53,6 @@ public class BackendJobsTests
 		if (dir == null) World.Fresh(); else World.Restart(dir);
 		SetStatic(typeof(AnonymousIdentifierManager), "_anonymousIdentifier", null);
 		SetStatic(typeof(SelnoRelTime), "_needsCacheRetrieval", true);
-		GooglePlayInAppPurchasePlatform.UseVerification = IOSInAppPurchasePlatform.UseVerification = true;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		World.Make<SelsaVan>("SelsaVan").m_PageList = new System.Collections.Generic.List<string>();
 		World.Make<User>("User");
@@ -245,27 +244,34 @@ public class BackendJobsTests
 	}
 
 	// J12: GameOverPanel submits the floored "Distance", and the Leaderboards menu (after a Facebook login) shows
-	// the ranked board with the player's row marked.
+	// the ranked board with the player's row marked. Two saves, each logged in to Facebook as its own user, are two rows.
 	[Fact]
 	public void ScoreIsSubmittedAndShownRanked()
 	{
 		using (new Backend())
 		{
-			GameController game = Boot();
-			World.Make<LocalisationManager>("LocalisationManager");
-			Assert.True(World.RunUntil(() => game.HasInternet));
-			bool submitted = false;
-			game.SelnoRelter.OnResponseReceivedForRequests += (requests, next) => submitted |= requests.Any(r => r is SubmitScore && r.selnorelResponse != null);
-			MakeGameOverPanel(1234.6f).SetActive(true);
-			FB.Login();
-			Assert.True(World.RunUntil(() => submitted && FB.IsLoggedIn));
+			foreach (float distance in new[] { 99.5f, 1234.6f })
+			{
+				FB.Logout();
+				GameController game = Boot();
+				World.Make<LocalisationManager>("LocalisationManager");
+				Assert.True(World.RunUntil(() => game.HasInternet));
+				bool submitted = false, signedIn = false;
+				game.SelnoRelter.OnResponseReceivedForRequests += (requests, next) => submitted |= requests.Any(r => r is SubmitScore && r.selnorelResponse != null);
+				World.Make<FacebookLoginManager>("FacebookLoginManager").Login((ok, error) => signedIn = ok);
+				Assert.True(World.RunUntil(() => signedIn));
+				MakeGameOverPanel(distance).SetActive(true);
+				Assert.True(World.RunUntil(() => submitted));
+			}
 
 			UITable table;
 			MakeLeaderboardsMenu(out table).SetActive(true);
 			Func<LeaderboardItem[]> rows = () => table.GetComponentsInChildren<LeaderboardItem>();
-			Assert.True(World.RunUntil(() => rows().Length > 1));
+			Func<LeaderboardItem, string> score = r => ((UILabel)World.Field(r, "m_ScoreLabel")).text;
+			Assert.True(World.RunUntil(() => rows().Length > 2));
 			LeaderboardItem me = rows().Single(r => ((GameObject)World.Field(r, "m_PlayerHighlight")).activeSelf);
-			Assert.Equal("1234", ((UILabel)World.Field(me, "m_ScoreLabel")).text);
+			Assert.Equal("1234", score(me));
+			Assert.Contains(rows(), r => score(r) == "99");
 			FB.Logout();
 		}
 	}

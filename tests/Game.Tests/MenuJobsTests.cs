@@ -100,7 +100,8 @@ public class MenuJobsTests : IDisposable
 	static string Text(LocalisationEnum key) { return LocalisationManager.Instance.GetLocalisation(key); }
 	static string Text(string key) { return LocalisationManager.Instance.GetLocalisation(key); }
 	static string Row(string text) { return HostInput.Screen().Split('\n').First(l => l.Contains(text)); }
-	static AudioSource[] Sources(string clip) { return AudioManager.Instance.GetComponents<AudioSource>().Where(s => s.isPlaying && s.clip != null && s.clip.name == clip).ToArray(); }
+	// The sources playing clip, or that played it once (a cue's blank clip ends at once).
+	static AudioSource[] Sources(string clip) { return AudioManager.Instance.GetComponents<AudioSource>().Where(s => (s.isPlaying || !s.loop) && s.clip != null && s.clip.name == clip).ToArray(); }
 
 	// J1, J2: "preload" shows the localised Loading text, marks HasLoadedBefore and loads "scene", whose UIController registers
 	// every panel hidden and shows the main menu; offline the store data come from the cache.
@@ -334,10 +335,10 @@ public class MenuJobsTests : IDisposable
 		Assert.DoesNotContain("m_PriceLabel", Row("TrolleyShop:"));
 
 		TweenRotation turn = (TweenRotation)World.Field(OverlayTrolley.Instance, "m_RotationTweener");
-		turn.to = new Vector3(0f, 360f, 0f);
+		float y = OverlayTrolley.Instance.transform.localEulerAngles.y;
 		Run("drag m_TrolleyDrager -50 0");
 		Assert.False(turn.enabled);
-		Assert.Equal(20f, OverlayTrolley.Instance.transform.localEulerAngles.y, 1);
+		Assert.Equal(y + 20f, OverlayTrolley.Instance.transform.localEulerAngles.y, 1);
 
 		Run("tap PartRow@Flames Select");
 		Assert.True(((GameObject)World.Field(TrolleyShop.Instance, "m_PreviewLabel")).activeSelf);

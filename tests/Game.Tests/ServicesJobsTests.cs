@@ -145,7 +145,7 @@ public class ServicesJobsTests : IDisposable
 
 	// J18, J52, J54: Google Play sign-in at start, the achievements and leaderboard UIs; a run sets the crash check flag
 	// (the plan's CRASH_TEST_INDEX_1) and clears it 5 s later; quitting the run reports each achievement's progress
-	// and sends the run's events to Flurry and Google Analytics.
+	// and sends the run's events to Flurry and Google Analytics. The trolley shop then grants the part the run's achievement pays for.
 	[Fact]
 	public void RunReportsAchievementsAndMetricsAndTheCrashCheckClears()
 	{
@@ -177,6 +177,13 @@ public class ServicesJobsTests : IDisposable
 		Assert.DoesNotContain("achievement_jackpot", Social.Progress.Keys);
 		Assert.Contains("event category=Run_Complete;action=Complete;label=Complete;value=1;", GoogleAnalyticsV3.Hits);
 		Assert.Contains(FlurryAndroid.Events, e => e.StartsWith("Runs ") && e.Contains("[EndReason,"));
+
+		Assert.False(TrolleyConfiguration.IsBodyUnlocked("rock"));
+		Run("tap MainMenu ShopsButtonPressed");
+		Until(() => Shows("[Shop]"));
+		Run("wait 12");
+		Run("tap Shop SetStoreTrolley");
+		Until(() => TrolleyConfiguration.IsBodyUnlocked("rock"));
 	}
 
 	// J19: the Facebook button logs in as the stand-in user, whose id becomes the identifier the server signs in,
@@ -190,18 +197,19 @@ public class ServicesJobsTests : IDisposable
 		int gold = Gold;
 		Run("tap MainMenu FacebookPressed");
 		Until(() => Gold == gold + 3000);
-		Assert.Equal("standin-user", AnonymousIdentifierManager.AnonymousIdentifier);
-		Assert.Contains("standin-user", sessions.Values);
+		string me = FB.UserId;
+		Assert.Equal(me, AnonymousIdentifierManager.AnonymousIdentifier);
+		Assert.Contains(me, sessions.Values);
 		Assert.True(FacebookLoginManager.Instance.HasEverConnected);
 
 		Run("tap MainMenu SettingsButtonPressed");
 		Until(() => Shows("[Settings]"));
 		Run("wait 12");
 		Run("slide FacebookToggle/Slider 0");
-		Until(() => !FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier != "standin-user");
+		Until(() => !FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier != me);
 		Until(() => sessions.ContainsValue(AnonymousIdentifierManager.AnonymousIdentifier) && !AnonymousIdentifierManager.AnonymousIdentifierIsProvisional);
 		Run("slide FacebookToggle/Slider 1");
-		Until(() => FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier == "standin-user");
+		Until(() => FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier == me);
 		Run("tap Settings BackPressed");
 		Until(() => Shows("[MainMenu]") && !Shows("[Settings]"));
 		Run("wait 5");

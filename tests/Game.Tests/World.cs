@@ -64,6 +64,5 @@ static class World
 		FlurryAndroid.Events.Clear();
 		GoogleAnalyticsV3.Hits.Clear();
 		Social.Progress.Clear();
-		GooglePlayInAppPurchasePlatform.UseVerification = true;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Prime31's AdMob plugin and JsonExtensions (Prime31 namespace): an interstitial loads on a later frame and is used up when shown.
+// Stand-in for Prime31's AdMob plugin and JsonExtensions (Prime31 namespace): an interstitial loads on a later frame and is used up when shown, full-screen (SdkLater.Show).
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -18,7 +18,11 @@ namespace Prime31
 		}
 
 		public static bool isInterstitalReady() { return s_Ready; }
-		public static void displayInterstital() { s_Ready = false; }
+		public static void displayInterstital()
+		{
+			s_Ready = false;
+			SdkLater.Show(null, null);
+		}
 	}
 
 	public static class JsonExtensions

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook Audience Network SDK parts the game's AudienceNetwork files lack (InterstitialAd, IAdUtilityBridge, AdUtilityBridgeAndroid): an ad loads on a later frame and, when shown, closes on a later frame.
+// Stand-in for the Facebook Audience Network SDK parts the game's AudienceNetwork files lack (InterstitialAd, IAdUtilityBridge, AdUtilityBridgeAndroid): an ad loads on a later frame and, when shown full-screen (SdkLater.Show), closes on a later frame.
 using System;
 using UnityEngine;
 
@@ -30,7 +30,7 @@ namespace AudienceNetwork
 		{
 			if (!m_Loaded || m_Disposed) return false;
 			m_Loaded = false;
-			SdkLater.Run(() => { if (!m_Disposed) InterstitialAdDidClose?.Invoke(); });
+			SdkLater.Show(null, () => { if (!m_Disposed) InterstitialAdDidClose?.Invoke(); });
 			return true;
 		}
 

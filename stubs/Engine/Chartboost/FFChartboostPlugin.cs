@@ -1,4 +1,4 @@
-// Stand-in for the game's Android plugin com.brivaro.ffchartboostinterstitials.FFChartboost (Java, reached through AndroidJavaClass): a location caches on a later frame and is used up when shown.
+// Stand-in for the game's Android plugin com.brivaro.ffchartboostinterstitials.FFChartboost (Java, reached through AndroidJavaClass): a location caches on a later frame and is used up when shown, full-screen (SdkLater.Show).
 using System.Collections.Generic;
 
 internal static class FFChartboostPlugin
@@ -13,7 +13,7 @@ internal static class FFChartboostPlugin
 		{
 			case "cacheInterstitial": SdkLater.Run(() => s_Cached.Add(location)); break;
 			case "hasCachedInterstitial": return s_Cached.Contains(location);
-			case "showInterstitial": s_Cached.Remove(location); break;
+			case "showInterstitial": s_Cached.Remove(location); SdkLater.Show(null, null); break;
 		}
 		return null;
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook Unity SDK (FB, its delegates, and Facebook.IFacebook, FBComponentFactory, IOSFacebook): init completes and a login succeeds as a stand-in user, on a later frame.
+// Stand-in for the Facebook Unity SDK (FB, its delegates, and Facebook.IFacebook, FBComponentFactory, IOSFacebook): init completes and a login succeeds as the save's stand-in user (made on its first login, kept in PlayerPrefs), on a later frame.
 using UnityEngine;
 using Facebook;
 
@@ -25,7 +25,13 @@ public static class FB
 
 	public static void Login(string scope = "", FacebookDelegate callback = null)
 	{
-		SdkLater.Run(() => { IsLoggedIn = true; UserId = "standin-user"; callback?.Invoke(new FBResult()); });
+		SdkLater.Run(() => { IsLoggedIn = true; UserId = StandinUser(); callback?.Invoke(new FBResult()); });
+	}
+
+	static string StandinUser()
+	{
+		if (!PlayerPrefs.HasKey("StandinFacebookUser")) PlayerPrefs.SetString("StandinFacebookUser", System.Guid.NewGuid().ToString("N"));
+		return PlayerPrefs.GetString("StandinFacebookUser");
 	}
 
 	public static void Logout() { IsLoggedIn = false; UserId = null; }

@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Flurry Android plugin (FlurryAndroid, FlurryAndroidManager, FlurryAdSize): keeps logged events; a fetched ad arrives on a later frame and, when shown, completes and closes on a later frame.
+// Stand-in for Prime31's Flurry Android plugin (FlurryAndroid, FlurryAndroidManager, FlurryAdSize): keeps logged events; a fetched ad arrives on a later frame and, when shown full-screen (SdkLater.Show), completes and closes on a later frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +17,7 @@ public static class FlurryAndroid
 	public static void endTimedEvent(string eventName) { Events.Add("end " + eventName); }
 	public static void endTimedEvent(string eventName, Dictionary<string, string> parameters) { Events.Add("end " + eventName + " " + string.Join(",", parameters)); }
 	public static void fetchAdsForSpace(string adSpace, FlurryAdSize adSize) { SdkLater.Run(() => FlurryAndroidManager.Received(adSpace)); }
-	public static void displayAd(string adSpace, FlurryAdSize adSize, long timeout) { SdkLater.Run(() => FlurryAndroidManager.Shown(adSpace)); }
+	public static void displayAd(string adSpace, FlurryAdSize adSize, long timeout) { SdkLater.Show(null, () => FlurryAndroidManager.Shown(adSpace)); }
 }
 
 public class FlurryAndroidManager : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in helper shared by the SDK stand-ins (no vendor code): runs their answers on a later frame, as native SDKs answer asynchronously.
+// Stand-in helper shared by the SDK stand-ins (no vendor code): runs their answers on a later frame, as native SDKs answer asynchronously, and shows their full-screen ads, which pause the app while open.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -20,6 +20,21 @@ internal class SdkLater : MonoBehaviour
 			s_Runner = go.AddComponent<SdkLater>();
 		}
 		s_Queue.Add(action);
+	}
+
+	// A full-screen ad: on a later frame it opens (open runs) and the app pauses; on the frame after it closes (close runs) and the app resumes.
+	internal static void Show(Action open, Action close)
+	{
+		Run(() =>
+		{
+			open?.Invoke();
+			PlayerLoop.SendApplicationPause(true);
+			Run(() =>
+			{
+				close?.Invoke();
+				PlayerLoop.SendApplicationPause(false);
+			});
+		});
 	}
 
 	void Update()

@@ -1,4 +1,4 @@
-// Stand-in for the Supersonic Unity SDK (Supersonic.Agent, SupersonicEvents, SupersonicConfig, SupersonicError, SupersonicPlacement): ads load on a later frame; a shown video opens, rewards and closes, and the offer wall opens and credits, on later frames.
+// Stand-in for the Supersonic Unity SDK (Supersonic.Agent, SupersonicEvents, SupersonicConfig, SupersonicError, SupersonicPlacement): ads load on a later frame; a shown video opens, rewards and closes, and the offer wall opens and credits, on later frames, full-screen (SdkLater.Show).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -63,31 +63,27 @@ public class SupersonicEvents : MonoBehaviour
 		public void showRewardedVideo()
 		{
 			m_Video = false;
-			SdkLater.Run(() =>
+			SdkLater.Show(() => onRewardedVideoAdOpenedEvent?.Invoke(), () =>
 			{
-				onRewardedVideoAdOpenedEvent?.Invoke();
-				SdkLater.Run(() =>
-				{
-					onRewardedVideoAdRewardedEvent?.Invoke(new SupersonicPlacement());
-					onRewardedVideoAdClosedEvent?.Invoke();
-					m_Video = true;
-				});
+				onRewardedVideoAdRewardedEvent?.Invoke(new SupersonicPlacement());
+				onRewardedVideoAdClosedEvent?.Invoke();
+				m_Video = true;
 			});
 		}
 
 		public void showInterstitial()
 		{
 			m_Interstitial = false;
-			SdkLater.Run(() => m_Interstitial = true);
+			SdkLater.Show(null, () => m_Interstitial = true);
 		}
 
 		public void showOfferwall()
 		{
-			SdkLater.Run(() =>
+			SdkLater.Show(() =>
 			{
 				onOfferwallOpenedEvent?.Invoke();
 				onOfferwallAdCreditedEvent?.Invoke(new Dictionary<string, object> { { "credits", 100 } });
-			});
+			}, null);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's audio types (Unity engine, not available outside Unity); they keep state and play nothing.
+// Stand-in for UnityEngine's audio types (Unity engine, not available outside Unity); they keep state and play nothing; a one-shot source stops once its clip's length has played on the engine's (unscaled) clock.
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
@@ -15,18 +15,26 @@ namespace UnityEngine
 
 	public sealed class AudioSource : Behaviour
 	{
-		bool paused;
+		bool paused, playing;
+		float start, pausedAt;
 
 		public AudioClip clip { get; set; }
-		public bool isPlaying { get; private set; }
+		public bool isPlaying
+		{
+			get
+			{
+				if (playing && !loop && Time.realtimeSinceStartup - start >= (clip != null ? clip.length : 0f)) playing = false;
+				return playing;
+			}
+		}
 		public bool loop { get; set; }
 		public float pitch { get; set; } = 1f;
 		public float time { get; set; }
 		public float volume { get; set; } = 1f;
 
-		public void Play() { isPlaying = true; paused = false; }
-		public void Stop() { isPlaying = paused = false; time = 0f; }
-		public void Pause() { paused = isPlaying; isPlaying = false; }
-		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
+		public void Play() { playing = true; paused = false; start = Time.realtimeSinceStartup; }
+		public void Stop() { playing = paused = false; time = 0f; }
+		public void Pause() { paused = isPlaying; playing = false; pausedAt = Time.realtimeSinceStartup; }
+		public void UnPause() { if (paused) { playing = true; paused = false; start += Time.realtimeSinceStartup - pausedAt; } }
 	}
 }

@@ -88,8 +88,9 @@ public class ServicesJobsTests : IDisposable
 	}
 
 	// J20, J14, J53, J52, J51: each return to the main menu counts a visit; the first shows an interstitial (the plan's 180 s
-	// cooldown blocks the next until it has passed); the cross-promo document and bundle come from the stand-in server and the
-	// popup shows on every third visit, resetting the count; its Install button opens the link.
+	// cooldown blocks the next until it has passed, then AdMob, loaded again on the resume, shows the next); the cross-promo
+	// document and bundle come from the stand-in server and the popup shows on every third visit, resetting the count; its
+	// Install button opens the link.
 	[Fact]
 	public void ReturnToMenuShowsAnInterstitialThenTheCrossPromoFromTheBundle()
 	{
@@ -118,7 +119,7 @@ public class ServicesJobsTests : IDisposable
 		Until(() => !Shows("PromoPopup"), 5);
 		User.Instance.SetSetting("FuzzyAds_Cooldown_GeneralInterstitial", DateTime.Now.AddSeconds(-181).Ticks);
 		Visit("SettingsButtonPressed", "Settings");
-		Assert.Equal(2, Lines("Shwoing advert with provider").Length);
+		Assert.Equal(2, Lines("Shwoing advert with provider: AdMob").Length);
 	}
 
 	// J32, J51, J52, J28: the video ladder lists the waterfall's prizes with only the first step open; a watched video pays that
@@ -161,7 +162,7 @@ public class ServicesJobsTests : IDisposable
 
 	// J18, J52, J54: Google Play sign-in at start, the achievements and leaderboard UIs; a run sets the crash check flag
 	// (the plan's CRASH_TEST_INDEX_1) and clears it 5 s later; quitting the run reports each achievement's progress
-	// and sends the run's events to Flurry and Google Analytics.
+	// and sends the run's events to Flurry and Google Analytics. The trolley shop then grants the part the run's achievement pays for.
 	[Fact]
 	public void RunReportsAchievementsAndMetricsAndTheCrashCheckClears()
 	{
@@ -193,6 +194,13 @@ public class ServicesJobsTests : IDisposable
 		Assert.DoesNotContain("achievement_jackpot", Social.Progress.Keys);
 		Assert.Contains("event category=Run_Complete;action=Complete;label=Complete;value=1;", GoogleAnalyticsV3.Hits);
 		Assert.Contains(FlurryAndroid.Events, e => e.StartsWith("Runs ") && e.Contains("[EndReason,"));
+
+		Assert.False(TrolleyConfiguration.IsBodyUnlocked("rock"));
+		Run("tap MainMenu ShopsButtonPressed");
+		Until(() => Shows("[Shop]"));
+		Run("wait 12");
+		Run("tap Shop SetStoreTrolley");
+		Until(() => TrolleyConfiguration.IsBodyUnlocked("rock"));
 	}
 
 	// J19: the Facebook button logs in as the stand-in user, whose id becomes the identifier the server signs in,
@@ -207,8 +215,9 @@ public class ServicesJobsTests : IDisposable
 		int gold = Gold;
 		Run("tap MainMenu FacebookPressed");
 		Until(() => Gold == gold + 3000);
-		Assert.Equal("standin-user", AnonymousIdentifierManager.AnonymousIdentifier);
-		Assert.Contains("standin-user", sessions.Values);
+		string me = FB.UserId;
+		Assert.Equal(me, AnonymousIdentifierManager.AnonymousIdentifier);
+		Assert.Contains(me, sessions.Values);
 		Assert.True(FB.IsLoggedIn && FacebookLoginManager.Instance.HasEverConnected);
 		Assert.Contains("Application.OpenURL", Run("tap MainMenu FacebookPressed"));
 
@@ -216,10 +225,10 @@ public class ServicesJobsTests : IDisposable
 		Until(() => Shows("[Settings]"));
 		Run("wait 12");
 		Run("slide FacebookToggle/Slider 0");
-		Until(() => !FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier != "standin-user");
+		Until(() => !FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier != me);
 		Until(() => sessions.ContainsValue(AnonymousIdentifierManager.AnonymousIdentifier) && !AnonymousIdentifierManager.AnonymousIdentifierIsProvisional);
 		Run("slide FacebookToggle/Slider 1");
-		Until(() => FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier == "standin-user");
+		Until(() => FB.IsLoggedIn && AnonymousIdentifierManager.AnonymousIdentifier == me);
 		Run("tap Settings BackPressed");
 		Until(() => Shows("[MainMenu]") && !Shows("[Settings]"));
 		Run("wait 5");

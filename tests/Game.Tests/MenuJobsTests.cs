@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using StubServer;
 using UnityEngine;
 using Xunit;
 
@@ -9,36 +8,28 @@ using Xunit;
 public class MenuJobsTests : IDisposable
 {
 	HostInput m_Host;
-	GameServer m_Server;
 	readonly StringBuilder m_Log = new StringBuilder();
 
-	// A launch on a new save folder, online against the stand-in server or offline (a closed loopback port).
-	void Start(bool online)
+	// A launch on a new save folder, offline (a closed loopback port).
+	void Start()
 	{
 		string dir = World.Fresh();
 		FB.Logout();
-		if (online)
-		{
-			m_Server = new GameServer(AppContext.BaseDirectory, 0);
-			m_Server.Start();
-		}
-		Environment.SetEnvironmentVariable("GAME_SERVER", online ? m_Server.Address : "127.0.0.1:1");
+		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");
 		m_Host = new HostInput(dir);
 		Run("boot");
 	}
 
-	// Up to the main menu; online, until the server's store data have been handed to the store and purchase managers.
-	void Boot(bool online = false)
+	// Up to the main menu, with the store's data ready.
+	void Boot()
 	{
-		Start(online);
+		Start();
 		Until("[MainMenu]");
-		if (online) Until("GetCachedStoreData returned", 900);
 		WaitFor(() => StoreFrontManager.StoreFrontsReady, 900);
 	}
 
 	public void Dispose()
 	{
-		m_Server?.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
 		FB.Logout();
 	}
@@ -108,7 +99,7 @@ public class MenuJobsTests : IDisposable
 	[Fact]
 	public void BootLoadsTheGameSceneAndShowsTheMainMenu()
 	{
-		Start(false);
+		Start();
 		Run("wait 1");
 		Assert.Equal("preload", Application.loadedLevelName);
 		Assert.Contains("LoadingLabel=" + Text(LocalisationEnum.Loading), HostInput.Screen());

@@ -17,7 +17,7 @@ public static class Scenes
 	public static readonly Dictionary<UIProgressBar, EventDelegate> OnChange = new Dictionary<UIProgressBar, EventDelegate>();
 	// Run-time state the game keeps in static fields besides its objects and callbacks, cleared by a restart.
 	static readonly string[] s_State = { "Primary", "m_StoreFrontsReady", "m_StoreFronts", "m_WaterfallData", "<Initialized>k__BackingField", "m_SelnoRel",
-		"m_BodyUnlocks", "m_WheelUnlocks", "m_RearUnlocks", "m_AccessoryUnlocks" };
+		"m_BodyUnlocks", "m_WheelUnlocks", "m_RearUnlocks", "m_AccessoryUnlocks", "_initialised", "m_IgnoreNextResume", "_isInit" };
 
 	public static void Register()
 	{
@@ -49,9 +49,10 @@ public static class Scenes
 		foreach (Type t in typeof(PlayerLoop).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!t.ContainsGenericParameters && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
-		// A new process starts with receipt verification on and no asset bundles loaded.
+		// A new process starts with receipt verification on, no asset bundles loaded and no Facebook login.
 		GooglePlayInAppPurchasePlatform.UseVerification = IOSInAppPurchasePlatform.UseVerification = true;
 		AssetBundles.AssetBundleManager.ClearAll();
+		FB.Logout();
 	}
 
 	static void Build(string name)

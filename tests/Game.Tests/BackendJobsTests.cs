@@ -251,7 +251,6 @@ public class BackendJobsTests
 		{
 			foreach (float distance in new[] { 99.5f, 1234.6f })
 			{
-				FB.Logout();
 				GameController game = Boot();
 				World.Make<LocalisationManager>("LocalisationManager");
 				Assert.True(World.RunUntil(() => game.HasInternet));
@@ -271,7 +270,6 @@ public class BackendJobsTests
 			LeaderboardItem me = rows().Single(r => ((GameObject)World.Field(r, "m_PlayerHighlight")).activeSelf);
 			Assert.Equal("1234", score(me));
 			Assert.Contains(rows(), r => score(r) == "99");
-			FB.Logout();
 		}
 	}
 

@@ -14,7 +14,6 @@ public class MenuJobsTests : IDisposable
 	void Start()
 	{
 		string dir = World.Fresh();
-		FB.Logout();
 		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");
 		m_Host = new HostInput(dir);
 		Run("boot");
@@ -31,7 +30,6 @@ public class MenuJobsTests : IDisposable
 	public void Dispose()
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		FB.Logout();
 	}
 
 	string Run(string line)

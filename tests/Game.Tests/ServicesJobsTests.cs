@@ -25,7 +25,6 @@ public class ServicesJobsTests : IDisposable
 		m_Server?.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		FB.Logout();
 	}
 
 

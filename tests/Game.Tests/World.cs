@@ -59,7 +59,6 @@ static class World
 				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 		object agent = Supersonic.Agent;
 		foreach (FieldInfo f in agent.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) f.SetValue(agent, false);
-		((List<Action>)typeof(SdkLater).GetField("s_Queue", statics).GetValue(null)).Clear();
 		((HashSet<string>)typeof(FFChartboostPlugin).GetField("s_Cached", statics).GetValue(null)).Clear();
 		FlurryAndroid.Events.Clear();
 		GoogleAnalyticsV3.Hits.Clear();

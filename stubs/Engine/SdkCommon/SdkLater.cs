@@ -1,4 +1,4 @@
-// Stand-in helper shared by the SDK stand-ins (no vendor code): runs their answers on a later frame, as native SDKs answer asynchronously, and shows their full-screen ads, which pause the app while open.
+// Stand-in helper shared by the SDK stand-ins (no vendor code): runs their answers on a later frame, as native SDKs answer asynchronously (answers pending when the runner object goes, as at a restart, go with it), and shows their full-screen ads, which pause the app while open.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -9,7 +9,7 @@ using UnityEngine;
 internal class SdkLater : MonoBehaviour
 {
 	static SdkLater s_Runner;
-	static List<Action> s_Queue = new List<Action>();
+	readonly List<Action> m_Queue = new List<Action>();
 
 	internal static void Run(Action action)
 	{
@@ -19,7 +19,7 @@ internal class SdkLater : MonoBehaviour
 			DontDestroyOnLoad(go);
 			s_Runner = go.AddComponent<SdkLater>();
 		}
-		s_Queue.Add(action);
+		s_Runner.m_Queue.Add(action);
 	}
 
 	// A full-screen ad: on a later frame it opens (open runs) and the app pauses; on the frame after it closes (close runs) and the app resumes.
@@ -39,8 +39,8 @@ internal class SdkLater : MonoBehaviour
 
 	void Update()
 	{
-		Action[] now = s_Queue.ToArray();
-		s_Queue.Clear();
+		Action[] now = m_Queue.ToArray();
+		m_Queue.Clear();
 		foreach (Action action in now)
 		{
 			try { action(); }

@@ -127,10 +127,8 @@ public static class RunScene
 		if (Get(gameOver, "m_DoubleCoinsButton") == null) Scenes.Set(gameOver, "m_DoubleCoinsButton", Add<BoxCollider>("DoubleCoins", gameOver.transform).gameObject.AddComponent<UIWidget>());
 		if (Get(hud, "m_Knocker") != null) return;
 		GameObject k = Go("Knocker", hud.transform);
-		k.AddComponent<Animation>().clip = new AnimationClip();
-		KnockCallbacks knock = k.AddComponent<KnockCallbacks>();
-		Animation mouth = Add<Animation>("Mouth", k.transform);
-		mouth.clip = new AnimationClip();
+		KnockCallbacks knock = Scenes.Knocker(k);
+		Animation mouth = Scenes.Anim(Go("Mouth", k.transform));
 		Scenes.Set(knock, "_knockSound", Cue(k), "_introSpeak", Cue(k), "_introSpeakHugoline", Cue(k), "_knockMaterial", new Material(),
 			"m_ExitTween", Add<TweenPosition>("Exit", k.transform), "_mouthAnimation", mouth);
 		Scenes.Set(hud, "m_Knocker", knock);
@@ -256,7 +254,7 @@ public static class RunScene
 		Func<string, bool, CharacterAnimation> rig = (name, body) =>
 		{
 			GameObject r = Go(name, prefab.transform);
-			r.AddComponent<Animation>().clip = new AnimationClip { length = 1.5f };
+			Scenes.Anim(r, 1.5f);
 			return CharacterAnimation.Create(r, body ? new List<GameObject> { Go("HeadSlot", r.transform) } : none,
 				body ? new List<GameObject> { Go("Helmet", r.transform) } : none, none, none, none);
 		};

@@ -225,7 +225,7 @@ public static class Scenes
 	}
 
 	// A knock animation object: the script plays the Animation on its own object.
-	static KnockCallbacks Knocker(GameObject g)
+	internal static KnockCallbacks Knocker(GameObject g)
 	{
 		Anim(g);
 		return (KnockCallbacks)Add(g, typeof(KnockCallbacks));

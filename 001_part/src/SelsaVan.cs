@@ -691,7 +691,9 @@ public class SelsaVan : MonoBehaviour {
 						{
 							if (GUILayout.Button(m_CustomFunctions[m_tCount].m_DisplayName,GUILayout.Width(lButtonWidth),GUILayout.Height(32)))
 							{
+								int lCount = m_tCount;
 								m_CustomFunctions[m_tCount].m_Callback();
+								m_tCount = lCount;
 							}
 						}
 					}
@@ -713,7 +715,9 @@ public class SelsaVan : MonoBehaviour {
 							if (m_tNoData != m_CustomToggles[m_tCount].m_State)
 							{
 								m_CustomToggles[m_tCount].m_State = m_tNoData;
+								int lCount = m_tCount;
 								m_CustomToggles[m_tCount].m_Callback(m_CustomToggles[m_tCount].m_State);
+								m_tCount = lCount;
 							}
 						}
 					}
@@ -1191,8 +1195,10 @@ public class SelsaVan : MonoBehaviour {
 		
 		m_fpsCurrentString="";
 		m_fpsMinString="";
+		m_fpsMaxString="";
 		m_fpsAverageString="";
 		m_MinFPS = 100;
+		m_MaxFPS = 0;
 		m_Timeleft = 0;
 		m_Frames = 0;
 		m_FPSTotal = 0;
@@ -1489,7 +1495,7 @@ public class SelsaVan : MonoBehaviour {
 	
 	protected void _EndTimer (int lTimerIndex)
 	{
-		if (lTimerIndex<m_CodeTimer.Count)
+		if (m_CodeTimer != null && lTimerIndex<m_CodeTimer.Count)
 		{
 			if (m_CodeTimer[lTimerIndex].m_TimerStarted)
 			{
@@ -1543,7 +1549,7 @@ public class SelsaVan : MonoBehaviour {
 	
 	protected void _RemoveFunction (int lIndex)
 	{
-		if (lIndex<m_CustomFunctions.Count)
+		if (m_CustomFunctions != null && lIndex<m_CustomFunctions.Count)
 		{
 			m_CustomFunctions[lIndex].m_DisplayName = "";
 			m_CustomFunctions[lIndex].m_Callback = null;
@@ -1581,7 +1587,7 @@ public class SelsaVan : MonoBehaviour {
 	
 	protected void _RemoveToggle (int lIndex)
 	{
-		if (lIndex<m_CustomToggles.Count)
+		if (m_CustomToggles != null && lIndex<m_CustomToggles.Count)
 		{
 			m_CustomToggles[lIndex].m_DisplayName = "";
 			m_CustomToggles[lIndex].m_Callback = null;
@@ -1610,6 +1616,10 @@ public class SelsaVan : MonoBehaviour {
 		}
 		if (lIndex != -1 && lIndex<m_CustomVariables.Count)
 		{
+			if (m_CustomVariables[lIndex].m_DisplayName == lText)
+			{
+				lValue = m_CustomVariables[lIndex].m_Value;
+			}
 			m_CustomVariables[lIndex].m_DisplayName = lText;
 			m_CustomVariables[lIndex].m_Min = lMin;
 			m_CustomVariables[lIndex].m_Max = lMax;

@@ -36,6 +36,7 @@ public class AlertableListItem : SelectableListItem
 			m_NameLabel.color = m_DisabledColour;
 		}
 		m_HeaderSprite.SetActive(false);
+		SetSelectable(true);
 		// A locked item never shows the alert, whatever lAlert says.
 		SetAlert(!lLocked && lAlert);		
 	}

@@ -37,8 +37,10 @@ public class AnonymousIdentifierManager
         // 30 random bytes encode to exactly 40 Base64 characters with no padding. The result is
         // marked provisional until it is confirmed.
         byte[] array = new byte[30];
-        RNGCryptoServiceProvider rngcryptoServiceProvider = new RNGCryptoServiceProvider();
-        rngcryptoServiceProvider.GetBytes(array);
+        using (RNGCryptoServiceProvider rngcryptoServiceProvider = new RNGCryptoServiceProvider())
+        {
+            rngcryptoServiceProvider.GetBytes(array);
+        }
         AnonymousIdentifierManager._anonymousIdentifier = Convert.ToBase64String(array);
         PlayerPrefs.SetString("AnonymousIdentifier", AnonymousIdentifierManager._anonymousIdentifier);
         PlayerPrefs.SetString("AnonymousIdentifierIsProvisional", "true");

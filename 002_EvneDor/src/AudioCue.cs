@@ -77,9 +77,10 @@ public class AudioCue : ScriptableObject
 			{
 				for (int j = 0; j < m_Samples.Length; j++)
 				{
-					// Only sources playing one of this cue's direct clips are stopped; clips
-					// chosen per language do not match m_File.
-					if (m_AudioSourceGroup.m_Sources[i].clip == m_Samples[j].m_File)
+					// Sources playing one of this cue's direct clips, or the clip chosen
+					// for the current language, are stopped.
+					if (m_AudioSourceGroup.m_Sources[i].clip == m_Samples[j].m_File
+						|| (m_Samples[j].m_File == null && m_AudioSourceGroup.m_Sources[i].clip == m_Samples[j].GetLang(GameController.CurrentLocale)))
 					{
 						m_AudioSourceGroup.m_Sources[i].Stop();
 					}
@@ -115,7 +116,10 @@ public class AudioCue : ScriptableObject
 
 		m_AudioSourceGroup.m_Sources[sourceIndex].Play();
 
-		_isPlaying = true;
+		if (loop)
+		{
+			_isPlaying = true;
+		}
 
 		return clip.length;
 	}

@@ -245,9 +245,9 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 	
 	public void PauseAudio()
 	{
-		// Replaces the earlier list, so a second pause without a resume loses the sources paused
+		// Keeps the earlier list, so a second pause without a resume adds to the sources paused
 		// before.
-		m_PausedAudioSources = new List<AudioSource>();
+		if(m_PausedAudioSources == null) m_PausedAudioSources = new List<AudioSource>();
 
 		if(m_MusicSourceOne.isPlaying)
 		{

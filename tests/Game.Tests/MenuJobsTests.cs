@@ -128,6 +128,11 @@ public class MenuJobsTests : IDisposable
 		Assert.Empty(Sources("Menu"));
 		Run("gui \"Resume Music\"");
 		Assert.Same(music, Sources("Menu").Single());
+		// A second pause before the resume keeps the music paused by the first.
+		Run("gui \"Pause Music\"");
+		Run("gui \"Pause Music\"");
+		Run("gui \"Resume Music\"");
+		Assert.Same(music, Sources("Menu").Single());
 	}
 
 	// J23-J25: an upgrade's next level, a utility and the Mystery Box are bought with gold, a short balance buys nothing;

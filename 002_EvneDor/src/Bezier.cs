@@ -162,7 +162,7 @@ public class Bezier
 		{
 			if (t < 0)
 			{
-				Vector3 delta = p_p1-p_p0;
+				Vector3 delta = TangentNormalized(0);
 				float dis = p_length * t;
 				return p_p0 + delta * dis;
 			}
@@ -413,9 +413,9 @@ public class Bezier
 			Vector3 offset = Vector3.up * 0.25f;
 			Gizmos.DrawLine(p_p0 + offset, p_p3 + offset);
 
-			for (int i = 1; i < p_arcTable.Length; i++)
+			for (int i = 1; i < numArcPoints; i++)
 			{
-				Vector3 first = Interpolate(p_arcTable[i]);
+				Vector3 first = Interpolate(i / (numArcPoints - 1f));
 				Gizmos.DrawWireCube(first, Vector3.one * 0.3f);
 			}
 		}

@@ -28,7 +28,8 @@ public class EngineJobsTests
 		Assert.All(results, l => Assert.StartsWith("Passed", l));
 	}
 
-	// J56: a traveller moves along a Bezier curve by arc length and hands back what runs past its end.
+	// J56: a traveller moves along a Bezier curve by arc length and hands back what runs past its end; before its start it
+	// runs on along the start's direction.
 	[Fact]
 	public void BezierTravellerAdvancesAlongTheCurve()
 	{
@@ -37,5 +38,6 @@ public class EngineJobsTests
 		traveller.Advance(10f);
 		Assert.InRange(traveller.position.z, 9.5f, 10.5f);
 		Assert.Equal(80f, traveller.Advance(100f), 1);
+		Assert.InRange(new BezierTraveler(curve, -3f).position.z, -3.05f, -2.95f);
 	}
 }

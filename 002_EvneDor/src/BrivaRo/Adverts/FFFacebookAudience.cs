@@ -144,7 +144,7 @@ namespace BrivaRo.Adverts
 				// For example, after a failed load both flags are false, so this call sets
 				// m_RequestActive and loads, and it returns false until InterstitialAdDidLoad
 				// fires.
-				if(!m_InterstitialLoaded && !m_RequestActive)
+				if(m_InterstitialAd != null && !m_InterstitialLoaded && !m_RequestActive)
 				{
 					m_RequestActive = true;
 					m_InterstitialAd.LoadAd();

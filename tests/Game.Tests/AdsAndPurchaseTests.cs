@@ -54,15 +54,15 @@ public class AdsAndPurchaseTests : IDisposable
 			&& m_Ads.GetSector(MiderelAdverts.AdSector.SAVE_ME) != null && (!online || Available(MiderelAdverts.AdSector.SAVE_ME)));
 	}
 
-	// The shipped plan with the interstitial sector's settings edited, cached as the server's current version, so the server's reply keeps it.
-	static Action<User> Plan(Action<AdPriority.AdSectorMetaData> edit)
+	// The shipped plan with one sector's settings (the interstitial's by default) edited, cached as the server's current version, so the server's reply keeps it.
+	static Action<User> Plan(Action<AdPriority.AdSectorMetaData> edit, string sector = "GeneralInterstitial")
 	{
 		return user =>
 		{
 			var seed = (Dictionary<string, object>)EvneDor.MiniJSON.Json.Deserialize(Resources.Load<TextAsset>("PreCache/Unity5/PreCachedAdverts").text);
 			var plan = new AdPriority.GetAdPriorityResponse();
 			plan.Deserialise((Dictionary<string, object>)EvneDor.MiniJSON.Json.Deserialize((string)seed["GooglePlay"]));
-			edit(plan.Sectors.First(s => s.Name == "GeneralInterstitial").metaData);
+			edit(plan.Sectors.First(s => s.Name == sector).metaData);
 			user.SetSetting("CachedAdvertPriorityList", plan.Serialise());
 			user.SetSetting("CachedAdvertPriorityListVersion", plan.DataVersion);
 		};
@@ -104,22 +104,23 @@ public class AdsAndPurchaseTests : IDisposable
 		RunUntil(() => m_User.CurrentGold == gold + 140, 30);
 	}
 
-	// The daily cap counts shows; a new day, seen when the plan is loaded again on resume, clears the count.
+	// The daily cap counts shows; a new day, seen when the plan is loaded again on resume, clears the count, also for
+	// a sector after the first in the plan (SaveMe).
 	[Fact]
 	public void DailyCapStopsTheSectorUntilTheNextDay()
 	{
-		Build(first: Plan(m => { m.impressionsCooldown = 0; m.impressionsCap = 2; }));
+		Build(first: Plan(m => m.impressionsCap = 2, "SaveMe"));
 		for (int i = 0; i < 2; i++)
 		{
-			RunUntil(() => Available(MiderelAdverts.AdSector.INTERSTITIAL));
-			Show(MiderelAdverts.AdSector.INTERSTITIAL);
+			RunUntil(() => Available(MiderelAdverts.AdSector.SAVE_ME));
+			Show(MiderelAdverts.AdSector.SAVE_ME);
 		}
 		PlayerLoop.Run(5);
-		Assert.False(Available(MiderelAdverts.AdSector.INTERSTITIAL));
+		Assert.False(Available(MiderelAdverts.AdSector.SAVE_ME));
 		m_User.SetSetting("FuzzyAds_LastInit", DateTime.Now.AddDays(-1).DayOfYear);
 		PlayerLoop.SendApplicationPause(false);
 		PlayerLoop.SendApplicationPause(false);
-		RunUntil(() => Available(MiderelAdverts.AdSector.INTERSTITIAL));
+		RunUntil(() => Available(MiderelAdverts.AdSector.SAVE_ME));
 	}
 
 	// The grace period keeps a sector closed for its hours after the first start.

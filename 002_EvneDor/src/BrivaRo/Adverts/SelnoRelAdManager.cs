@@ -433,9 +433,6 @@ namespace BrivaRo.Adverts
 					m_Sectors.Add (lPriorityResponse.Sectors [i].Name.ToLower (), lSector);
 
 					DebugLog ("Created Sector '" + lSector.sectorName + "' of type '" + (FFAdSector.AdType)Enum.Parse (typeof(FFAdSector.AdType), lPriorityResponse.Sectors [i].metaData.sectorType) + "' and provider count '" + m_Providers.Count + "'");
-					// Runs once per created sector, and only after at least one sector exists. It
-					// does nothing when no sector is created.
-					_ResetTimeBasedData ();
 					if (m_LogMode == LoggingMode.Verbose) {
 						string lLog = string.Empty;
 						for (int j = 0; j < lPriorityResponse.Sectors [i]._providers.Length; j++) {
@@ -443,6 +440,11 @@ namespace BrivaRo.Adverts
 						}
 						DebugLog ("Created sector for: " + lPriorityResponse.Sectors [i].Name + " with providers: \n" + lLog + "\nActive plugin count: " + m_Providers.Count);
 					}
+				}
+				// Runs once after all sectors are created, and only when at least one sector
+				// exists. It does nothing when no sector is created.
+				if (m_Sectors.Count > 0) {
+					_ResetTimeBasedData ();
 				}
 			}
 		}
@@ -531,8 +533,14 @@ namespace BrivaRo.Adverts
 			if (lSector != null && lSector.isReady()) {
                 // The wrapper clears m_ActiveCallback before running the caller's callback. The
                 // cooldown starts when the advert reports back, not when it is shown.
+                bool lResolved = false;
                 m_ActiveCallback = delegate(AdvertDisplayResult result)
                 {
+                    if (lResolved)
+                    {
+                        return;
+                    }
+                    lResolved = true;
                     DebugLog("m_ActiveCallback has been called, nulling m_ActiveCallback to ensure fallback not used.");
                     m_ActiveCallback = null;
                     if (callback != null)

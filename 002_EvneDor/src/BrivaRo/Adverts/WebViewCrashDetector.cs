@@ -31,6 +31,8 @@ namespace BrivaRo.Adverts
 
 		private int _localTriggerIndex = -1;
 
+		private bool _checkPending = false;
+
 		public void Start()
 		{
 			DontDestroyOnLoad(gameObject);
@@ -122,6 +124,8 @@ namespace BrivaRo.Adverts
 				User.Instance.SetSetting (LOCAL_TRIGGER_INDEX_KEY, _localTriggerIndex);
 
 				User.Instance.SetSetting (CHECK_FLAG_KEY, true);
+
+				_checkPending = true;
 			}
 		}
 
@@ -130,10 +134,10 @@ namespace BrivaRo.Adverts
 		//ad prefabs that are to be checked for integrity
 		public void beginCheck()
 		{
-			// The guard runs after setCheckFlag has raised the local index to the server index, so
-			// with that order this check never starts.
-			if(_localTriggerIndex < _serverTriggerIndex && !_isDisabledByServer)
+			// The check starts only when setCheckFlag has set the flag for this ad.
+			if(_checkPending && !_isDisabledByServer)
 			{
+				_checkPending = false;
 				StartCoroutine (delayedFlagCheck ());
 			}
 		}

@@ -46,7 +46,10 @@ public class CharacterSelect : PurchaseMenuBase<CharacterSelect>
     {
         StopCoroutine( "_IntialDisplay" );
         StopCoroutine( "_DelayedInit" );
-        CharacterOverlayController.Instance.Deactivate();
+        if( CharacterOverlayController.Instance != null )
+        {
+            CharacterOverlayController.Instance.Deactivate();
+        }
 
         if( m_Selected != null && m_Selected.Data != null )
         {
@@ -215,8 +218,6 @@ public class CharacterSelect : PurchaseMenuBase<CharacterSelect>
                        } );
                }
            } );
-
-        SingletonMonoBehaviour<AudioManager>.Instance.PlayCue( AudioCueName.menu_select );
     }
 
     /// <summary>

@@ -20,12 +20,6 @@ public class ConnectivityMonitor : SingletonMonoBehaviour<ConnectivityMonitor>
 	public delegate void ConnectivityStatusChangeDelegate (BasicSelnoRelter selnoRelter);
 	public delegate void AttemptSessionReauthenticationDelegate (AuthenticatedSelnoRelter selnoRelter, Action<bool> sessionReauthenticationComplete);
 
-	/// <summary>
-	/// Requests held while a reauthentication is in flight; null means none is running, so further
-	/// session errors join this list instead of starting a second sign-in.
-	/// </summary>
-	private List<EvneDor.SelnoRelRequest> m_RequestsToBeSentAfterSessionResolution;
-	
 	public class SelnoRelterLink
 	{
 		public float LastPollTime = 0;
@@ -44,6 +38,12 @@ public class ConnectivityMonitor : SingletonMonoBehaviour<ConnectivityMonitor>
 		public event ConnectivityStatusChangeDelegate OnConnectionDown;
 		
 		public AttemptSessionReauthenticationDelegate OnSessionRequiresReauthentication;
+
+		/// <summary>
+		/// Requests held while this link's reauthentication is in flight; null means none is running,
+		/// so further session errors on this link join this list instead of starting a second sign-in.
+		/// </summary>
+		internal List<SelnoRelRequest> RequestsToBeSentAfterSessionResolution;
 		
 		public bool CurrentlyOnline {	get { return _CurrentlyOnline ?? false; } }
 		public bool SupportsRibbit { get { return _SupportsRibbit; } }
@@ -275,6 +275,8 @@ public class ConnectivityMonitor : SingletonMonoBehaviour<ConnectivityMonitor>
 			};
 		} else {
 			SelsaVan.LogWarning( "[Connectivity] Non-ribbit clusters are not currently supported - skipping SelnoRelter" );
+			if(HasInternetCallback != null)
+				HasInternetCallback(false);
 		}
 	}
 		
@@ -301,21 +303,21 @@ public class ConnectivityMonitor : SingletonMonoBehaviour<ConnectivityMonitor>
 
 		if(link.OnSessionRequiresReauthentication != null)
 		{
-			if(m_RequestsToBeSentAfterSessionResolution != null)
+			if(link.RequestsToBeSentAfterSessionResolution != null)
 			{
-				m_RequestsToBeSentAfterSessionResolution.AddRange(requests);
+				link.RequestsToBeSentAfterSessionResolution.AddRange(requests);
 			}
 			else
 			{
-				m_RequestsToBeSentAfterSessionResolution = new List<SelnoRelRequest>();
-				m_RequestsToBeSentAfterSessionResolution.AddRange(requests);
+				link.RequestsToBeSentAfterSessionResolution = new List<SelnoRelRequest>();
+				link.RequestsToBeSentAfterSessionResolution.AddRange(requests);
 				
 				link.OnSessionRequiresReauthentication(
 					afn,(bool success)=>{
 						
 						if(success)
 						{
-							link.SelnoRelter.Send( m_RequestsToBeSentAfterSessionResolution.ToArray(), new BasicSelnoRelter.Options() );
+							link.SelnoRelter.Send( link.RequestsToBeSentAfterSessionResolution.ToArray(), new BasicSelnoRelter.Options() );
 						}
 						else
 						{
@@ -325,7 +327,7 @@ public class ConnectivityMonitor : SingletonMonoBehaviour<ConnectivityMonitor>
 						
 						// Cleared in both outcomes so the next session error starts a new
 						// reauthentication.
-						m_RequestsToBeSentAfterSessionResolution = null;
+						link.RequestsToBeSentAfterSessionResolution = null;
 					});
 			}
 			

@@ -85,9 +85,9 @@ public class Credits : FadeableMenu<Credits> {
 		}
 		else
 		{
-			// This branch omits the start-offset term added on the first build, so later runs
-			// scroll a shorter distance.
-			m_DeltaToMove = NGUIMath.CalculateRelativeWidgetBounds(m_MainTable.transform).size.y;
+			// This branch adds the same start-offset term as the first build, so later runs
+			// scroll the same distance.
+			m_DeltaToMove = NGUIMath.CalculateRelativeWidgetBounds(m_MainTable.transform).size.y + Mathf.Abs(m_InitPos.y) * 2;
 			m_Initialized = true;
 			m_ScrollingTransform.localPosition = m_InitPos;
 		}

@@ -91,10 +91,10 @@ public class DeathSceneController: SingletonMonoBehaviour<DeathSceneController>
 				m_wallHitSounds.Play(false, false, LanguageEnum.en);
 			}
 
-			// One second after the talking ends, the fade to End begins. Nothing guards against
-			// End being triggered again by Skipped.
-			if(CrossedTime(prev, p_time, p_knockDelay - 0.666f + p_talkLength + 1f)) // end talking
+			// One second after the talking ends, the fade to End begins, unless Skipped already began it.
+			if(!m_EndBegun && CrossedTime(prev, p_time, p_knockDelay - 0.666f + p_talkLength + 1f)) // end talking
 			{					
+				m_EndBegun = true;
 				UIController.Instance.TriggerFadeIn(new System.Action(End), true);
 			}
 		}
@@ -124,6 +124,7 @@ public class DeathSceneController: SingletonMonoBehaviour<DeathSceneController>
 		GameObject.Destroy(p_mouthStill);
 		GameObject.Destroy(p_deathAnimation);
 		p_time = 0.0f;
+		m_EndBegun = false;
 		
 		// END OF SCENE: Cleanup ==========================================
 		m_GameObject.SetActive (false);

@@ -32,14 +32,14 @@ namespace EvneDor.Facebook.Friends
 
         /// <summary>
         /// Own fields are read before the base class reads its members; Identifiers is read as a
-        /// list, turned into an array and passed to EvneDorTools.ConvertArray.
+        /// list, turned into an array (null when missing) and passed to EvneDorTools.ConvertArray.
         /// </summary>
         public override void Deserialise(Dictionary<string, object> json)
         {
             this.UserId =  SafeDeserialisation.GetValueOrDefault<string>(json, "UserId" );
             this.FullName =  SafeDeserialisation.GetValueOrDefault<string>(json, "FullName" );
             this.HasThisApp =  SafeDeserialisation.GetValueOrDefault<bool>(json, "HasThisApp" );
-            this.Identifiers = EvneDorTools.ConvertArray<IdentifierMapping>( SafeDeserialisation.GetValueOrDefault<List<object>>(json,"Identifiers").ToArray() );
+            this.Identifiers = EvneDorTools.ConvertArray<IdentifierMapping>( SafeDeserialisation.SafelyToArray<object>( SafeDeserialisation.GetValueOrDefault<List<object>>(json,"Identifiers") ) );
             
             base.Deserialise(json);
         }

@@ -73,9 +73,12 @@ public class FFAdColony : MonoBehaviour, IAdProvider
 		}
 		else
 		{
-			// When not ready this goes through triggerCallback, which ignores the caller's
-			// callback and only fires a callback stored earlier.
-			triggerCallback( FFAdverts.AdDisplayResult.NotReady );
+			// When not ready the caller's callback is told directly; any callback stored
+			// earlier is left untouched.
+			if( callback != null )
+			{
+				callback( FFAdverts.AdDisplayResult.NotReady );
+			}
 		}
 	}
 	

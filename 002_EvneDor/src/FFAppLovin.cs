@@ -134,6 +134,7 @@ public class FFAppLovin : MonoBehaviour, IAdProvider
         else if( ev.Contains( INTERSTITIAL_FAILED ) ) 
         {
             _hasInterstitial = false;
+            AppLovin.PreloadInterstitial();
         }
         else if( ev.Contains( REWARDED_INTERSTITIAL_LOADED ) )
         {
@@ -142,6 +143,7 @@ public class FFAppLovin : MonoBehaviour, IAdProvider
         else if( ev.Contains( REWARDED_INTERSTITIAL_FAILED) )
         {
             _hasVideo = false;
+            AppLovin.LoadRewardedInterstitial();
         }
         else if( ev.Contains( INTERSTITIAL_DISPLAYED )  )
         {
@@ -162,8 +164,8 @@ public class FFAppLovin : MonoBehaviour, IAdProvider
         }
         else if( ev.Contains( INTERSTITIAL_CLOSED ) ) 
         {
-            // A new ad is only requested on close, so the next one starts loading after this one
-            // is dismissed.
+            // A new ad is requested on close or on a failed load, so the next one starts loading
+            // after this one is dismissed.
             AppLovin.PreloadInterstitial();
         }
         else if( ev.Contains( REWARDED_INTERSTITIAL_CLOSED ) )

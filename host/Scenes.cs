@@ -71,7 +71,7 @@ public static class Scenes
 		SelsaVan console = Go("Services", null, typeof(SelsaVan), typeof(LocalisationManager)).GetComponent<SelsaVan>();
 		GameObject ctrl = Go("Controllers", null, typeof(User), typeof(AudioManager), typeof(FFBundleManager));
 		// The bundle host (a serialized URL in the real scene): the stand-in server, which serves its Data/Android/ files.
-		Set(ctrl.GetComponent<FFBundleManager>(), "m_DevUrl", "http://" + Network.NetworkInitialiser.SeedAddresses[0] + "/");
+		Set(ctrl.GetComponent<FFBundleManager>(), "m_LiveUrl", "http://" + Network.NetworkInitialiser.SeedAddresses[0] + "/");
 		ctrl.SetActive(false);
 		Cues(ctrl.GetComponent<AudioManager>());
 		PreloadSceneController p = Make<PreloadSceneController>("Preloader", null);

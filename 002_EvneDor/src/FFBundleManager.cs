@@ -59,7 +59,7 @@ public class FFBundleManager : SingletonMonoBehaviour<FFBundleManager>
     {
         get
         {
-            return m_DevUrl;
+            return Debug.isDebugBuild ? m_DevUrl : m_LiveUrl;
         }
     }
 

@@ -7,6 +7,9 @@ namespace UnityEngine
 
 	public static class Debug
 	{
+		// The host runs the game as a release player, not a development build.
+		public static bool isDebugBuild { get { return false; } }
+
 		public static void Log(object message) { Write(message, "", LogType.Log); }
 		public static void LogWarning(object message) { Write(message, "", LogType.Warning); }
 		public static void LogError(object message) { Write(message, "", LogType.Error); }

@@ -143,12 +143,16 @@ public class FFDownloader
 
         using (var lPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            var lActivity = lPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
+            using (var lActivity = lPlayerClass.GetStatic<AndroidJavaObject>("currentActivity"))
             using (var lPluginClass = new AndroidJavaClass("com.brivaro.downloader.FFDownloader"))
             {
                 var lUseDownloadManager = lPluginClass.CallStatic<bool>("IsDownloadManagerAvailable", lActivity);
                 if (lUseDownloadManager)
                 {
+                    if (m_Downloader != null)
+                    {
+                        m_Downloader.Dispose();
+                    }
                     m_Downloader = new AndroidJavaObject("com.brivaro.downloader.FFDownloader", lActivity);
 
                     // "-1" means no earlier download is stored for this key and is passed to the

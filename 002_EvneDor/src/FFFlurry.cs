@@ -95,6 +95,7 @@ public class FFFlurry : object
                 // Marked unavailable before displaying so a second request cannot show the same ad
                 // while it is open.
                 _interstitialAvailable = false;
+                _videoErrorOccurred = false;
                 FlurryAndroid.displayAd(_interstitialSpace, FlurryAdSize.FULLSCREEN, REQUEST_TIMEOUT);
             }
             else if (type == FFAdSector.AdType.RewardedVideo)
@@ -132,6 +133,7 @@ public class FFFlurry : object
     {
         _videoErrorOccurred = true;
         _renderFailCount++;
+        OnAdReallyComplete(adSpace);
     }
 
     /// <summary>

@@ -159,7 +159,8 @@ public class AdsAndPurchaseTests : IDisposable
 	}
 
 	// The first ready provider in the plan's order shows the ad: with AdMob off Chartboost (whose result now arrives), then
-	// Facebook; with SuperSonic off Flurry's video; with none ready the caller gets Failed. An ad that never reports
+	// Facebook; with SuperSonic off Flurry's video, whose failed render gives Failed without stopping a later Flurry
+	// interstitial from completing; with none ready the caller gets Failed. An ad that never reports
 	// (the offer wall) fails three frames after the resume as it closes (once the earlier ads' resumes have settled).
 	[Fact]
 	public void FirstReadyProviderShowsAndResumeFallsBackToFailed()
@@ -177,6 +178,14 @@ public class AdsAndPurchaseTests : IDisposable
 		FFSuperSonic.Instance.setEnabled(false);
 		Show(MiderelAdverts.AdSector.SAVE_ME);
 		Assert.True(Shown("Flurry"));
+		RunUntil(() => Available(MiderelAdverts.AdSector.SAVE_ME));
+		m_Ads.DisplayAdvert(MiderelAdverts.AdSector.SAVE_ME, m_Results.Add);
+		FFFlurry.onRenderFailed("GeneralVideo");
+		Assert.Equal(AdvertDisplayResult.Failed, m_Results.Last());
+		PlayerLoop.Run(10);
+		FFFlurryAds.Instance.showAd(FFAdSector.AdType.Interstitial, m_Results.Add);
+		RunUntil(() => m_Results.Count == 5, 30);
+		Assert.Equal(AdvertDisplayResult.Complete, m_Results.Last());
 
 		FFFlurryAds.Instance.setEnabled(false);
 		m_Ads.DisplayAdvert(MiderelAdverts.AdSector.SAVE_ME, m_Results.Add);
@@ -189,6 +198,7 @@ public class AdsAndPurchaseTests : IDisposable
 		Assert.True(m_Ads.isTakeoverAdActive);
 		PlayerLoop.Run(1);
 		Assert.False(m_Ads.isTakeoverAdActive);
-		Assert.Equal(new[] { AdvertDisplayResult.Complete, AdvertDisplayResult.Complete, AdvertDisplayResult.Complete, AdvertDisplayResult.Failed, AdvertDisplayResult.Failed }, m_Results);
+		Assert.Equal(new[] { AdvertDisplayResult.Complete, AdvertDisplayResult.Complete, AdvertDisplayResult.Complete, AdvertDisplayResult.Failed,
+			AdvertDisplayResult.Complete, AdvertDisplayResult.Failed, AdvertDisplayResult.Failed }, m_Results);
 	}
 }

@@ -16,6 +16,9 @@ public class FFInMobi : MonoBehaviour, IAdProvider
 	private bool			_interstitialAvailable;
 	private bool			_videoAvailable;
 	
+	private bool			_interstitialFailed;
+	private bool			_videoFailed;
+	
 	/// <summary>
 	/// Holds the callback of the ad on screen; a later showAd replaces it, and dismissal clears it
 	/// after one call.
@@ -75,6 +78,18 @@ public class FFInMobi : MonoBehaviour, IAdProvider
 	{
         if (_isEnabled)
         {
+            // A failed load is asked for again the next time the placement is queried.
+            if (type == FFAdSector.AdType.INTERSTITIAL && _interstitialFailed)
+            {
+                _interstitialFailed = false;
+                InMobiAndroid.loadInterstitial(_interstitialId);
+            }
+            else if (type == FFAdSector.AdType.REWARDED_VIDEO && _videoFailed)
+            {
+                _videoFailed = false;
+                InMobiAndroid.loadInterstitial(_videoId);
+            }
+
             if (type == FFAdSector.AdType.INTERSTITIAL)
                 return _interstitialAvailable;
 
@@ -139,10 +154,12 @@ public class FFInMobi : MonoBehaviour, IAdProvider
 		if (adId.Equals(_interstitialId))
 		{
 			_interstitialAvailable = false;
+			_interstitialFailed = true;
 		}
 		else if (adId.Equals(_videoId))
 		{
 			_videoAvailable = false;
+			_videoFailed = true;
 		}
 	}
 

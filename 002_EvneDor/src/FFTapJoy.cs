@@ -152,6 +152,8 @@ public class FFTapJoy : MonoBehaviour, IAdProvider
     {
         Debug.Log("[Advert]TapPoints Update returned: " + amount + " can spend? " + _canSpendPoints);
 
+        _pointsRetryAttempts = 0;
+
         //Tapjoy logs an error if you try to spend with 0 points
         if (amount > 0 && _canSpendPoints)
         {

@@ -54,7 +54,7 @@ public class GameCam : SingletonMonoBehaviour<GameCam>
 			
 			// Shake fades linearly from full intensity to zero over its duration. _totalShakeTime
 			// starts at 1 to avoid dividing by zero before any Shake call.
-			float shakePercent = (_shakeTime / _totalShakeTime);
+			float shakePercent = _totalShakeTime > 0 ? (_shakeTime / _totalShakeTime) : 0;
 			float randX = UnityEngine.Random.Range(-_shakeIntensityX, _shakeIntensityX) * shakePercent;
 			float randY = UnityEngine.Random.Range(-_shakeIntensityY, _shakeIntensityY) * shakePercent;
 			_trans.position += _trans.right * randX + _trans.up * randY;

@@ -238,6 +238,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 	{
 		Time.timeScale = 1;
 		PlayerController.Instance.enabled = true;
+		Generator.Instance.enabled = true;
 	}
 	
 	public void EndRun()
@@ -316,8 +317,8 @@ public class GameController : SingletonMonoBehaviour<GameController>
 	
 	public void PauseRun()
 	{
-		// timeScale 0 freezes scaled-time work such as flying coins; Resume only turns the player
-		// back on.
+		// timeScale 0 freezes scaled-time work such as flying coins; Resume turns the player and
+		// generator back on.
 		Time.timeScale = 0;
 		PlayerController.Instance.enabled = false;
 		Generator.Instance.enabled = false;

@@ -842,7 +842,7 @@ public void GenerateScene(Scene scene)
 			// Random weight of total percentage
 			float random = UnityEngine.Random.Range (0f, search);
 
-			bool lIsAccepted = true;
+			bool lIsAccepted = false;
 			float offset = 0f;
 			foreach (Piece piece in group.m_pieces) {
 				offset += piece.m_weight;
@@ -856,7 +856,7 @@ public void GenerateScene(Scene scene)
 			// If ALL the pieces were denied, we need to push the last piece on. 
 			if (!lIsAccepted)
 			{
-				// Reached only when lIsAccepted is false, and it is true on every path.
+				// Reached only when no piece was accepted, such as when the draw equals the weight sum.
 				PushScenePiece(group.m_pieces[group.m_pieces.Length-1]);
 			}
 		}
@@ -872,9 +872,9 @@ public void GenerateScene(Scene scene)
 		// pushed again until the count is met.
 		while (countSelected < number) {	//Pass through the array
 				// The shuffle reorders the shared definition array in place. Because it uses
-				// Range(0, i), an element never stays in its own slot.
+				// Range(0, i + 1), an element may stay in its own slot.
 				for (int i = group.m_pieces.Length - 1; i > 0; i--) {
-						int rand = UnityEngine.Random.Range (0, i);
+						int rand = UnityEngine.Random.Range (0, i + 1);
 						Piece temp = group.m_pieces [i];
 						group.m_pieces [i] = group.m_pieces [rand];
 						group.m_pieces [rand] = temp;

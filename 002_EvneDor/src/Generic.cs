@@ -79,10 +79,10 @@ public class Generic
 	{
 		Transform lStartTransform 		= lStart.transform;
 		Transform lReplacementTransform = lReplacement.transform;
-		lStartTransform.name 			= lReplacementTransform.name;
-		lStartTransform.localPosition 	= lReplacementTransform.localPosition;
-		lStartTransform.localScale 		= lReplacementTransform.localScale;
-		lStartTransform.localRotation 	= lReplacementTransform.localRotation;
+		lReplacementTransform.name 			= lStartTransform.name;
+		lReplacementTransform.localPosition = lStartTransform.localPosition;
+		lReplacementTransform.localScale 	= lStartTransform.localScale;
+		lReplacementTransform.localRotation = lStartTransform.localRotation;
 		
 		//Move all children to the replacement
 		for (int i = lStartTransform.childCount - 1; i >= 0; i--)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -102,15 +103,15 @@ public class IosDataRecovery
             {
                 Debug.Log("Not enough lines, there was no data to read for unlocks.");
             }
-            // The stored text is parsed with the current culture and has no fallback. A missing
+            // The stored text is parsed with the invariant culture and has no fallback. A missing
             // key reads as 0.7, while the DataPack default is 0.75.
-            dataPack.MusicVolume = (float)double.Parse(PlayerPrefs.GetString("MusicVolume", "0.7"));
-            dataPack.SoundVolume = (float)double.Parse(PlayerPrefs.GetString("SoundVolume", "0.7"));
+            dataPack.MusicVolume = (float)double.Parse(PlayerPrefs.GetString("MusicVolume", "0.7"), CultureInfo.InvariantCulture);
+            dataPack.SoundVolume = (float)double.Parse(PlayerPrefs.GetString("SoundVolume", "0.7"), CultureInfo.InvariantCulture);
             dataPack.CurrentCharacter = PlayerPrefs.GetString("Character.all").Replace("character_", string.Empty);
-            dataPack.CurrentWheel = PlayerPrefs.GetString("Visual.wheel");
-            dataPack.CurrentAccessory = PlayerPrefs.GetString("Visual.accessory");
-            dataPack.CurrentBody = PlayerPrefs.GetString("Visual.body");
-            dataPack.CurrentRear = PlayerPrefs.GetString("Visual.rear");
+            dataPack.CurrentWheel = PlayerPrefs.GetString("Visual.wheel", dataPack.CurrentWheel);
+            dataPack.CurrentAccessory = PlayerPrefs.GetString("Visual.accessory", dataPack.CurrentAccessory);
+            dataPack.CurrentBody = PlayerPrefs.GetString("Visual.body", dataPack.CurrentBody);
+            dataPack.CurrentRear = PlayerPrefs.GetString("Visual.rear", dataPack.CurrentRear);
             XmlDocument xmlDocument = new XmlDocument();
             // Setting XmlResolver to null stops the loader from fetching external DTDs or entities
             // referenced by the file.
@@ -344,7 +345,7 @@ public class IosDataRecovery
         User.Instance.AddGold(lData.Gold);
         User.Instance.SetActiveCharacter(StoreFrontManager.GetCharacter(User.Instance.GetCharacterEnum(lData.CurrentCharacter)));
         // The DataPack defaults fill any trolley part whose PlayerPrefs key was missing. A missing
-        // key reads as an empty string, not as the default.
+        // key reads as the DataPack default, not as an empty string.
         TrolleyConfiguration trolleyConfiguration = TrolleyConfiguration.Default();
         trolleyConfiguration.Accessory = lData.CurrentAccessory;
         trolleyConfiguration.Body = lData.CurrentBody;

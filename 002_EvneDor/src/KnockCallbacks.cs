@@ -147,13 +147,16 @@ public class KnockCallbacks : MonoBehaviour
         // The value returned by Play is used as the speech length in seconds. NaN falls back to 2
         // seconds, so the timers still reach EndNow.
         _speakLength = introSpeech.Play(false,false);
+        _animation.Play();
         if (float.IsNaN(_speakLength))
         {
             _speakLength = 2;
             _SetMouthQuiet();
         }
-        _animation.Play();
-        _SetMouthTalk();
+        else
+        {
+            _SetMouthTalk();
+        }
     }
 
     public void SetCharacter( CharacterEnum character )

@@ -25,7 +25,8 @@ public class LeaderboardItem : SelectableListItem
     string m_ProfileURL;
 
     Texture2D m_LoadedProfilePic;
-    static Texture2D m_StaticTempTexture;
+    Texture2D m_TempTexture;
+    WWW m_ImageRequest;
 
     /// <summary>
     /// Only a score row starts the picture download; the URL may arrive after the object is live,
@@ -63,6 +64,20 @@ public class LeaderboardItem : SelectableListItem
         DestroyImmediate( m_LoadedProfilePic );
     }
 
+    void OnDestroy()
+    {
+        if( m_ImageRequest != null )
+        {
+            m_ImageRequest.Dispose();
+            m_ImageRequest = null;
+        }
+        if( m_TempTexture != null )
+        {
+            DestroyImmediate( m_TempTexture );
+            m_TempTexture = null;
+        }
+    }
+
     IEnumerator Start()
     {
 
@@ -95,6 +110,7 @@ public class LeaderboardItem : SelectableListItem
         // A null URL returns before any request is made; a download error is only logged and
         // leaves the picture unset.
         WWW getImageWWW = new WWW( url );
+        m_ImageRequest = getImageWWW;
         yield return getImageWWW;
 
         if( !string.IsNullOrEmpty( getImageWWW.error ) )
@@ -103,10 +119,10 @@ public class LeaderboardItem : SelectableListItem
         }
         else
         {
-            m_StaticTempTexture = getImageWWW.textureNonReadable;
-            m_StaticTempTexture.name = "www_image_" + url;
+            m_TempTexture = getImageWWW.textureNonReadable;
+            m_TempTexture.name = "www_image_" + url;
             // The copy is RGB565 without mipmaps, so any alpha in the downloaded image is dropped.
-            m_LoadedProfilePic = new Texture2D( m_StaticTempTexture.width, m_StaticTempTexture.height, TextureFormat.RGB565, false );
+            m_LoadedProfilePic = new Texture2D( m_TempTexture.width, m_TempTexture.height, TextureFormat.RGB565, false );
             // wait for one frame before loading the image into the texture
             yield return null;
 
@@ -120,7 +136,8 @@ public class LeaderboardItem : SelectableListItem
             
             // The decoded temporary texture is destroyed only after the copy is assigned and one
             // more frame has passed.
-            DestroyImmediate( m_StaticTempTexture );
+            DestroyImmediate( m_TempTexture );
+            m_TempTexture = null;
 
             if( OnProfilePictureReady != null )
             {
@@ -131,5 +148,6 @@ public class LeaderboardItem : SelectableListItem
         // Dispose runs on both the error and success paths.
         getImageWWW.Dispose();
         getImageWWW = null;
+        m_ImageRequest = null;
     }
 }

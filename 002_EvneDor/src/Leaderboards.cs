@@ -242,17 +242,20 @@ public class Leaderboards : PurchaseMenuBase<Leaderboards>
 			}
 			else
 			{
-		       // On success the response is assumed to be a GetRankedLeaderboardResponse with
-		       // non-null Ranks and Entries; the sorting below dereferences both.
+		       // On success the response is expected to be a GetRankedLeaderboardResponse; when it
+		       // carries Ranks, each rank's Entries are assumed non-null by the sorting below.
 		       GetRankedLeaderboardResponse lRankedResponse = lResponse.selnorelResponse as GetRankedLeaderboardResponse;
 				
 				// Ranks are ordered by ascending RankIndex so index 0 matches m_RankNames[0].
 				// Within each rank, entries are ordered by descending score.
-				lRankedResponse.Ranks = DescendingBubbleSortByRankID(lRankedResponse.Ranks);
-				
-				for(int i = 0; i < lRankedResponse.Ranks.Length; i++)
+				if(lRankedResponse != null && lRankedResponse.Ranks != null)
 				{
-					lRankedResponse.Ranks[i].Entries = DescendingBubbleSortByResultValue(lRankedResponse.Ranks[i].Entries);
+					lRankedResponse.Ranks = DescendingBubbleSortByRankID(lRankedResponse.Ranks);
+					
+					for(int i = 0; i < lRankedResponse.Ranks.Length; i++)
+					{
+						lRankedResponse.Ranks[i].Entries = DescendingBubbleSortByResultValue(lRankedResponse.Ranks[i].Entries);
+					}
 				}
 				
 				lCallback(lRankedResponse);

@@ -370,11 +370,11 @@ private void InstanciateTrackObjects( Deck deck )
         if (count != deck.m_deckObjects.Length)
         {
             // Swaps in place in the deck's own array, so the shuffled order stays in the deck for
-            // later calls. Since r runs from 0 to k-1, each element at k is swapped with an
-            // earlier one.
+            // later calls. Since r runs from 0 to k, each element at k is swapped with itself or
+            // an earlier one.
             for (int k = deck.m_deckObjects.Length - 1; k > 0; --k)
             {
-                int r = UnityEngine.Random.Range(0, k);
+                int r = UnityEngine.Random.Range(0, k + 1);
 
                 DeckObject temp = deck.m_deckObjects[k];
                 deck.m_deckObjects[k] = deck.m_deckObjects[r];
@@ -589,7 +589,11 @@ private void InstanciateTrackObjects( Deck deck )
                         mission200.SetTiltValue(Side.middle);
                         mission200.m_TransformCache.parent = m_TrackModelTransform;
                         mission200.m_TransformCache.localPosition = traveler.localPosition;
-                        if (m_Piece.m_name.m_barrierLow.m_RandomFlip && UnityEngine.Random.Range(0, 2) > 1)
+                        if (m_Piece.m_name.m_barrierLow.m_RandomFlip && UnityEngine.Random.Range(0, 2) == 1)
+                        {
+                            mission200.m_TransformCache.localScale = new Vector3(-1.0f, 1.0f, 1.0f);
+                        }
+                        else
                         {
                             mission200.m_TransformCache.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                         }

@@ -93,7 +93,10 @@ public class MessagePopup : SingletonMonoBehaviour<MessagePopup>
 		SafeInstance.m_PositionTweener.onFinished = null;
 		SafeInstance.m_AlphaTweener.onFinished = null;
 
-		SingletonMonoBehaviour<UIController>.Instance.DisplayPanel("MessagePopup", true);
+		if(SingletonMonoBehaviour<UIController>.Instance != null)
+		{
+			SingletonMonoBehaviour<UIController>.Instance.DisplayPanel("MessagePopup", true);
+		}
 	}
 
 	public void ConfirmCallback()

@@ -263,7 +263,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 				{
 					tempDelta = m_ChangingTraveller.DistanceBetween( PlayerController.Instance.m_planeScanPoints[i], 100f );
 
-					if(float.IsNaN(delta) || tempDelta < delta)
+					if(float.IsNaN(delta) || Mathf.Abs(tempDelta) < Mathf.Abs(delta))
 					{
 						delta = tempDelta;
 					}
@@ -495,6 +495,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 		p_OwnerPool.Push( this );
 		_moveTowards = false;
 		_hadBeenHit = false;
+		m_PlayedIncoming = false;
 	}	
 
 	public bool TestCollide(Sphere collider, int heightMask)

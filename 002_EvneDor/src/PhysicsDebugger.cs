@@ -188,7 +188,7 @@ class PhysicsDebugger : MonoBehaviour
 		// queryCount then stays at the maximum.
 		if (queryPos >= maxQueryCount)
 			queryPos = 0;
-		else
+		if (queryCount < maxQueryCount)
 			queryCount++;
 		
 		queries[queryPos].transform.parent = activeQueries;
@@ -201,8 +201,8 @@ class PhysicsDebugger : MonoBehaviour
 	CapsuleCastQuery	GetQuery (int pIndex)
 	{
 		// Index 0 is the oldest stored query. With queryPos 1, queryCount 4 and 4 slots, the sum
-		// is -3, and C# % keeps the sign, so the result would be negative.
-		return queries[(queryPos - queryCount + pIndex) % queries.Length];
+		// is -3, and C# % keeps the sign, so the slot count is added first to keep it non-negative.
+		return queries[(queryPos - queryCount + pIndex + queries.Length) % queries.Length];
 	}
 	
 	public

@@ -1330,8 +1330,8 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 				}
 				float refillAmount = tempTroll/100f;
 				// Troll juice refills its upgrade value as a percent of the 150 maximum, so 40
-				// adds 60. GiveEnergy caps at 150, but this addition does not.
-				_currentEnergy += (150 * refillAmount);
+				// adds 60. GiveEnergy caps the result at 150.
+				GiveEnergy(150 * refillAmount);
 				break;
 			case Inventory.JumpWheels:
 				JumpWheelsUpgrade currentJump = SingletonMonoBehaviour<User>.Instance.GetCurrentUpgrade<JumpWheelsUpgrade>();

@@ -154,7 +154,8 @@ public class RunTests : IDisposable
 		Assert.True(gen.CurrentScene == right && gen.CurrentWorld == right.m_WorldType && Field<MapPiece>(gen, "p_SceneFirst") != first);
 	}
 
-	// J38: a sack in the right lane pays 10 (halved), the barrier after it stuns; pickups reach their handlers.
+	// J38: a sack in the right lane pays 10 (halved), the barrier after it stuns; pickups reach their handlers, troll juice
+	// refilling its upgrade value as a percent of the 150 maximum, capped there.
 	[Fact]
 	public void PickupsPayAndHazardsHurt()
 	{
@@ -169,10 +170,13 @@ public class RunTests : IDisposable
 		pc.ObjectCollide(PickupsEnum.DailyToken1);
 		pc.ObjectCollide(PickupsEnum.JumpWheels);
 		Assert.True(User.Instance.NumWheelOfFortuneTokens == tokens + 1 && User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit) && pc.hasJumpWheels);
+		User.Instance.SetUpgrade(new TrollJuiceUpgrade { Value = 40 });
+		pc.ObjectCollide(PickupsEnum.TrollJuice);
+		Assert.Equal(150f, pc.CurrentEnergy);
 	}
 
 	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the magnet pulls; the McTroll car drives
-	// (start, 24 s, end); the copter takes off (its one-shot launch ends).
+	// (start, 24 s, end); the copter takes off (its one-shot launch ends) and flies at the run's speed, stepped once a frame.
 	[Fact]
 	public void HudPowerupsRunTheirStates()
 	{

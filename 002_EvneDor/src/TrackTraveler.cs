@@ -141,6 +141,7 @@ public struct TrackTraveler
 			}
 			else
 			{
+				--p_curve;
 				return true;
 			}
 		}

@@ -68,9 +68,9 @@ public class TrolleyState
         {
             OnStateEnd();
         }
-        // A state can end twice in one frame if both the timer and a finished one-shot animation
-        // trigger, which starts nextState twice.
-        if (endWithAnim && loopingAnim == false)
+        // A state ends at most once per frame; the timer check takes precedence over a finished
+        // one-shot animation.
+        else if (endWithAnim && loopingAnim == false)
         {
             if (SingletonMonoBehaviour<PlayerController>.Instance.AnimIsPlaying(stateAnimation) == false)
             {
@@ -141,9 +141,9 @@ public class TrolleyState
 
         float dotProduct = Vector3.Dot(SingletonMonoBehaviour<PlayerController>.Instance.TrolleyForward, Vector3.up);
         // Slope term: climbing (forward pointing up) reduces speed and descending raises it,
-        // capped at 1.5 times the desired speed; a steep climb at low speed can make the root
-        // argument negative, giving NaN.
-        currentSpeed = Mathf.Min(Mathf.Sqrt(((currentSpeed * currentSpeed) - (19.64f * (dotProduct) * currentSpeed * deltaTime))), terminalVelocity);
+        // capped at 1.5 times the desired speed; a negative root argument from a steep climb at low
+        // speed is clamped to zero.
+        currentSpeed = Mathf.Min(Mathf.Sqrt(Mathf.Max(0f, (currentSpeed * currentSpeed) - (19.64f * (dotProduct) * currentSpeed * deltaTime))), terminalVelocity);
         // Acceleration is at most 5 per second and never pushes past the desired speed, but never
         // lowers a speed already above it.
         currentSpeed = Mathf.Min(currentSpeed + (5f*deltaTime), Mathf.Max(currentSpeed, desiredSpeed));
@@ -154,6 +154,6 @@ public class TrolleyState
 	{
 		// Blends 25% of the current speed with 75% of the target and never raises speed; e.g. 50
 		// and target 30 gives 35.
-		speed = Mathf.Min(speed, speed*0.25f + (CalculateTrolleySpeed(lSummer)*0.75f));
+		Speed = Mathf.Min(speed, speed*0.25f + (CalculateTrolleySpeed(lSummer)*0.75f));
 	}
 }

@@ -123,7 +123,9 @@ public class TrolleySlowDown : DefaultTrolleyState
     public override void OnStateStart()
     {
         base.OnStateStart();
+        float currentSpeed = TrolleyState.Speed;
         nextState = new TrolleyStopped();
+        TrolleyState.Speed = currentSpeed;
         SingletonMonoBehaviour<PlayerController>.Instance.SetParticles(false);
     }
 
@@ -137,6 +139,7 @@ public class TrolleySlowDown : DefaultTrolleyState
         // would flip sign.
         if (TrolleyState.Speed <= 0)
         {
+            TrolleyState.Speed = 0;
             OnStateEnd();
         }
 		return base.Update(elapsedTime, invincible);
@@ -488,7 +491,6 @@ public class FlyingState : TrolleyState
 
     public override float Update(float elapsedTime, bool invincible)
     {
-        TrolleyState.Speed = CalculateModifiedTrolleySpeed(CalculateTrolleySpeed(false), TrolleyState.Speed, elapsedTime);
         float distance = base.Update(elapsedTime, invincible);
 
         // Bob phases grow without bound while flying; a visual consumer turns them into motion.
@@ -674,7 +676,9 @@ public class SurfingIdle : SurfingState
     public override void OnStateStart()
     {
         base.OnStateStart();
+        float currentSpeed = TrolleyState.Speed;
         nextState = new SurfingIdle();
+        TrolleyState.Speed = currentSpeed;
     }
 
     public override float Update(float elapsedTime, bool invincible)
@@ -726,7 +730,9 @@ public class SurfingSlowDown : SurfingState
     public override void OnStateStart()
     {
         base.OnStateStart();
+        float currentSpeed = TrolleyState.Speed;
         nextState = new SurfingStopped();
+        TrolleyState.Speed = currentSpeed;
 
         SingletonMonoBehaviour<PlayerController>.Instance.SetParticles(false);
     }
@@ -739,6 +745,7 @@ public class SurfingSlowDown : SurfingState
 
         if(TrolleyState.Speed <= 0)
         {
+            TrolleyState.Speed = 0;
             OnStateEnd();
         }
 
@@ -799,7 +806,9 @@ public class SurfingSpeedUp : SurfingState
     public override void OnStateStart()
     {
         base.OnStateStart();
+        float currentSpeed = TrolleyState.Speed;
         nextState = new SurfingIdle();
+        TrolleyState.Speed = currentSpeed;
 
         SingletonMonoBehaviour<PlayerController>.Instance.SetParticles(true);
     }

@@ -202,6 +202,10 @@ public class RunTests : IDisposable
 		Do("tap GameHUD PressedHeli");
 		Assert.True(pc.currentState is FlyingStart && User.Instance.GetUtilityCount<TrollCopter>() == 0);
 		Assert.True(Until(() => pc.currentState is FlyingIdle, 120));
+		pc.distance = 20000f;
+		float before = TrolleyState.Speed;
+		Ride(1f);
+		Assert.InRange(TrolleyState.Speed - before, 5f - 0.06f * before, 5f - 0.04f * before);
 	}
 
 	// J40: a rival trolley rides alongside; swiping into it rams it until it breaks and pays flying coins.
@@ -270,7 +274,8 @@ public class RunTests : IDisposable
 	}
 
 	// J42: below 50 energy the fork offers the pit stop, where the right lane stops the cart for a full refill (200 gold);
-	// energy drains 0.75/s; at empty a spare battery refills it; without one the cart stops and the refill costs 200 gold.
+	// energy drains 0.75/s; at empty a spare battery refills it; without one the cart slows to a stop over about 2 s and the
+	// refill costs 200 gold.
 	[Fact]
 	public void EnergyRefillsByPitStopBatteryAndGold()
 	{
@@ -293,8 +298,11 @@ public class RunTests : IDisposable
 		Assert.True(pc.CurrentEnergy > 149.9f && User.Instance.GetUtilityCount<Battery>() == 0);
 		int empties = User.Instance.TotalTimeRunOutOfEnergry;
 		World.SetField(pc, "_currentEnergy", 0.01f);
+		Assert.True(Until(() => pc.currentState is TrolleySlowDown, 5));
+		Ride(0.1f);
+		Assert.True(pc.currentState is TrolleySlowDown && TrolleyState.Speed > 10f);
 		Assert.True(Until(() => Open("OutOfEnergyPanel"), 150));
-		Assert.True(pc.currentState is TrolleyStopped && User.Instance.TotalTimeRunOutOfEnergry == empties + 1);
+		Assert.True(pc.currentState is TrolleyStopped && TrolleyState.Speed == 0f && User.Instance.TotalTimeRunOutOfEnergry == empties + 1);
 		User.Instance.AddGold(100);
 		int bank = User.Instance.CurrentGold;
 		pc.AddGoldRaw(150 - pc.gold);

@@ -37,7 +37,7 @@ public class TutorialPanel : MonoBehaviour
         {
             // Turns one degree per frame toward the target, so speed depends on frame rate; Euler
             // z is in 0–360, so the left tilt stops near 20 and the right near 340.
-            if( !_CloseEnough( m_TiltyTrans.rotation.eulerAngles.z, targetTiltRotation, 0.1f ) )
+            if( !_CloseEnough( Mathf.DeltaAngle( targetTiltRotation, m_TiltyTrans.rotation.eulerAngles.z ), 0.0f, 0.1f ) )
             {
                 if( goLeft )
                 {
@@ -61,9 +61,8 @@ public class TutorialPanel : MonoBehaviour
             m_DeviceTilty.gameObject.SetActive( true );
         }
         targetTiltRotation = 0.0f;
-        // Direction flips on each call, so returning to 0 from either tilt depends on alternating
-        // calls rather than on the current angle.
-        goLeft = !goLeft;
+        // Direction is chosen from the current angle, so the picture turns the short way back to 0.
+        goLeft = Mathf.DeltaAngle( 0.0f, m_TiltyTrans.rotation.eulerAngles.z ) < 0.0f;
     }
 
     public void ShowRightTilt( )

@@ -54,7 +54,7 @@ public class Wheel : MonoBehaviour
 
 		if (_spinRate > SPIN_STOPPED_VAL || _spinRate < -SPIN_STOPPED_VAL)
 		{
-			_spinVec.z = _thisTrans.rotation.z - _spinRate;
+			_spinVec.z = -_spinRate;
 			_thisTrans.Rotate(_spinVec * Time.deltaTime);
 
 			if (_decaySpin)

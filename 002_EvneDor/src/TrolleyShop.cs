@@ -46,7 +46,10 @@ public class TrolleyShop : PurchaseMenuBase<TrolleyShop>
 	/// </summary>
 	void OnDisable( )
 	{
-		User.Instance.SaveTrolleyConfig( OverlayTrolley.Instance.Model.TrolleyConfig );
+		if( OverlayTrolley.Instance != null )
+		{
+			User.Instance.SaveTrolleyConfig( OverlayTrolley.Instance.Model.TrolleyConfig );
+		}
 		TrolleyOverlayController.Instance.Deactivate( );
 		
 		StopCoroutine( "_InitPreviewDisplay" );
@@ -318,8 +321,6 @@ public class TrolleyShop : PurchaseMenuBase<TrolleyShop>
 			                                               } );
 				}
 	        } );
-			
-			AudioManager.Instance.PlayCue( AudioCueName.menu_select );
 		}
 	}
 	

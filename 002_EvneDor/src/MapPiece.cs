@@ -430,23 +430,23 @@ private void InstanciateTrackObjects( Deck deck )
                             {
                                 Accum2 += X2PerCollectible;
 
-                                MiderelObjectRuntime mission1 = null;
+                                MiderelObjectRuntime coin = null;
                                 if (Accum2 > 0)
                                 {
-                                    mission1 = Generator.Instance.m_CoinX2.pool.Pop();
+                                    coin = Generator.Instance.m_CoinX2.pool.Pop();
                                     Accum2--;
                                 }
                                 else
                                 {
-                                    mission1 = Generator.Instance.m_Coin.pool.Pop();
+                                    coin = Generator.Instance.m_Coin.pool.Pop();
                                 }
 
-                                mission1.m_TransformCache.parent = m_TrackModelTransform;
-                                mission1.m_TransformCache.position = traveler.position;
+                                coin.m_TransformCache.parent = m_TrackModelTransform;
+                                coin.m_TransformCache.position = traveler.position;
                                 // Faces the coin back along the path, against the traveler's
                                 // tangent.
-                                mission1.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
-                                AddTrackObject(mission1);
+                                coin.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
+                                AddTrackObject(coin);
                                 max--;
                                 a = traveler.Advance(2.8f);
                             } while (max > 0 && a == 0.0f);
@@ -460,24 +460,24 @@ private void InstanciateTrackObjects( Deck deck )
                             {
                                 Accum2 += X2PerCollectible;
 
-                                MiderelObjectRuntime mission1 = null;
+                                MiderelObjectRuntime coin = null;
                                 if (Accum2 > 0)
                                 {
-                                    mission1 = Generator.Instance.m_CoinX2.pool.Pop();
+                                    coin = Generator.Instance.m_CoinX2.pool.Pop();
                                     Accum2--;
                                 }
                                 else
                                 {
-                                    mission1 = Generator.Instance.m_Coin.pool.Pop();
+                                    coin = Generator.Instance.m_Coin.pool.Pop();
                                 }
 
-                                mission1.m_TransformCache.parent = m_TrackModelTransform;
-                                mission1.m_TransformCache.position = traveler.position;
-                                mission1.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
+                                coin.m_TransformCache.parent = m_TrackModelTransform;
+                                coin.m_TransformCache.position = traveler.position;
+                                coin.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
                                 // The offset uses the coin's right axis, so it must come after the
                                 // rotation is set.
-                                mission1.m_TransformCache.position = mission1.m_TransformCache.position + mission1.m_TransformCache.right * side;
-                                AddTrackObject(mission1);
+                                coin.m_TransformCache.position = coin.m_TransformCache.position + coin.m_TransformCache.right * side;
+                                AddTrackObject(coin);
                                 max--;
                                 a = traveler.Advance(2.8f);
                             } while (max > 0 && a == 0.0f);
@@ -497,21 +497,21 @@ private void InstanciateTrackObjects( Deck deck )
                             do
                             {
                                 Accum2 = Accum2 + X2PerCollectible;
-                                MiderelObjectRuntime mission1 = null;
+                                MiderelObjectRuntime coin = null;
                                 if (Accum2 > 0)
                                 {
-                                    mission1 = Generator.Instance.m_CoinX2.pool.Pop();
+                                    coin = Generator.Instance.m_CoinX2.pool.Pop();
                                     Accum2--;
                                 }
                                 else
                                 {
-                                    mission1 = Generator.Instance.m_Coin.pool.Pop();
+                                    coin = Generator.Instance.m_Coin.pool.Pop();
                                 }
 
-                                mission1.m_TransformCache.parent = m_TrackModelTransform;
-                                mission1.m_TransformCache.position = traveler.position;
-                                mission1.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
-                                AddTrackObject(mission1);
+                                coin.m_TransformCache.parent = m_TrackModelTransform;
+                                coin.m_TransformCache.position = traveler.position;
+                                coin.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
+                                AddTrackObject(coin);
                                 max--;
                                 a = traveler.Advance(2.8f);
                             } while (max > 0 && a == 0.0f);
@@ -522,25 +522,25 @@ private void InstanciateTrackObjects( Deck deck )
                             do
                             {
                                 Accum2 = Accum2 + X2PerCollectible;
-                                MiderelObjectRuntime mission1 = null;
+                                MiderelObjectRuntime coin = null;
                                 if (Accum2 > 0)
                                 {
-                                    mission1 = Generator.Instance.m_CoinX2.pool.Pop();
+                                    coin = Generator.Instance.m_CoinX2.pool.Pop();
                                     Accum2--;
                                 }
                                 else
                                 {
-                                    mission1 = Generator.Instance.m_Coin.pool.Pop();
+                                    coin = Generator.Instance.m_Coin.pool.Pop();
                                 }
 
-                                mission1.m_TransformCache.parent = m_TrackModelTransform;
-                                mission1.m_TransformCache.position = traveler.position;
-                                mission1.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
-                                mission1.m_TransformCache.position = mission1.m_TransformCache.position + mission1.m_TransformCache.right * side;
+                                coin.m_TransformCache.parent = m_TrackModelTransform;
+                                coin.m_TransformCache.position = traveler.position;
+                                coin.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent, Vector3.up);
+                                coin.m_TransformCache.position = coin.m_TransformCache.position + coin.m_TransformCache.right * side;
                                 // Only side coins in long rows get a tilt value; medium rows set
                                 // none.
-                                mission1.SetTiltValue(Side.middle);
-                                AddTrackObject(mission1);
+                                coin.SetTiltValue(Side.middle);
+                                AddTrackObject(coin);
                                 max--;
                                 a = traveler.Advance(2.8f);
                             } while (max > 0 && a == 0.0f);
@@ -552,99 +552,99 @@ private void InstanciateTrackObjects( Deck deck )
                     {
                         // Barriers come from the piece's own pools, and local coordinates are used
                         // because the object is parented to the track model first.
-                        MiderelObjectRuntime mission200 = m_Piece.m_name.m_barrier.pool.Pop();
-                        mission200.m_TransformCache.parent = m_TrackModelTransform;
-                        mission200.m_TransformCache.localPosition = traveler.localPosition;
-                        mission200.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
-                        AddTrackObject(mission200);
+                        MiderelObjectRuntime obstacle = m_Piece.m_name.m_barrier.pool.Pop();
+                        obstacle.m_TransformCache.parent = m_TrackModelTransform;
+                        obstacle.m_TransformCache.localPosition = traveler.localPosition;
+                        obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
+                        AddTrackObject(obstacle);
                         break;
                     }
                 case DeckObjectType.BarrierHigh:
                     {
-                        MiderelObjectRuntime mission200 = m_Piece.m_name.m_barrierHigh.pool.Pop();
-                        mission200.m_TransformCache.parent = m_TrackModelTransform;
-                        mission200.m_TransformCache.localPosition = traveler.localPosition;
+                        MiderelObjectRuntime obstacle = m_Piece.m_name.m_barrierHigh.pool.Pop();
+                        obstacle.m_TransformCache.parent = m_TrackModelTransform;
+                        obstacle.m_TransformCache.localPosition = traveler.localPosition;
 
                         // When the prefab asks for it and the entry sits on the last path, the
                         // barrier faces forward, is mirrored on Z and tilts right. Every other
                         // high barrier faces back with normal scale and tilts left.
                         if (m_Piece.m_name.m_barrierHigh.m_FlipOnEdges && deckObject.m_trackIndex == m_Piece.m_name.m_paths.Length - 1)
                         {
-                            mission200.m_TransformCache.localRotation = Quaternion.LookRotation(traveler.localTangent);
-                            mission200.m_TransformCache.localScale = new Vector3(1.0f, 1.0f, -1.0f);
-                            mission200.SetTiltValue(Side.right);
+                            obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(traveler.localTangent);
+                            obstacle.m_TransformCache.localScale = new Vector3(1.0f, 1.0f, -1.0f);
+                            obstacle.SetTiltValue(Side.right);
                         }
                         else
                         {
-                            mission200.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
-                            mission200.m_TransformCache.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-                            mission200.SetTiltValue(Side.left);
+                            obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
+                            obstacle.m_TransformCache.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                            obstacle.SetTiltValue(Side.left);
                         }
-                        AddTrackObject(mission200);
+                        AddTrackObject(obstacle);
                         break;
                     }
                 case DeckObjectType.BarrierLow:
                     {
-                        MiderelObjectRuntime mission200 = m_Piece.m_name.m_barrierLow.pool.Pop();
-                        mission200.SetTiltValue(Side.middle);
-                        mission200.m_TransformCache.parent = m_TrackModelTransform;
-                        mission200.m_TransformCache.localPosition = traveler.localPosition;
+                        MiderelObjectRuntime obstacle = m_Piece.m_name.m_barrierLow.pool.Pop();
+                        obstacle.SetTiltValue(Side.middle);
+                        obstacle.m_TransformCache.parent = m_TrackModelTransform;
+                        obstacle.m_TransformCache.localPosition = traveler.localPosition;
                         if (m_Piece.m_name.m_barrierLow.m_RandomFlip && UnityEngine.Random.Range(0, 2) == 1)
                         {
-                            mission200.m_TransformCache.localScale = new Vector3(-1.0f, 1.0f, 1.0f);
+                            obstacle.m_TransformCache.localScale = new Vector3(-1.0f, 1.0f, 1.0f);
                         }
                         else
                         {
-                            mission200.m_TransformCache.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                            obstacle.m_TransformCache.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                         }
 
-                        mission200.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
-                        AddTrackObject(mission200);
+                        obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
+                        AddTrackObject(obstacle);
                         break;
                     }
                 case DeckObjectType.GoldSack:
                     {
-                        MiderelObjectRuntime mission200 = m_Piece.m_name.m_sack.pool.Pop();
-                        mission200.m_TransformCache.parent = m_TrackModelTransform;
-                        mission200.m_TransformCache.localPosition = traveler.localPosition;
+                        MiderelObjectRuntime obstacle = m_Piece.m_name.m_sack.pool.Pop();
+                        obstacle.m_TransformCache.parent = m_TrackModelTransform;
+                        obstacle.m_TransformCache.localPosition = traveler.localPosition;
 
                         // The same last-path rule as high barriers, but sacks are only turned, not
                         // mirrored or tilted.
                         if (m_Piece.m_name.m_sack.m_FlipOnEdges && deckObject.m_trackIndex == m_Piece.m_name.m_paths.Length - 1)
                         {
-                            mission200.m_TransformCache.localRotation = Quaternion.LookRotation(traveler.localTangent);
+                            obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(traveler.localTangent);
                         }
                         else
                         {
-                            mission200.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
+                            obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
                         }
 
                         // Switches on every child after the first; the first child is left in
                         // whatever state it came from the pool.
-                        for (int childIndex = 1; childIndex < mission200.m_TransformCache.childCount; ++childIndex)
+                        for (int childIndex = 1; childIndex < obstacle.m_TransformCache.childCount; ++childIndex)
                         {
-                            mission200.m_TransformCache.GetChild(childIndex).gameObject.SetActive(true);
+                            obstacle.m_TransformCache.GetChild(childIndex).gameObject.SetActive(true);
                         }
 
-                        AddTrackObject(mission200);
+                        AddTrackObject(obstacle);
                         break;
                     }
                 case DeckObjectType.Puddle:
                     {
-                        MiderelObjectRuntime mission200 = m_Piece.m_name.m_puddle.pool.Pop();
-                        mission200.m_TransformCache.parent = m_TrackModelTransform;
-                        mission200.m_TransformCache.localPosition = traveler.localPosition;
+                        MiderelObjectRuntime obstacle = m_Piece.m_name.m_puddle.pool.Pop();
+                        obstacle.m_TransformCache.parent = m_TrackModelTransform;
+                        obstacle.m_TransformCache.localPosition = traveler.localPosition;
 
-                        mission200.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
+                        obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
                         // Puddles are marked through this flag rather than by a separate type on
                         // the runtime object.
-                        mission200.IsPuddle = true;
-                        AddTrackObject(mission200);
+                        obstacle.IsPuddle = true;
+                        AddTrackObject(obstacle);
                         break;
                     }
                 case DeckObjectType.Train:
                     {
-                        MiderelObjectRuntime mission200 = m_Piece.m_name.m_trainType.pool.Pop();
+                        MiderelObjectRuntime obstacle = m_Piece.m_name.m_trainType.pool.Pop();
                         // A spot at exactly 0, or at 1 or beyond, is moved 0.01 inward so the
                         // traveler stays inside the path before it is handed to the train.
                         if (at == 0.0f)
@@ -655,12 +655,12 @@ private void InstanciateTrackObjects( Deck deck )
                         {
                             traveler.Advance(-0.01f);
                         }
-                        mission200.m_TransformCache.parent = m_TrackModelTransform;
-                        mission200.m_TransformCache.localPosition = traveler.localPosition;
-                        mission200.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
+                        obstacle.m_TransformCache.parent = m_TrackModelTransform;
+                        obstacle.m_TransformCache.localPosition = traveler.localPosition;
+                        obstacle.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
                         // Receives the traveler as positioned, after any end adjustment.
-                        mission200.SetMovingTowardsMiderel(traveler);
-                        AddTrackObject(mission200);
+                        obstacle.SetMovingTowardsMiderel(traveler);
+                        AddTrackObject(obstacle);
                         break;
                     }
                 case DeckObjectType.BlockadeMedium:
@@ -673,11 +673,11 @@ private void InstanciateTrackObjects( Deck deck )
                         {
                             do
                             {
-                                MiderelObjectRuntime mission298 = m_Piece.m_name.m_blockade.pool.Pop();
-                                mission298.m_TransformCache.parent = m_TrackModelTransform;
-                                mission298.m_TransformCache.position = traveler.position;
-                                mission298.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent);
-                                AddTrackObject(mission298);
+                                MiderelObjectRuntime blockade = m_Piece.m_name.m_blockade.pool.Pop();
+                                blockade.m_TransformCache.parent = m_TrackModelTransform;
+                                blockade.m_TransformCache.position = traveler.position;
+                                blockade.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent);
+                                AddTrackObject(blockade);
                                 max--;
                                 a = traveler.Advance(4.0f);
                             } while (max > 0 && a == 0.0f);
@@ -689,13 +689,13 @@ private void InstanciateTrackObjects( Deck deck )
                             float side = ((deckObject.m_side == Side.left) ? 0.75f : -0.75f);
                             do
                             {
-                                MiderelObjectRuntime mission298 = m_Piece.m_name.m_blockade.pool.Pop();
-                                mission298.m_TransformCache.parent = m_TrackModelTransform;
-                                mission298.m_TransformCache.position = traveler.position;
-                                mission298.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent);
-                                mission298.m_TransformCache.position = mission298.m_TransformCache.position + mission298.m_TransformCache.right * side;
-                                mission298.SetTiltValue(deckObject.m_side);
-                                AddTrackObject(mission298);
+                                MiderelObjectRuntime blockade = m_Piece.m_name.m_blockade.pool.Pop();
+                                blockade.m_TransformCache.parent = m_TrackModelTransform;
+                                blockade.m_TransformCache.position = traveler.position;
+                                blockade.m_TransformCache.rotation = Quaternion.LookRotation(-traveler.tangent);
+                                blockade.m_TransformCache.position = blockade.m_TransformCache.position + blockade.m_TransformCache.right * side;
+                                blockade.SetTiltValue(deckObject.m_side);
+                                AddTrackObject(blockade);
                                 max--;
                                 a = traveler.Advance(4.0f);
                             } while (max > 0 && a == 0.0f);
@@ -720,18 +720,18 @@ private void InstanciateTrackObjects( Deck deck )
                     }
                 case DeckObjectType.Wall:
                     {
-                        MiderelObjectRuntime mission201 = Generator.Instance.m_Wall.pool.Pop();
-                        mission201.m_TransformCache.parent = m_TrackModelTransform;
-                        mission201.m_TransformCache.localPosition = traveler.localPosition;
-                        mission201.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
-                        AddTrackObject(mission201);
+                        MiderelObjectRuntime wall = Generator.Instance.m_Wall.pool.Pop();
+                        wall.m_TransformCache.parent = m_TrackModelTransform;
+                        wall.m_TransformCache.localPosition = traveler.localPosition;
+                        wall.m_TransformCache.localRotation = Quaternion.LookRotation(-traveler.localTangent);
+                        AddTrackObject(wall);
                         break;
                     }
                 case DeckObjectType.PowerUp:
                     {
                         // Nothing spawns until powerupTime reaches 17. The pick below resets it to
                         // zero, so later power-up entries wait until it is 17 again.
-                        if( Generator.Instance.powerupTime  < 17.0f )
+                        if( Generator.Instance.powerupTime  < Generator.MIN_POWERUP_TIME )
                         {
                             break;
                         }
@@ -740,14 +740,14 @@ private void InstanciateTrackObjects( Deck deck )
                         // the daily unfinished, fewer than 250 witch tokens and no optional
                         // pickups, the list is 4 + 1 + 40 + 6 + 1 = 52 long, so a daily token
                         // comes up 40 times in 52.
-                        List<PickupsEnum> list1 = new List<PickupsEnum>();
+                        List<PickupsEnum> pickupChoices = new List<PickupsEnum>();
                         if (!Generator.Instance.summerPlaying)
                         {
-                            list1.Add(PickupsEnum.JumpWheels);
-                            list1.Add(PickupsEnum.JumpWheels);
-                            list1.Add(PickupsEnum.JumpWheels);
-                            list1.Add(PickupsEnum.JumpWheels);
-                            list1.Add(PickupsEnum.MiniRocket);
+                            pickupChoices.Add(PickupsEnum.JumpWheels);
+                            pickupChoices.Add(PickupsEnum.JumpWheels);
+                            pickupChoices.Add(PickupsEnum.JumpWheels);
+                            pickupChoices.Add(PickupsEnum.JumpWheels);
+                            pickupChoices.Add(PickupsEnum.MiniRocket);
                         }
                         if (!User.Instance.DidCompleteDaily(User.Instance.CurrentDailyIndex()))
                         {
@@ -770,55 +770,55 @@ private void InstanciateTrackObjects( Deck deck )
                             
                             for (int tokenIndex = 0; tokenIndex < 40; tokenIndex++)
                             {
-                                list1.Add(current);
+                                pickupChoices.Add(current);
                             }
                         }
                         if (User.Instance.NumWitchTokens < 250)
                         {
                             for (int witchIndex = 0; witchIndex < 6; witchIndex++)
                             {
-                                list1.Add(PickupsEnum.WitchToken);
+                                pickupChoices.Add(PickupsEnum.WitchToken);
                             }
                         }
-                        list1.Add(PickupsEnum.WheelToken);
+                        pickupChoices.Add(PickupsEnum.WheelToken);
                         // Magnet and juice join the list only when the upgrade exists and its
                         // value is above zero.
                         if (User.Instance.GetCurrentUpgrade<GoldMagnetUpgrade>() != null && User.Instance.GetCurrentUpgrade<GoldMagnetUpgrade>().Value > 0.0)
                         {
-                            list1.Add(PickupsEnum.Magnet);
+                            pickupChoices.Add(PickupsEnum.Magnet);
                         }
                         if (User.Instance.HasMysteryBoxUnlocked())
                         {
-                            list1.Add(PickupsEnum.MysteryBox);
+                            pickupChoices.Add(PickupsEnum.MysteryBox);
                         }
                         if (User.Instance.GetCurrentUpgrade<TrollJuiceUpgrade>() != null && User.Instance.GetCurrentUpgrade<TrollJuiceUpgrade>().Value > 0.0)
                         {
-                            list1.Add(PickupsEnum.TrollJuice);
+                            pickupChoices.Add(PickupsEnum.TrollJuice);
                         }
                         // WheelToken is always added, so the list is never empty and the index is
                         // always valid.
-                        PickupsEnum type = list1[UnityEngine.Random.Range(0, list1.Count)];
+                        PickupsEnum type = pickupChoices[UnityEngine.Random.Range(0, pickupChoices.Count)];
                         // The timer is reset even when the chosen token turns out to be collected
                         // and nothing is placed.
                         Generator.Instance.powerupTime = 0.0f;
 
-                        MiderelObjectRuntime mission202 = null;
+                        MiderelObjectRuntime pickup = null;
                         switch ( type )
                         {
                             case PickupsEnum.DailyToken1:
                             {
-                                // A token already collected pops nothing, leaving mission202 null.
+                                // A token already collected pops nothing, leaving pickup null.
                                 if (User.Instance.HasCollectedToken(DailyChallenge.TokenType.Rit) == false)
                                 {
                                     // The car-icon setting chooses between two pool sets for the
                                     // same token.
                                     if (User.Instance.UsingCarIcons)
                                     {
-                                        mission202 = Generator.Instance.m_PowerUpCar1Token.pool.Pop();
+                                        pickup = Generator.Instance.m_PowerUpCar1Token.pool.Pop();
                                     }
                                     else
                                     {
-                                        mission202 = Generator.Instance.m_PowerUpRitToken.pool.Pop();
+                                        pickup = Generator.Instance.m_PowerUpRitToken.pool.Pop();
                                     }
                                 }
                             }
@@ -829,11 +829,11 @@ private void InstanciateTrackObjects( Deck deck )
                                 {
                                     if (User.Instance.UsingCarIcons)
                                     {
-                                        mission202 = Generator.Instance.m_PowerUpCar2Token.pool.Pop();
+                                        pickup = Generator.Instance.m_PowerUpCar2Token.pool.Pop();
                                     }
                                     else
                                     {
-                                        mission202 = Generator.Instance.m_PowerUpRutToken.pool.Pop();
+                                        pickup = Generator.Instance.m_PowerUpRutToken.pool.Pop();
                                     }
                                 }
                             }
@@ -844,78 +844,78 @@ private void InstanciateTrackObjects( Deck deck )
                                 {
                                     if (User.Instance.UsingCarIcons)
                                     {
-                                        mission202 = Generator.Instance.m_PowerUpCar3Token.pool.Pop();
+                                        pickup = Generator.Instance.m_PowerUpCar3Token.pool.Pop();
                                     }
                                     else
                                     {
-                                        mission202 = Generator.Instance.m_PowerUpRatToken.pool.Pop();
+                                        pickup = Generator.Instance.m_PowerUpRatToken.pool.Pop();
                                     }
                                 }
                             }
                             break;
                             case PickupsEnum.WitchToken:
                             {
-                                mission202 = Generator.Instance.m_PowerUpWitchToken.pool.Pop();
+                                pickup = Generator.Instance.m_PowerUpWitchToken.pool.Pop();
                             }
                             break;
                             case PickupsEnum.WheelToken:
                             {
-                                mission202 = Generator.Instance.m_PowerUpWheelToken.pool.Pop();
+                                pickup = Generator.Instance.m_PowerUpWheelToken.pool.Pop();
                             }
                             break;                    
                             case PickupsEnum.Helmet:
                             {
-                                mission202 = Generator.Instance.m_PowerUpHelmet.pool.Pop();
+                                pickup = Generator.Instance.m_PowerUpHelmet.pool.Pop();
                             }
                             break;
                             case PickupsEnum.JumpWheels:
                             {
-                                mission202 = Generator.Instance.m_PowerUpJumpWheels.pool.Pop();				    
+                                pickup = Generator.Instance.m_PowerUpJumpWheels.pool.Pop();				    
                             }
                             break;
                             case PickupsEnum.Magnet:
                             {
-                                mission202 = Generator.Instance.m_PowerUpMagnet.pool.Pop();	                
+                                pickup = Generator.Instance.m_PowerUpMagnet.pool.Pop();	                
                             }
                             break;
                             case PickupsEnum.MiniRocket:
                             {
-                                mission202 = Generator.Instance.m_PowerUpRocket.pool.Pop();
+                                pickup = Generator.Instance.m_PowerUpRocket.pool.Pop();
                             }
                             break;                        
                             case PickupsEnum.MysteryBox:
                             {
-                                mission202 = Generator.Instance.m_PowerUpMysteryBox.pool.Pop();
+                                pickup = Generator.Instance.m_PowerUpMysteryBox.pool.Pop();
                             }
                                 break;
                             case PickupsEnum.TrollJuice:
                             {
-                                mission202 = Generator.Instance.m_PowerUpTrollJuice.pool.Pop();
+                                pickup = Generator.Instance.m_PowerUpTrollJuice.pool.Pop();
                             }
                             break;
                         }
                         
                         // The null check covers token picks that popped nothing. Power-ups get a
                         // position only and keep whatever rotation they had.
-                        if (mission202 != null)
+                        if (pickup != null)
                         {
-                            mission202.m_TransformCache.parent = m_TrackModelTransform;
-                            mission202.m_TransformCache.localPosition = traveler.localPosition;
-                            AddTrackObject(mission202);
+                            pickup.m_TransformCache.parent = m_TrackModelTransform;
+                            pickup.m_TransformCache.localPosition = traveler.localPosition;
+                            AddTrackObject(pickup);
                         }
                         
                         break;
                     }                
                 case DeckObjectType.Tutorial:
                     {
-                        MiderelObjectRuntime mission202 = Generator.Instance.m_Tutorial.pool.Pop();
-                        mission202.SetTiltValue(Side.middle);
-                        mission202.m_TransformCache.parent = m_TrackModelTransform;
-                        mission202.m_TransformCache.localPosition = traveler.localPosition;
+                        MiderelObjectRuntime pickup = Generator.Instance.m_Tutorial.pool.Pop();
+                        pickup.SetTiltValue(Side.middle);
+                        pickup.m_TransformCache.parent = m_TrackModelTransform;
+                        pickup.m_TransformCache.localPosition = traveler.localPosition;
                         // Tutorial prompts take their animation and text from the deck entry.
-                        mission202.m_animation = deckObject.Animation;
-                        mission202.m_text = deckObject.Text;
-                        AddTrackObject(mission202);
+                        pickup.m_animation = deckObject.Animation;
+                        pickup.m_text = deckObject.Text;
+                        AddTrackObject(pickup);
                         break;
                     }
 					case DeckObjectType.TutorialHelmet:

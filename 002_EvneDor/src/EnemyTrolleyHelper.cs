@@ -70,7 +70,7 @@ public static class EnemyTrolleyHelper
 
     private static void _CheckActivation(SceneTraveler lScanTarget)
     {
-        if (IsNewEnemySpawnObstructed(lScanTarget))
+        if (CanNewEnemySpawn(lScanTarget))
         {
             Sphere wall = new Sphere(lScanTarget.position, 1.1f);
             // Also checks one frame's trolley travel back along the track, so an enemy just behind
@@ -92,7 +92,7 @@ public static class EnemyTrolleyHelper
         }
     }
 
-    public static bool IsNewEnemySpawnObstructed(SceneTraveler lAtPosition)
+    public static bool CanNewEnemySpawn(SceneTraveler lAtPosition)
     {
         bool canSpawn = true;
 

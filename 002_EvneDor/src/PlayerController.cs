@@ -2034,14 +2034,14 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 			SingletonMonoBehaviour<AudioManager>.Instance.PlayCue(AudioCueName.seeing_stars, true);
 			
 			// After a stun a rival cart is placed in an adjacent lane, with the left lane tried
-			// first. IsNewEnemySpawnObstructed must return true for the spawn to happen.
+			// first. CanNewEnemySpawn must return true for the spawn to happen.
 			if (m_jumpLeftPoint.IsValid &&
-				EnemyTrolleyHelper.IsNewEnemySpawnObstructed(m_jumpLeftPoint))
+				EnemyTrolleyHelper.CanNewEnemySpawn(m_jumpLeftPoint))
 			{
 				m_playerTraveler.current.SpawnEnemyTrolley(m_jumpLeftPoint, true, false);
 			}
 			else if (m_jumpRightPoint.IsValid &&
-					 EnemyTrolleyHelper.IsNewEnemySpawnObstructed(m_jumpRightPoint))
+					 EnemyTrolleyHelper.CanNewEnemySpawn(m_jumpRightPoint))
 			{
 				m_playerTraveler.current.SpawnEnemyTrolley(m_jumpRightPoint, true, false);
 			}

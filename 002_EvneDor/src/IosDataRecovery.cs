@@ -22,80 +22,80 @@ public class IosDataRecovery
         string path = Path.Combine(Application.persistentDataPath, "savedata.dat");
         if (File.Exists(path))
         {
-            string[] array = File.ReadAllLines(path);
+            string[] lines = File.ReadAllLines(path);
             // The first three lines (distance, gold, tutorial flag) are required. Fewer lines
             // return the defaults without reading any unlocks, settings or counters.
-            if (array.Length < 3)
+            if (lines.Length < 3)
             {
                 Debug.Log("Not enough lines, something is not right:\n" + File.ReadAllText(path));
                 return dataPack;
             }
-            dataPack.Distance = int.Parse(array[0]);
-            dataPack.Gold = int.Parse(array[1]);
+            dataPack.Distance = int.Parse(lines[0]);
+            dataPack.Gold = int.Parse(lines[1]);
             // Only the exact value 1 enables the tutorial. Any other integer disables it.
-            dataPack.Tutorial = (int.Parse(array[2]) == 1);
-            if (array.Length >= 4)
+            dataPack.Tutorial = (int.Parse(lines[2]) == 1);
+            if (lines.Length >= 4)
             {
                 // Line 4 holds "name;count;name;count;..." pairs. For example,
                 // "body_red;1;magnet;3;" yields the pairs (body_red,1) and (magnet,3). A trailing
                 // odd token is ignored by the i < Length - 1 bound.
-                string[] array2 = array[3].Split(new char[]
+                string[] entries = lines[3].Split(new char[]
                 {
                     ';'
                 });
-                for (int i = 0; i < array2.Length - 1; i += 2)
+                for (int i = 0; i < entries.Length - 1; i += 2)
                 {
-                    if (string.IsNullOrEmpty(array2[i]))
+                    if (string.IsNullOrEmpty(entries[i]))
                     {
                         continue;
                     }
                     int count = 0;
                     // A non-numeric count aborts the whole recovery rather than skipping the pair.
-                    if (!int.TryParse(array2[i + 1], out count))
+                    if (!int.TryParse(entries[i + 1], out count))
                     {
                         throw new FormatException();
                     }
                     // The prefix checks are ordered, so the first match wins. Anything that
                     // matches no prefix, upgrade or one-off falls through to Powerups.
-                    if (array2[i].StartsWith("accessory"))
+                    if (entries[i].StartsWith("accessory"))
                     {
-                        dataPack.TrolleyAccessories.Add(array2[i].Replace("accessory_", string.Empty));
+                        dataPack.TrolleyAccessories.Add(entries[i].Replace("accessory_", string.Empty));
                     }
-                    else if (array2[i].StartsWith("body"))
+                    else if (entries[i].StartsWith("body"))
                     {
-                        dataPack.TrolleyBodies.Add(array2[i].Replace("body_", string.Empty));
+                        dataPack.TrolleyBodies.Add(entries[i].Replace("body_", string.Empty));
                     }
-                    else if (array2[i].StartsWith("rear"))
+                    else if (entries[i].StartsWith("rear"))
                     {
-                        dataPack.TrolleyRears.Add(array2[i].Replace("rear_", string.Empty));
+                        dataPack.TrolleyRears.Add(entries[i].Replace("rear_", string.Empty));
                     }
-                    else if (array2[i].StartsWith("wheel"))
+                    else if (entries[i].StartsWith("wheel"))
                     {
-                        dataPack.TrolleyWheels.Add(array2[i].Replace("wheel_", string.Empty));
+                        dataPack.TrolleyWheels.Add(entries[i].Replace("wheel_", string.Empty));
                     }
-                    else if (array2[i].StartsWith("character"))
+                    else if (entries[i].StartsWith("character"))
                     {
-                        dataPack.Characters.Add(array2[i].Replace("character_", string.Empty));
+                        dataPack.Characters.Add(entries[i].Replace("character_", string.Empty));
                     }
-                    else if (array2[i].StartsWith("enable_scene"))
+                    else if (entries[i].StartsWith("enable_scene"))
                     {
                         // The suffix must be a WorldsEnum name. An unknown one makes Enum.Parse
                         // throw, which aborts the recovery.
-                        dataPack.Worlds.Add((WorldsEnum)Enum.Parse(typeof(WorldsEnum), array2[i].Replace("enable_scene_", string.Empty)));
+                        dataPack.Worlds.Add((WorldsEnum)Enum.Parse(typeof(WorldsEnum), entries[i].Replace("enable_scene_", string.Empty)));
                     }
-                    else if (IosDataRecovery.IsUpgrade(array2[i]))
+                    else if (IosDataRecovery.IsUpgrade(entries[i]))
                     {
                         // A repeated upgrade or powerup name throws ArgumentException from
                         // Dictionary.Add.
-                        dataPack.Upgrades.Add(array2[i], count);
+                        dataPack.Upgrades.Add(entries[i], count);
                     }
-                    else if (IosDataRecovery.IsOneOff(array2[i]))
+                    else if (IosDataRecovery.IsOneOff(entries[i]))
                     {
-                        dataPack.OneOffs.Add(array2[i]);
+                        dataPack.OneOffs.Add(entries[i]);
                     }
                     else
                     {
-                        dataPack.Powerups.Add(array2[i], count);
+                        dataPack.Powerups.Add(entries[i], count);
                     }
                 }
             }
@@ -256,12 +256,12 @@ public class IosDataRecovery
             Debug.Log("Unable to apply recovered data whilst User.Instance is null.");
             return;
         }
-        int num = 0;
-        int num2 = 0;
-        int num3 = 0;
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
+        int refundableCharactersGold = 0;
+        int refundableWorldsGold = 0;
+        int refundableUpgradeGold = 0;
+        bool allWorlds = false;
+        bool allCharacters = false;
+        bool allUpgrades = false;
         for (int i = 0; i < lData.TrolleyAccessories.Count; i++)
         {
             TrolleyConfiguration.UnlockAccessory(lData.TrolleyAccessories[i]);
@@ -285,62 +285,62 @@ public class IosDataRecovery
         {
             if (lData.Characters[m].Equals("all"))
             {
-                num = 0;
-                flag2 = true;
+                refundableCharactersGold = 0;
+                allCharacters = true;
                 Debug.Log("ALL CHARACTERS RECOVERED.");
             }
-            if (!flag2)
+            if (!allCharacters)
             {
-                num += StoreFrontManager.GetCostOfCharacter(lData.Characters[m]);
+                refundableCharactersGold += StoreFrontManager.GetCostOfCharacter(lData.Characters[m]);
             }
             User.Instance.UnlockCharacter(lData.Characters[m]);
         }
-        User.Instance.SetSetting("RefundableCharactersGold", num);
+        User.Instance.SetSetting("RefundableCharactersGold", refundableCharactersGold);
         for (int n = 0; n < lData.Worlds.Count; n++)
         {
             // WorldsEnum.all stands for "all worlds" and follows the same zero-and-stop rule as
             // "all" characters.
             if (lData.Worlds[n] == WorldsEnum.all)
             {
-                num2 = 0;
-                flag = true;
+                refundableWorldsGold = 0;
+                allWorlds = true;
                 Debug.Log("ALL WORLDS RECOVERED.");
             }
-            if (!flag)
+            if (!allWorlds)
             {
-                num2 += StoreFrontManager.GetCostOfWorld(lData.Worlds[n].ToString());
+                refundableWorldsGold += StoreFrontManager.GetCostOfWorld(lData.Worlds[n].ToString());
             }
             User.Instance.UnlockWorld(lData.Worlds[n]);
         }
-        User.Instance.SetSetting("RefundableWorldsGold", num2);
-        foreach (KeyValuePair<string, int> keyValuePair in lData.Powerups)
+        User.Instance.SetSetting("RefundableWorldsGold", refundableWorldsGold);
+        foreach (KeyValuePair<string, int> powerup in lData.Powerups)
         {
-            Debug.Log("Setting Utility count from recovered data: " + IosDataRecovery.GetPowerupStorageName(keyValuePair.Key) + " = " + keyValuePair.Value);
-            User.Instance.IncrementSetting(IosDataRecovery.GetPowerupStorageName(keyValuePair.Key), keyValuePair.Value);
+            Debug.Log("Setting Utility count from recovered data: " + IosDataRecovery.GetPowerupStorageName(powerup.Key) + " = " + powerup.Value);
+            User.Instance.IncrementSetting(IosDataRecovery.GetPowerupStorageName(powerup.Key), powerup.Value);
         }
-        foreach (KeyValuePair<string, int> keyValuePair2 in lData.Upgrades)
+        foreach (KeyValuePair<string, int> upgrade in lData.Upgrades)
         {
             // "all_upgrades" unlocks every upgrade, zeroes the refund and stops later
             // accumulation. The same key is still passed to SetUpgrade below.
-            if (keyValuePair2.Key.Equals("all_upgrades"))
+            if (upgrade.Key.Equals("all_upgrades"))
             {
-                num3 = 0;
-                flag3 = true;
+                refundableUpgradeGold = 0;
+                allUpgrades = true;
                 User.Instance.UnlockAllUpgrades();
                 Debug.Log("ALL UPGRADES RECOVERED.");
             }
-            if (!flag3)
+            if (!allUpgrades)
             {
-                num3 += StoreFrontManager.GetCostOfUpgradesToLevel(keyValuePair2.Key, keyValuePair2.Value);
+                refundableUpgradeGold += StoreFrontManager.GetCostOfUpgradesToLevel(upgrade.Key, upgrade.Value);
             }
-            Debug.Log("Setting Upgrade from recovered data: " + keyValuePair2.Key + " = " + keyValuePair2.Value);
-            User.Instance.SetUpgrade(StoreFrontManager.GetUpgradeItem(keyValuePair2.Key, keyValuePair2.Value));
+            Debug.Log("Setting Upgrade from recovered data: " + upgrade.Key + " = " + upgrade.Value);
+            User.Instance.SetUpgrade(StoreFrontManager.GetUpgradeItem(upgrade.Key, upgrade.Value));
         }
-        User.Instance.SetSetting("RefundableUpgradeGold", num3);
+        User.Instance.SetSetting("RefundableUpgradeGold", refundableUpgradeGold);
         // Counters overwrite the matching settings rather than adding to them.
-        foreach (KeyValuePair<string, int> keyValuePair3 in lData.Counters)
+        foreach (KeyValuePair<string, int> counter in lData.Counters)
         {
-            User.Instance.SetSetting(keyValuePair3.Key, keyValuePair3.Value);
+            User.Instance.SetSetting(counter.Key, counter.Value);
         }
         User.Instance.AddGold(lData.Gold);
         User.Instance.SetActiveCharacter(StoreFrontManager.GetCharacter(User.Instance.GetCharacterEnum(lData.CurrentCharacter)));

@@ -168,7 +168,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
             // Elapsed ticks divided by 10^7 gives whole seconds, truncated. For example,
             // 25,000,000 ticks gives 2. This uses local DateTime.Now, so a clock change during the
             // event skews the result.
-            long num = (DateTime.Now.Ticks - gaTimedEventData.startTick) / 10000000L;
+            long elapsedSeconds = (DateTime.Now.Ticks - gaTimedEventData.startTick) / TimeSpan.TicksPerSecond;
             if (lParameters != null)
             {
                 if (gaTimedEventData.eventParams == null)
@@ -195,12 +195,12 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
                 // as the name and the value as the label.
                 foreach (KeyValuePair<string, string> keyValuePair2 in gaTimedEventData.eventParams)
                 {
-                    MetricsManager.m_GoogleAnalytics.LogTiming(new TimingHitBuilder().SetTimingCategory(lEventName).SetTimingName(keyValuePair2.Key).SetTimingLabel(keyValuePair2.Value).SetTimingInterval(num));
+                    MetricsManager.m_GoogleAnalytics.LogTiming(new TimingHitBuilder().SetTimingCategory(lEventName).SetTimingName(keyValuePair2.Key).SetTimingLabel(keyValuePair2.Value).SetTimingInterval(elapsedSeconds));
                 }
             }
             else
             {
-                MetricsManager.m_GoogleAnalytics.LogTiming(new TimingHitBuilder().SetTimingCategory(lEventName).SetTimingInterval(num));
+                MetricsManager.m_GoogleAnalytics.LogTiming(new TimingHitBuilder().SetTimingCategory(lEventName).SetTimingInterval(elapsedSeconds));
             }
         }
         else
@@ -277,41 +277,41 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
     [System.Diagnostics.Conditional("UNITY_EDITOR")]
     public static void ValidateJSONConversion(Dictionary<string, string> parameters)
     {
-        bool flag = true;
-        string text = Prime31.JsonExtensions.toJson(parameters);
-        Dictionary<string, object> dictionary = Prime31.JsonExtensions.dictionaryFromJson(text);
+        bool valid = true;
+        string json = Prime31.JsonExtensions.toJson(parameters);
+        Dictionary<string, object> dictionary = Prime31.JsonExtensions.dictionaryFromJson(json);
         foreach (KeyValuePair<string, object> keyValuePair in dictionary)
         {
-            string text2 = keyValuePair.Value as string;
-            string text3 = keyValuePair.Key;
-            bool flag2 = false;
-            bool flag3 = false;
-            foreach (KeyValuePair<string, string> keyValuePair2 in parameters)
+            string jsonValue = keyValuePair.Value as string;
+            string jsonKey = keyValuePair.Key;
+            bool valueFound = false;
+            bool keyFound = false;
+            foreach (KeyValuePair<string, string> parameter in parameters)
             {
-                if (keyValuePair2.Value == text2)
+                if (parameter.Value == jsonValue)
                 {
-                    flag2 = true;
+                    valueFound = true;
                 }
-                if (keyValuePair2.Key == text3)
+                if (parameter.Key == jsonKey)
                 {
-                    flag3 = true;
+                    keyFound = true;
                 }
             }
-            if (!flag2 || !flag3)
+            if (!valueFound || !keyFound)
             {
-                if (!flag2 && !flag3)
+                if (!valueFound && !keyFound)
                 {
-                    Debug.LogError("Malformed dictionary to json conversion. Malformed Key:" + text3 + " Malformed Value:" + text2);
+                    Debug.LogError("Malformed dictionary to json conversion. Malformed Key:" + jsonKey + " Malformed Value:" + jsonValue);
                 }
-                else if (!flag3)
+                else if (!keyFound)
                 {
-                    Debug.LogError("Malformed dictionary to json conversion. Valid Key:" + text3 + " Malformed Value:" + text2);
+                    Debug.LogError("Malformed dictionary to json conversion. Valid Key:" + jsonKey + " Malformed Value:" + jsonValue);
                 }
-                else if (!flag2)
+                else if (!valueFound)
                 {
-                    Debug.LogError("Malformed dictionary to json conversion. Malformed Key:" + text3 + " Valid Value:" + text2);
+                    Debug.LogError("Malformed dictionary to json conversion. Malformed Key:" + jsonKey + " Valid Value:" + jsonValue);
                 }
-                flag = false;
+                valid = false;
             }
         }
     }

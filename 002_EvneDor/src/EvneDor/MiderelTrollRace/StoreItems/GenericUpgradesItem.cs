@@ -16,10 +16,10 @@ namespace EvneDor.MiderelTrollRace.StoreItems
             base.SerialiseMembers(json);
 
             json["$classname"] = "EvneDor.MiderelTrollRace.StoreItems.GenericUpgradesItem";
-            json["Value"] = (double)Value;
-            json["SpriteID"] = (string)SpriteID;
-            json["NameKey"] = (string)NameKey;
-            json["DescriptionKey"] = (string)DescriptionKey;
+            json["Value"] = Value;
+            json["SpriteID"] = SpriteID;
+            json["NameKey"] = NameKey;
+            json["DescriptionKey"] = DescriptionKey;
 
         }
 

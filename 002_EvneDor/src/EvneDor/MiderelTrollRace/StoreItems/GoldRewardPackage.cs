@@ -16,10 +16,10 @@ namespace EvneDor.MiderelTrollRace.StoreItems
             base.SerialiseMembers(json);
 
             json["$classname"] = "EvneDor.MiderelTrollRace.StoreItems.GoldRewardPackage";
-            json["GoldAmount"] = (int)GoldAmount;
-            json["SpriteID"] = (string)SpriteID;
-            json["NameKey"] = (string)NameKey;
-            json["DescriptionKey"] = (string)DescriptionKey;
+            json["GoldAmount"] = GoldAmount;
+            json["SpriteID"] = SpriteID;
+            json["NameKey"] = NameKey;
+            json["DescriptionKey"] = DescriptionKey;
 
         }
 

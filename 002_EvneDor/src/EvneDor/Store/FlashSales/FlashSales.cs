@@ -396,8 +396,8 @@ namespace EvneDor.Store.FlashSales
             json["Rewards"] = this.Rewards;
             // The long cast has no effect because the field is already long. It states the wire
             // type explicitly.
-            json["StartTime"] = (long)this.StartTime;
-            json["EndTime"] = (long)this.EndTime;
+            json["StartTime"] = this.StartTime;
+            json["EndTime"] = this.EndTime;
             json["GraceTime"] = this.GraceTime;
             json["RecurrenceTime"] = this.RecurrenceTime;
             json["RecurrenceTotal"] = this.RecurrenceTotal;

@@ -79,7 +79,7 @@ public class AdsAndPurchaseTests : IDisposable
 
 	static bool Shown(string network) { return FlurryAndroid.Events.Any(e => e.StartsWith("AdvertShown") && e.Contains("[Network, " + network + "]")); }
 
-	// J51: the five providers start; the game-over double coins and coin offer show the plan's video (SuperSonic first)
+	// The five providers start; the game-over double coins and coin offer show the plan's video (SuperSonic first)
 	// and pay out.
 	[Fact]
 	public void AdManagerShowsAdsFromThePlanAndTheCallbacksGetTheirResults()

@@ -14,7 +14,7 @@ using Xunit;
 
 public class BackendClientTests
 {
-	// J15: a reply with nested objects and arrays round-trips through Serialise, JSON and the creator by "$classname".
+	// A reply with nested objects and arrays round-trips through Serialise, JSON and the creator by "$classname".
 	[Fact]
 	public void ReplyRoundTripsByClassname()
 	{

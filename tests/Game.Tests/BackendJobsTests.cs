@@ -9,7 +9,7 @@ using StubServer;
 using UnityEngine;
 using Xunit;
 
-// J7-J14: the game's backend jobs against the stand-in server, started in-process and reached through GAME_SERVER.
+// The game's backend jobs against the stand-in server, started in-process and reached through GAME_SERVER.
 public class BackendJobsTests
 {
 	// The server's data: the shipped seeds, with a newer store revision and changed gold and waterfall amounts,
@@ -74,7 +74,7 @@ public class BackendJobsTests
 		return ((GoldRewardPackage)StoreFrontManager.GetStoreFront("Gold").Items[0].Rewards[0]).GoldAmount;
 	}
 
-	// J7: the poll keeps the endpoints and the server clock, and the link's state reaches GameController:
+	// The poll keeps the endpoints and the server clock, and the link's state reaches GameController:
 	// a stopped server is seen at the next resume check, a restarted one at the next poll.
 	[Fact]
 	public void ConnectivityFollowsTheServer()
@@ -95,7 +95,7 @@ public class BackendJobsTests
 		}
 	}
 
-	// J8: the first poll meets SessionAuthenticationError, the game signs in with its provisional identifier, confirms it
+	// The first poll meets SessionAuthenticationError, the game signs in with its provisional identifier, confirms it
 	// and resends the held poll; a provisional identifier the server already knows is replaced by a new one.
 	[Fact]
 	public void SessionErrorSignsInAnonymously()
@@ -120,7 +120,7 @@ public class BackendJobsTests
 		}
 	}
 
-	// J9: a newer store revision is fetched and cached in PlayerPrefs by version; the next launch, offline, serves it from there.
+	// A newer store revision is fetched and cached in PlayerPrefs by version; the next launch, offline, serves it from there.
 	[Fact]
 	public void StoreFrontsAreCachedByVersionAndServedOffline()
 	{
@@ -140,7 +140,7 @@ public class BackendJobsTests
 		}
 	}
 
-	// J10: the remote configuration switches receipt verification on and is cached for an offline launch.
+	// The remote configuration switches receipt verification on and is cached for an offline launch.
 	[Fact]
 	public void RemoteConfigurationSetsReceiptVerification()
 	{
@@ -159,7 +159,7 @@ public class BackendJobsTests
 		}
 	}
 
-	// J11: the shipped waterfall at boot, the server's once online (cached), and that cache at the next boot.
+	// The shipped waterfall at boot, the server's once online (cached), and that cache at the next boot.
 	[Fact]
 	public void WaterfallIsFetchedCachedAndLoadedAtBoot()
 	{
@@ -242,7 +242,7 @@ public class BackendJobsTests
 		return menu;
 	}
 
-	// J12: GameOverPanel submits the floored "Distance", and the Leaderboards menu (after a Facebook login) shows
+	// GameOverPanel submits the floored "Distance", and the Leaderboards menu (after a Facebook login) shows
 	// the ranked board with the player's row marked. Two saves, each logged in to Facebook as its own user, are two rows.
 	[Fact]
 	public void ScoreIsSubmittedAndShownRanked()
@@ -273,7 +273,7 @@ public class BackendJobsTests
 		}
 	}
 
-	// J13: the ad plan is fetched, kept with its DataVersion, and turned into sectors.
+	// The ad plan is fetched, kept with its DataVersion, and turned into sectors.
 	[Fact]
 	public void AdPlanIsFetchedCachedAndBuiltIntoSectors()
 	{

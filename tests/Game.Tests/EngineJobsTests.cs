@@ -5,7 +5,7 @@ using Xunit;
 
 public class EngineJobsTests
 {
-	// J56: FxMathTest runs its whole self-test from one Update and every test passes.
+	// FxMathTest runs its whole self-test from one Update and every test passes.
 	[Fact]
 	public void FixedPointSelfTestPassesThroughItsUpdate()
 	{
@@ -28,7 +28,7 @@ public class EngineJobsTests
 		Assert.All(results, l => Assert.StartsWith("Passed", l));
 	}
 
-	// J56: a traveller moves along a Bezier curve by arc length and hands back what runs past its end; before its start it
+	// A traveller moves along a Bezier curve by arc length and hands back what runs past its end; before its start it
 	// runs on along the start's direction.
 	[Fact]
 	public void BezierTravellerAdvancesAlongTheCurve()

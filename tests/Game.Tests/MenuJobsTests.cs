@@ -4,7 +4,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// J1-J6, J17, J21-J31 and J33: each test boots the host's scenes ("preload", then "scene") and drives the menus with the host's typed input.
+// Each test boots the host's scenes ("preload", then "scene") and drives the menus with the host's typed input.
 public class MenuJobsTests : IDisposable
 {
 	HostInput m_Host;
@@ -92,7 +92,7 @@ public class MenuJobsTests : IDisposable
 	// The sources playing clip, or that played it once (a cue's blank clip ends at once).
 	static AudioSource[] Sources(string clip) { return AudioManager.Instance.GetComponents<AudioSource>().Where(s => (s.isPlaying || !s.loop) && s.clip != null && s.clip.name == clip).ToArray(); }
 
-	// J1, J2: "preload" shows the localised Loading text, marks HasLoadedBefore and loads "scene", whose UIController registers
+	// "preload" shows the localised Loading text, marks HasLoadedBefore and loads "scene", whose UIController registers
 	// every panel hidden and shows the main menu; offline the store data come from the cache.
 	[Fact]
 	public void BootLoadsTheGameSceneAndShowsTheMainMenu()
@@ -114,7 +114,7 @@ public class MenuJobsTests : IDisposable
 		Assert.False(GameController.Instance.HasInternet);
 	}
 
-	// J3: the console keeps the log, opens on the three-corner touch and runs what User and AudioManager registered.
+	// The console keeps the log, opens on the three-corner touch and runs what User and AudioManager registered.
 	[Fact]
 	public void ConsoleRunsRegisteredFunctionsAndMenuMusicPlays()
 	{
@@ -135,9 +135,9 @@ public class MenuJobsTests : IDisposable
 		Assert.Same(music, Sources("Menu").Single());
 	}
 
-	// J23-J25: an upgrade's next level, a utility and the Mystery Box are bought with gold, a short balance buys nothing;
-	// J30: the music slider sets the playing music's volume at once and the toggle turns the tutorial off;
-	// J6: gold, levels, counts, one-off purchases and settings are there again after a restart.
+	// An upgrade's next level, a utility and the Mystery Box are bought with gold, a short balance buys nothing;
+	// The music slider sets the playing music's volume at once and the toggle turns the tutorial off;
+	// Gold, levels, counts, one-off purchases and settings are there again after a restart.
 	[Fact]
 	public void UpgradesAreBoughtWithGoldAndSurviveARestart()
 	{
@@ -178,7 +178,7 @@ public class MenuJobsTests : IDisposable
 		Assert.DoesNotContain("m_SoftPriceLabel", Row("=Mystery Box"));
 	}
 
-	// J17: each menu opens over the main menu and Back or Escape returns to it (Escape in the shop reaches both the shop
+	// Each menu opens over the main menu and Back or Escape returns to it (Escape in the shop reaches both the shop
 	// and its tab, and still lands on the main menu); Escape on the main menu quits.
 	[Fact]
 	public void MenusOpenAndReturnAndEscapeOnTheMainMenuQuits()
@@ -200,7 +200,7 @@ public class MenuJobsTests : IDisposable
 		WaitFor(() => m_Host.Quit, 60);
 	}
 
-	// J21: each tab shows its own store and hides the others. J4: every text comes from the localisation file, unknown keys
+	// Each tab shows its own store and hides the others. Every text comes from the localisation file, unknown keys
 	// read "MISSING TEXT" (none on screen) and format strings are filled in.
 	[Fact]
 	public void ShopTabsSwitchAndShowLocalisedTexts()
@@ -221,7 +221,7 @@ public class MenuJobsTests : IDisposable
 		}
 	}
 
-	// J22: a part is previewed with its price, bought with gold and equipped when the shop closes; a locked part is only
+	// A part is previewed with its price, bought with gold and equipped when the shop closes; a locked part is only
 	// previewed; a drag turns the preview by hand.
 	[Fact]
 	public void TrolleyPartIsBoughtAndEquipped()
@@ -253,7 +253,7 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal("metal", User.Instance.LoadTrolleyConfig().Body);
 	}
 
-	// J26: a locked character shows its price and is not played; bought with gold it becomes the active character.
+	// A locked character shows its price and is not played; bought with gold it becomes the active character.
 	[Fact]
 	public void CharacterIsBoughtAndActivated()
 	{
@@ -274,7 +274,7 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal("pirate", User.Instance.LoadCurrentCharacter().Character);
 	}
 
-	// J27: a world is bought with exactly the gold it costs and shows as bought. J29, J33: a world the gold does not cover
+	// A world is bought with exactly the gold it costs and shows as bought. A world the gold does not cover
 	// spends nothing and asks Yes/No; No just closes the popup, Yes opens the gold tab.
 	[Fact]
 	public void WorldIsBoughtAndTooLittleGoldOffersTheGoldTab()
@@ -305,7 +305,7 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal(0, Gold);
 	}
 
-	// J28: offline a gold pack cannot be bought (the store's error message, OK answers it).
+	// Offline a gold pack cannot be bought (the store's error message, OK answers it).
 	[Fact]
 	public void GoldPackOfflineShowsTheError()
 	{
@@ -318,8 +318,8 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal(0, Gold);
 	}
 
-	// J30: the settings show the version, the sfx slider sets the cue volume; Stats lists the player's stats, Credits scroll
-	// (faster while pressed) and return by themselves. J5: the menu music plays looped at the music volume.
+	// The settings show the version, the sfx slider sets the cue volume; Stats lists the player's stats, Credits scroll
+	// (faster while pressed) and return by themselves. The menu music plays looped at the music volume.
 	[Fact]
 	public void SettingsSetVolumesAndOpenStatsAndCredits()
 	{
@@ -349,7 +349,7 @@ public class MenuJobsTests : IDisposable
 		WaitFor(() => IsOpen("Settings") && !IsOpen("Credits"), 300);
 	}
 
-	// J31: the daily screen shows the five days with their prizes, no tokens yet and the time to the next daily reset. The three
+	// The daily screen shows the five days with their prizes, no tokens yet and the time to the next daily reset. The three
 	// tokens (picked up in a run) complete the day and pay its prize; the next day starts with no tokens and the next prize.
 	// The countdown runs to the next midnight on a first boot, a same-day boot, a day rollover and a streak reset.
 	[Fact]

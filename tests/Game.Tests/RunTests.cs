@@ -5,7 +5,7 @@ using EvneDor.MiderelTrollRace.StoreItems;
 using UnityEngine;
 using Xunit;
 
-// The run (issue 7) through the host's scenes, driven by typed input as the host reads it: the jobs J16, J34-J50 and J57, then
+// The run through the host's scenes, driven by typed input as the host reads it: the run's jobs, then
 // the rules the run rests on. Long rides step the player loop directly at the host's step.
 public class RunTests : IDisposable
 {
@@ -79,7 +79,7 @@ public class RunTests : IDisposable
 		return Player.m_playerTraveler.GetTrackIndex();
 	}
 
-	// J16/J34/J35/J38: Play fades to the run (the HUD shows 0 coins and 0 meters, the main menu is gone, player and generator run)
+	// Play fades to the run (the HUD shows 0 coins and 0 meters, the main menu is gone, player and generator run)
 	// and runs the knock intro, then the player starts in TrolleySpeedUp at 25 on the first piece's middle lane;
 	// riding on counts distance on the HUD, drains energy and collects the coins ahead, halved, the odd unit carried.
 	[Fact]
@@ -110,7 +110,7 @@ public class RunTests : IDisposable
 		}
 	}
 
-	// J36: swipes change lane, jump and slam; the keyboard steers too; a tilt past the dead zone leans the cart.
+	// Swipes change lane, jump and slam; the keyboard steers too; a tilt past the dead zone leans the cart.
 	[Fact]
 	public void SwipesKeysAndTiltSteerTheCart()
 	{
@@ -138,7 +138,7 @@ public class RunTests : IDisposable
 		Assert.Equal(Side.middle, pc.CurrentTiltSetting);
 	}
 
-	// J37: the next scene is generated when the player passes the fork, on the branch taken (a swipe right takes exit 1);
+	// The next scene is generated when the player passes the fork, on the branch taken (a swipe right takes exit 1);
 	// the pieces behind are recycled.
 	[Fact]
 	public void TrackIsGeneratedAheadAndTheForkChoosesTheWorld()
@@ -154,7 +154,7 @@ public class RunTests : IDisposable
 		Assert.True(gen.CurrentScene == right && gen.CurrentWorld == right.m_WorldType && Field<MapPiece>(gen, "p_SceneFirst") != first);
 	}
 
-	// J38: a sack in the right lane pays 10 (halved), the barrier after it stuns; pickups reach their handlers, troll juice
+	// A sack in the right lane pays 10 (halved), the barrier after it stuns; pickups reach their handlers, troll juice
 	// refilling its upgrade value as a percent of the 150 maximum, capped there.
 	[Fact]
 	public void PickupsPayAndHazardsHurt()
@@ -175,7 +175,7 @@ public class RunTests : IDisposable
 		Assert.Equal(150f, pc.CurrentEnergy);
 	}
 
-	// J39: owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the magnet pulls; the McTroll car drives
+	// Owned power-ups show on the HUD; the rocket (5x, invulnerable) ends after 7 s; the magnet pulls; the McTroll car drives
 	// (start, 24 s, end); the copter takes off (its one-shot launch ends) and flies at the run's speed, stepped once a frame.
 	[Fact]
 	public void HudPowerupsRunTheirStates()
@@ -208,7 +208,7 @@ public class RunTests : IDisposable
 		Assert.InRange(TrolleyState.Speed - before, 5f - 0.06f * before, 5f - 0.04f * before);
 	}
 
-	// J40: a rival trolley rides alongside; swiping into it rams it until it breaks and pays flying coins.
+	// A rival trolley rides alongside; swiping into it rams it until it breaks and pays flying coins.
 	[Fact]
 	public void RivalsAreRammedForFlyingCoins()
 	{
@@ -226,7 +226,7 @@ public class RunTests : IDisposable
 		Assert.True(Until(() => Field<int>(FlyingCoinManager.Instance, "_current") == 0, 60));
 	}
 
-	// J41/J48/J50: staying in the right lane, the first barrier stuns and the next one inside the stun window ends the run
+	// Staying in the right lane, the first barrier stuns and the next one inside the stun window ends the run
 	// (death by obstacle logged); the death art gives way to game over on a tap, and Replay starts a new run.
 	[Fact]
 	public void HitsEndTheRunIntoTheDeathSequenceAndGameOver()
@@ -273,7 +273,7 @@ public class RunTests : IDisposable
 		Assert.True(!pc.enabled && pc.ReasonForRunEnd == "dynomite");
 	}
 
-	// J42: below 50 energy the fork offers the pit stop, where the right lane stops the cart for a full refill (200 gold);
+	// Below 50 energy the fork offers the pit stop, where the right lane stops the cart for a full refill (200 gold);
 	// energy drains 0.75/s; at empty a spare battery refills it; without one the cart slows to a stop over about 2 s and the
 	// refill costs 200 gold.
 	[Fact]
@@ -312,7 +312,7 @@ public class RunTests : IDisposable
 		Assert.InRange(pc.CurrentEnergy, energy + 37f, energy + 38f);
 	}
 
-	// J43: pause freezes the run, continue counts down and resumes; from pause, restart banks the run and starts anew, and
+	// Pause freezes the run, continue counts down and resumes; from pause, restart banks the run and starts anew, and
 	// quit banks it and returns to the menu.
 	[Fact]
 	public void PauseContinueRestartAndQuit()
@@ -345,7 +345,7 @@ public class RunTests : IDisposable
 		Assert.Equal(Mathf.FloorToInt(pc.distance), banked);
 	}
 
-	// J46: the tutorial shows its prompts, counts no distance or energy, gives the tutorial helmet and ends at the fork.
+	// The tutorial shows its prompts, counts no distance or energy, gives the tutorial helmet and ends at the fork.
 	[Fact]
 	public void TutorialPromptsAndEndsAtTheFork()
 	{
@@ -361,7 +361,7 @@ public class RunTests : IDisposable
 		Assert.True(pc.distance > 0f);
 	}
 
-	// J47: the camera follows behind the cart and blends to the run offset; the first piece's fog is applied; the pick-ups'
+	// The camera follows behind the cart and blends to the run offset; the first piece's fog is applied; the pick-ups'
 	// billboards are sorted; the character shows its idle rig only; the trolley shows its configured parts, a bought body
 	// included; the high-score marker stands at the record ahead; the debug console's free camera takes over and gives back.
 	[Fact]
@@ -396,7 +396,7 @@ public class RunTests : IDisposable
 		Assert.True(!FreeCam.Instance.gameObject.activeSelf && Time.timeScale == 1f);
 	}
 
-	// J49/J50: with a wheel token a wall death plays its art (the cart, then the wall) and the knocker by itself, then the wheel;
+	// With a wheel token a wall death plays its art (the cart, then the wall) and the knocker by itself, then the wheel;
 	// a press (and its release) spends one spin and stops it, the prize is granted and, with no spins left, game over follows;
 	// the record distance is kept and shown as a new high score.
 	[Fact]
@@ -476,7 +476,7 @@ public class RunTests : IDisposable
 		Assert.InRange(TrolleyState.Speed, 65.9f, 66.01f);
 	}
 
-	// J45/J44 online (the stand-in server and ad SDKs): the free start rocket for a video pauses, counts down and fires the
+	// Online (the stand-in server and ad SDKs): the free start rocket for a video pauses, counts down and fires the
 	// rocket (a wall hit meanwhile is ignored); a later death offers Save me, whose video revives the run after the countdown.
 	[Fact]
 	public void VideosGiveAFreeRocketAndSaveTheRun()
@@ -515,7 +515,7 @@ public class RunTests : IDisposable
 		}
 	}
 
-	// J57: the menu underlay shows the current character; the shop's character tab previews it on the character overlay and
+	// The menu underlay shows the current character; the shop's character tab previews it on the character overlay and
 	// the trolley tab shows the trolley overlay with its configured parts (the family camera is shown by the wheel test).
 	[Fact]
 	public void MenuPreviewsShowCharacterAndTrolley()

@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 8: J14, J18-J20, J32 and J51-J55 from the host's start, against the stand-in server and the SDK stand-ins.
+// The services' jobs from the host's start, against the stand-in server and the SDK stand-ins.
 public class ServicesJobsTests : IDisposable
 {
 	const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
@@ -86,7 +86,7 @@ public class ServicesJobsTests : IDisposable
 		Run("wait 20");
 	}
 
-	// J20, J14, J53, J52, J51: each return to the main menu counts a visit; the first shows an interstitial (the plan's 180 s
+	// Each return to the main menu counts a visit; the first shows an interstitial (the plan's 180 s
 	// cooldown blocks the next until it has passed, then AdMob, loaded again on the resume, shows the next); the cross-promo
 	// document and bundle come from the stand-in server and the popup shows on every third visit, resetting the count; its
 	// Install button opens the link.
@@ -121,7 +121,7 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal(2, Lines("Shwoing advert with provider: AdMob").Length);
 	}
 
-	// J32, J51, J52, J28: the video ladder lists the waterfall's prizes with only the first step open; a watched video pays that
+	// The video ladder lists the waterfall's prizes with only the first step open; a watched video pays that
 	// step's prize and opens the next; the offer wall's credits reach the gold; the offer wall button (DisableWithoutSector)
 	// and the flashing ladder button (FlashIfVideoAvailable) follow availability.
 	[Fact]
@@ -159,7 +159,7 @@ public class ServicesJobsTests : IDisposable
 		Assert.Contains("event category=Free Gold;action=Pressed;label=Pressed;value=1;", GoogleAnalyticsV3.Hits);
 	}
 
-	// J18, J52, J54: Google Play sign-in at start, the achievements and leaderboard UIs; a run sets the crash check flag
+	// Google Play sign-in at start, the achievements and leaderboard UIs; a run sets the crash check flag
 	// (the plan's CRASH_TEST_INDEX_1) and clears it 5 s later; quitting the run reports each achievement's progress
 	// and sends the run's events to Flurry and Google Analytics. The trolley shop then grants the part the run's achievement pays for.
 	[Fact]
@@ -202,7 +202,7 @@ public class ServicesJobsTests : IDisposable
 		Until(() => TrolleyConfiguration.IsBodyUnlocked("rock"));
 	}
 
-	// J19: the Facebook button logs in as the stand-in user, whose id becomes the identifier the server signs in,
+	// The Facebook button logs in as the stand-in user, whose id becomes the identifier the server signs in,
 	// and pays 3000 once; the next press opens the page; the settings toggle logs out (a new anonymous identifier) and in
 	// again (no second reward).
 	[Fact]
@@ -241,10 +241,10 @@ public class ServicesJobsTests : IDisposable
 			new PurchaseEvent { PurchasedItem = Unibiller.AllPurchasableItems.First(i => i.Id == productId), Receipt = "test-receipt" }));
 	}
 
-	// J2, J28, J55: online the store data, Unibill and the purchase managers are ready; a gold pack tap is answered unpaid and
+	// Online the store data, Unibill and the purchase managers are ready; a gold pack tap is answered unpaid and
 	// grants nothing (no message); a paid one goes to the server's verification, which rejects it; a network error during
 	// verification counts as verified and grants it; with verification off in the remote configuration the pack reaches User
-	// and the shop's gold once; J30: restore reports its result.
+	// and the shop's gold once; restore reports its result.
 	[Fact]
 	public void GoldPackIsUnpaidOrVerifiedAndRestoreReportsItsResult()
 	{

@@ -25,7 +25,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
         // The same tracking ID is used for Android, iOS and other platforms.
         MetricsManager.m_GoogleAnalytics.androidTrackingCode = (MetricsManager.m_GoogleAnalytics.IOSTrackingCode = (MetricsManager.m_GoogleAnalytics.otherTrackingCode = data));
         MetricsManager.m_GoogleAnalytics.bundleIdentifier = "com.garlavio.hugotrollrace2";
-        MetricsManager.m_GoogleAnalytics.bundleVersion = "1.03.02.1801";
+        MetricsManager.m_GoogleAnalytics.bundleVersion = BuildConfig.Version;
         MetricsManager.m_GoogleAnalytics.StartSession();
         SelsaVan.Log("[Metrics]GoogleAnalytics object created and set up.", false);
         FFFlurryAnalytics.initialise(BuildConfig.GetData("FlurryKey"));

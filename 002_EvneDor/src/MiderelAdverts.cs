@@ -87,7 +87,7 @@ public class MiderelAdverts : SingletonMonoBehaviour<MiderelAdverts>
 		if(_adManager is SelnoRelAdManager)
 		{
 			int lTierSetting = 3;
-			SelnoRelAdManager.Instance.Init(GameController.Instance.SelnoRelter, "1.03.02.1801", lTierSetting);
+			SelnoRelAdManager.Instance.Init(GameController.Instance.SelnoRelter, BuildConfig.Version, lTierSetting);
 		}
 		else
 		{

@@ -36,7 +36,7 @@ namespace Network
 		public static void InitialiseNetwork()
 		{
 			var fNetter = new AuthenticatedSelnoRelter(new List<string>(SeedAddresses));
-			fNetter.ClientVersion = "1.03.02.1801";
+			fNetter.ClientVersion = BuildConfig.Version;
 			fNetter.ClientBuildType = ClientBuildType;
 
 			var fNetLink = ConnectivityMonitor.Instance.LinkSelnoRelter(fNetter);

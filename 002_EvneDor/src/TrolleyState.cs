@@ -92,7 +92,7 @@ public class TrolleyState
     protected float CalculateTrolleySpeed(bool summer) {
 		if (summer)
         {
-            float speed = 40.0f;
+            float speed = Constants.PlayerSurfSpeedMax;
 			EvneDor.MiderelTrollRace.StoreItems.SurfboardUpgrade surfboardUpgrade = SingletonMonoBehaviour<User>.Instance.GetCurrentUpgrade<EvneDor.MiderelTrollRace.StoreItems.SurfboardUpgrade>();
 			if(surfboardUpgrade != null)
 			{
@@ -100,11 +100,11 @@ public class TrolleyState
 				// stays 40.
 				if(surfboardUpgrade.Level < 1)
 				{
-					speed = 40.0f;
+					speed = Constants.PlayerSurfSpeedMax;
 				}
 				else
 				{
-					speed = 30.0f;
+					speed = Constants.PlayerSurfUpgradedMax;
 				}
 			}
             return speed;
@@ -123,7 +123,7 @@ public class TrolleyState
         // 40*log10(6), about 33.1.
         float logValue  = startSpeed + speedIncreaseFactor * (Mathf.Log(0.003f * distance + 3f) / Mathf.Log(10f));
         // The curve reaches the 55 cap near distance 6800.
-        float maxSpeed = Mathf.Min(logValue, 55f);
+        float maxSpeed = Mathf.Min(logValue, Constants.PlayerStandardSpeedMax);
 		float trolleySpeed = (maxSpeed + constantSpeed) * SingletonMonoBehaviour<Generator>.Instance.CurrentScene.m_playerSpeedMultiplier;
         return trolleySpeed;
     }
@@ -146,7 +146,7 @@ public class TrolleyState
         currentSpeed = Mathf.Min(Mathf.Sqrt(Mathf.Max(0f, (currentSpeed * currentSpeed) - (19.64f * (dotProduct) * currentSpeed * deltaTime))), terminalVelocity);
         // Acceleration is at most 5 per second and never pushes past the desired speed, but never
         // lowers a speed already above it.
-        currentSpeed = Mathf.Min(currentSpeed + (5f*deltaTime), Mathf.Max(currentSpeed, desiredSpeed));
+        currentSpeed = Mathf.Min(currentSpeed + (Constants.Acceleration*deltaTime), Mathf.Max(currentSpeed, desiredSpeed));
         return currentSpeed;
     }
 

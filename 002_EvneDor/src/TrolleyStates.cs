@@ -40,7 +40,7 @@ public class TrolleySpeedUp : DefaultTrolleyState
         loopingAnim = true;
         // Runs when the state is constructed, so creating it resets the shared speed to 25
         // immediately.
-        TrolleyState.Speed = 25;
+        TrolleyState.Speed = Constants.StartSpeed;
 
         canLean = true;
         canJump = true;
@@ -61,7 +61,7 @@ public class TrolleySpeedUp : DefaultTrolleyState
         // Switches to TrolleyIdle once speed hits the 55 cap; since the target is capped at 55 and
         // approached from below, the switch may never come and this state behaves like idle.
         TrolleyState.Speed = CalculateModifiedTrolleySpeed(CalculateTrolleySpeed(false), TrolleyState.Speed, elapsedTime);
-        if (TrolleyState.Speed >= 55f)
+        if (TrolleyState.Speed >= Constants.PlayerStandardSpeedMax)
         {
             // The base update still runs after the switch, using this state's speedMod and
             // draining energy once more.
@@ -117,7 +117,7 @@ public class TrolleySlowDown : DefaultTrolleyState
         canSwitch = false;
         canUsePowerup = false;
         canSlam = false;
-        speedIncrement = 1.0f;
+        speedIncrement = Constants.PlayerInitSlowdownFactor;
     }
 
     public override void OnStateStart()
@@ -133,7 +133,7 @@ public class TrolleySlowDown : DefaultTrolleyState
     {
 		// The multiplier drops 0.5 per second, so the decay speeds up and the factor reaches zero
 		// after about 2 seconds.
-		speedIncrement -= elapsedTime * 0.5f;
+		speedIncrement -= elapsedTime * Constants.PlayerSlowRate;
 		TrolleyState.Speed = TrolleyState.Speed * speedIncrement;
         // Catches the multiplier going negative as well as exactly zero; without this the speed
         // would flip sign.
@@ -173,7 +173,7 @@ public class TrolleyStopped : DefaultTrolleyState
         SingletonMonoBehaviour<PlayerController>.Instance.SetCopterParticles(false);
         // A short grace period so the cart is not hit the moment it halts.
         SingletonMonoBehaviour<PlayerController>.Instance.GiveInvulnerability(1.0f);
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(SingletonMonoBehaviour<GameCam>.Instance._currentOffset, 60f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(SingletonMonoBehaviour<GameCam>.Instance._currentOffset, Constants.FieldOfView);
         // Stopping chains to itself; leaving it needs an outside state change.
         nextState = new TrolleyStopped();
         SingletonMonoBehaviour<PlayerController>.Instance.HandleStop();
@@ -227,7 +227,7 @@ public class TrolleyRocket : DefaultTrolleyState
     {
         // Timed boost: 7 seconds at 5x speed, with invulnerability lasting 10 seconds so it
         // outlasts the boost.
-        endTime = 7;
+        endTime = Constants.StartRocketActiveTime;
         stateAnimation = CharAnim.idle;
         loopingAnim = true;
 
@@ -236,7 +236,7 @@ public class TrolleyRocket : DefaultTrolleyState
         canSwitch = true;
         canUsePowerup = false;
         canSlam = true;
-        speedMod = 5;
+        speedMod = Constants.StartRocketSpeedMultiplier;
     }
 
     public override void OnStateStart()
@@ -245,7 +245,7 @@ public class TrolleyRocket : DefaultTrolleyState
         nextState = new TrolleyIdle();
         SingletonMonoBehaviour<PlayerController>.Instance.GiveInvulnerability(10f);
         SingletonMonoBehaviour<PlayerController>.Instance.SetVisiblePowerupAnim(PlayerController.Inventory.StartRocket, true);
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 80f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.RocketFieldOfView);
         SingletonMonoBehaviour<AudioManager>.Instance.PlayCue(AudioCueName.rocket, true);
 		SingletonMonoBehaviour<PlayerController>.Instance.ResetTilt();
     }
@@ -263,7 +263,7 @@ public class TrolleyRocket : DefaultTrolleyState
         // Base switches to the next state first, which applies its own camera; the camera blend
         // here runs after and overrides it.
         base.OnStateEnd();
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 60f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.FieldOfView);
         SingletonMonoBehaviour<PlayerController>.Instance.SetVisiblePowerupAnim(PlayerController.Inventory.StartRocket, false);
         SingletonMonoBehaviour<AudioManager>.Instance.CutCue(AudioCueName.rocket);
     }
@@ -275,7 +275,7 @@ public class TrolleySuperRocket : DefaultTrolleyState
     public TrolleySuperRocket()
     {
         // 14 seconds at 8x, invulnerability 17 seconds.
-        endTime = 14;
+        endTime = Constants.SuperStartRocketActiveTime;
         stateAnimation = CharAnim.idle;
         loopingAnim = true;
 
@@ -284,7 +284,7 @@ public class TrolleySuperRocket : DefaultTrolleyState
         canSwitch = true;
         canUsePowerup = false;
         canSlam = true;
-        speedMod = 8;
+        speedMod = Constants.SuperStartRocketSpeedMultiplier;
     }
 
     public override void OnStateStart()
@@ -293,7 +293,7 @@ public class TrolleySuperRocket : DefaultTrolleyState
         nextState = new TrolleyIdle();
         SingletonMonoBehaviour<PlayerController>.Instance.GiveInvulnerability(17f);
 		SingletonMonoBehaviour<PlayerController>.Instance.SetVisiblePowerupAnim(PlayerController.Inventory.SuperStartRocket, true);
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 80f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.RocketFieldOfView);
         // This flag must be reset in OnStateEnd; a change of state that skips OnStateEnd leaves it
         // set.
         SingletonMonoBehaviour<PlayerController>.Instance.m_superRocketActive = true;
@@ -313,7 +313,7 @@ public class TrolleySuperRocket : DefaultTrolleyState
     {
         base.OnStateEnd();
 		SingletonMonoBehaviour<PlayerController>.Instance.SetVisiblePowerupAnim(PlayerController.Inventory.SuperStartRocket, false);
-        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 60f);
+        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.FieldOfView);
         SingletonMonoBehaviour<PlayerController>.Instance.m_superRocketActive = false;
         SingletonMonoBehaviour<AudioManager>.Instance.CutCue(AudioCueName.rocket);
     }
@@ -324,7 +324,7 @@ public class TrolleyMiniRocket : DefaultTrolleyState
     public TrolleyMiniRocket()
     {
         // 6 seconds at 2x, invulnerability 9 seconds.
-        endTime = 6;
+        endTime = Constants.MiniRocketActiveTime;
         stateAnimation = CharAnim.idle;
         loopingAnim = true;
 
@@ -333,7 +333,7 @@ public class TrolleyMiniRocket : DefaultTrolleyState
         canSwitch = true;
         canUsePowerup = false;
         canSlam = true;
-        speedMod = 2;
+        speedMod = Constants.MiniRocketSpeedMultiplier;
     }
 
     public override void OnStateStart()
@@ -342,7 +342,7 @@ public class TrolleyMiniRocket : DefaultTrolleyState
         nextState = new TrolleyIdle();
         SingletonMonoBehaviour<PlayerController>.Instance.GiveInvulnerability(9f);
         SingletonMonoBehaviour<PlayerController>.Instance.SetVisiblePowerupAnim(PlayerController.Inventory.MiniRocket, true);
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 80f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.RocketFieldOfView);
         SingletonMonoBehaviour<AudioManager>.Instance.PlayCue(AudioCueName.rocket, true);
 		SingletonMonoBehaviour<PlayerController>.Instance.ResetTilt();
     }
@@ -359,7 +359,7 @@ public class TrolleyMiniRocket : DefaultTrolleyState
     {
         base.OnStateEnd();
         SingletonMonoBehaviour<PlayerController>.Instance.SetVisiblePowerupAnim(PlayerController.Inventory.MiniRocket, false);
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 60f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.FieldOfView);
         SingletonMonoBehaviour<AudioManager>.Instance.CutCue(AudioCueName.rocket);
     }
 }
@@ -389,7 +389,7 @@ public class DrivingStart : DrivingState
         canUsePowerup = false;
         canSwitch = true;
         canSlam = false;
-        speedMod = 3;
+        speedMod = Constants.CarSpeedMultiplier;
     }
 
     public override void OnStateStart()
@@ -423,16 +423,16 @@ public class DrivingIdle : DrivingState
         canUsePowerup = false;
         canSwitch = true;
         canSlam = false;
-        speedMod = 3;
+        speedMod = Constants.CarSpeedMultiplier;
         // The timed part of the car boost lasts 24 seconds at 3x speed.
-        endTime = 24;
+        endTime = Constants.CarActiveTime;
     }
 
     public override void OnStateStart()
     {
         base.OnStateStart();
         nextState = new DrivingEnd();
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 72f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.CarFieldOfView);
     }
 
 	public override float Update(float elapsedTime, bool invincible)
@@ -464,7 +464,7 @@ public class DrivingEnd : DrivingState
 		// Ends any jump so the drive end animation plays from the ground.
 		SingletonMonoBehaviour<PlayerController>.Instance.EndJumpNow();
         nextState = new TrolleyIdle();
-        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 60f);
+        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.FieldOfView);
         SingletonMonoBehaviour<AudioManager>.Instance.CutCue(AudioCueName.mctrollt1);
         SingletonMonoBehaviour<PlayerController>.Instance.SetCarParticles(false);
     }
@@ -512,7 +512,7 @@ public class FlyingStart : FlyingState
         canUsePowerup = false;
         canSwitch = true;
         canSlam = false;
-        speedMod = 3;
+        speedMod = Constants.CopterSpeedMultiplier;
     }
 
     public override void OnStateStart()
@@ -521,15 +521,15 @@ public class FlyingStart : FlyingState
         nextState = new FlyingIdle();
         // The base flight of 9 seconds is multiplied by the copter upgrade value; this must match
         // the same calculation in FlyingIdle.
-        float flyingTime = 9f;
+        float flyingTime = Constants.CopterBaseActiveTime;
         EvneDor.MiderelTrollRace.StoreItems.TrollCopterUpgrade trollCopterUpgrade =  SingletonMonoBehaviour<User>.Instance.GetCurrentUpgrade<EvneDor.MiderelTrollRace.StoreItems.TrollCopterUpgrade>();
 		if(trollCopterUpgrade != null)
 		{
-			flyingTime = 9f * ((float)trollCopterUpgrade.Value);
+			flyingTime = Constants.CopterBaseActiveTime * ((float)trollCopterUpgrade.Value);
 		}
 
 		// Invulnerability covers the flight plus 3 seconds for launch and landing.
-		SingletonMonoBehaviour<PlayerController>.Instance.GiveInvulnerability(flyingTime + 3f);
+		SingletonMonoBehaviour<PlayerController>.Instance.GiveInvulnerability(flyingTime + Constants.PowerupExtraInvicibilityTime);
         SingletonMonoBehaviour<AudioManager>.Instance.PlayCue(AudioCueName.trollcopter, true);
         SingletonMonoBehaviour<PlayerController>.Instance.SetCopterParticles(true);
 		SingletonMonoBehaviour<PlayerController>.Instance.ResetTilt();
@@ -556,12 +556,12 @@ public class FlyingIdle : FlyingState
         canSwitch = true;
         canSlam = false;
         canUsePowerup = false;
-        speedMod = 3;
-		float flyingTime = 9f;
+        speedMod = Constants.CopterSpeedMultiplier;
+		float flyingTime = Constants.CopterBaseActiveTime;
 		EvneDor.MiderelTrollRace.StoreItems.TrollCopterUpgrade trollCopterUpgrade =  SingletonMonoBehaviour<User>.Instance.GetCurrentUpgrade<EvneDor.MiderelTrollRace.StoreItems.TrollCopterUpgrade>();
 		if(trollCopterUpgrade != null)
 		{
-			flyingTime = 9f * ((float)trollCopterUpgrade.Value);
+			flyingTime = Constants.CopterBaseActiveTime * ((float)trollCopterUpgrade.Value);
 		}
         // Computed again here because the constructor runs when FlyingStart's OnStateStart creates
         // it.
@@ -576,7 +576,7 @@ public class FlyingIdle : FlyingState
         SingletonMonoBehaviour<AudioManager>.Instance.CutCue(AudioCueName.trollcopter);
         SingletonMonoBehaviour<AudioManager>.Instance.PlayCue(AudioCueName.trollcopter, true);
         nextState = new FlyingEnd();
-        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 72f);
+        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), 72f);
     }
 
     public override float Update(float elapsedTime, bool invincible)
@@ -609,7 +609,7 @@ public class FlyingEnd : FlyingState
         // Ends any jump before landing so the land animation starts from a known pose.
         SingletonMonoBehaviour<PlayerController>.Instance.EndJumpNow();
         nextState = new TrolleyIdle();
-        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, 4.5f, -7.75f), 60f);
+        SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new UnityEngine.Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.FieldOfView);
         SingletonMonoBehaviour<AudioManager>.Instance.CutCue(AudioCueName.trollcopter);
         SingletonMonoBehaviour<PlayerController>.Instance.SetCopterParticles(false);
     }
@@ -664,11 +664,11 @@ public class SurfingIdle : SurfingState
 		{
 			if(surfboardUpgrade.Level < 1)
 			{
-				Speed = 40.0f;
+				Speed = Constants.PlayerSurfSpeedMax;
 			}
 			else
 			{
-				Speed = 30.0f;
+				Speed = Constants.PlayerSurfUpgradedMax;
 			}
 		}
 	}
@@ -711,11 +711,11 @@ public class SurfingSlowDown : SurfingState
 			{
 				// Restores a surf speed before decay; with no upgrade the decay starts from
 				// whatever speed was current.
-				TrolleyState.Speed = 40;
+				TrolleyState.Speed = Constants.PlayerSurfSpeedMax;
 			}
 			else
 			{
-				TrolleyState.Speed = 30;
+				TrolleyState.Speed = Constants.PlayerSurfUpgradedMax;
 			}
 		}
 
@@ -725,7 +725,7 @@ public class SurfingSlowDown : SurfingState
         canUsePowerup = false;
         canSlam = false;
 
-		speedIncrement = 1.0f;
+		speedIncrement = Constants.PlayerInitSlowdownFactor;
     }
     public override void OnStateStart()
     {
@@ -740,7 +740,7 @@ public class SurfingSlowDown : SurfingState
     public override float Update(float elapsedTime, bool invincible)
     {
 		// Same decay as TrolleySlowDown: speed reaches zero in about 2 seconds.
-		speedIncrement -= elapsedTime * 0.5f;
+		speedIncrement -= elapsedTime * Constants.PlayerSlowRate;
 		TrolleyState.Speed = TrolleyState.Speed * speedIncrement;
 
         if(TrolleyState.Speed <= 0)
@@ -816,7 +816,7 @@ public class SurfingSpeedUp : SurfingState
     public override float Update(float elapsedTime, bool invincible)
     {
         TrolleyState.Speed = CalculateModifiedTrolleySpeed(CalculateTrolleySpeed(false), TrolleyState.Speed, elapsedTime);
-        if (TrolleyState.Speed >= 55f)
+        if (TrolleyState.Speed >= Constants.PlayerStandardSpeedMax)
         {
             OnStateEnd();
         }

@@ -60,7 +60,7 @@ public class GameCam : SingletonMonoBehaviour<GameCam>
 			_trans.position += _trans.right * randX + _trans.up * randY;
 	        // The fixed 6° downward pitch is added after the position is computed, so it tilts the
 	        // view without moving the camera.
-	        _trans.Rotate(Vector3.right, 6f, Space.Self);
+	        _trans.Rotate(Vector3.right, Constants.CameraLookDown, Space.Self);
 			
 			_shakeTime -= Time.deltaTime;
 			_shakeTime = Mathf.Clamp(_shakeTime, 0,float.MaxValue);
@@ -156,12 +156,12 @@ public class GameCam : SingletonMonoBehaviour<GameCam>
 	private Quaternion 	_targetRotation 	= Quaternion.identity;
 	private Quaternion 	_currentRotation	= Quaternion.identity;
 
-	public Vector3	_currentOffset		= new Vector3(0,4.5f,-7.75f);
+	public Vector3	_currentOffset		= new Vector3(0,Constants.CameraOffsetY,Constants.CameraOffsetZ);
 	[SerializeField]
 	private Vector3	_blendStartOffset	= Vector3.zero;
 	[SerializeField]
 	private Vector3	_blendTargetOffset	= Vector3.zero;
-	private float	_currentFov			= 60;
+	private float	_currentFov			= Constants.FieldOfView;
 	private float	_blendStartFov		= 0;
 	private float	_blendTargetFov		= 0;
 	[SerializeField]

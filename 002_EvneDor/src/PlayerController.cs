@@ -487,27 +487,27 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		
 			if (_hasMagnet)
 			{
-				current.MagnetizeObjects(new Sphere(_collisionPoint, 10f), 16);
+				current.MagnetizeObjects(new Sphere(_collisionPoint, Constants.PlayerMagnetCollisionRadius), 16);
 				if (next != null)
-					next.MagnetizeObjects(new Sphere(_collisionPoint, 10f), 16);
+					next.MagnetizeObjects(new Sphere(_collisionPoint, Constants.PlayerMagnetCollisionRadius), 16);
 			}
 			
 			// Pickups and obstacles are checked on the current piece and the next one, so objects
 			// just over a piece boundary are still hit. The third argument is true only for the
 			// central sphere.
-			current.CollideAgainstObjects(new Sphere(_collisionPoint, 1.1f), _heightMask, true);
+			current.CollideAgainstObjects(new Sphere(_collisionPoint, Constants.PlayerCollisionRadius), _heightMask, true);
 			if (CurrentTiltSetting == Side.left)
-				current.CollideAgainstObjects(new Sphere(_collisionPoint - m_Transform.right * 2f, 1.1f), _heightMask, false);
+				current.CollideAgainstObjects(new Sphere(_collisionPoint - m_Transform.right * 2f, Constants.PlayerCollisionRadius), _heightMask, false);
 			else if (CurrentTiltSetting == Side.right)
-				current.CollideAgainstObjects(new Sphere(_collisionPoint + m_Transform.right * 2f, 1.1f), _heightMask, false);
+				current.CollideAgainstObjects(new Sphere(_collisionPoint + m_Transform.right * 2f, Constants.PlayerCollisionRadius), _heightMask, false);
 			
 			if (next != null)
 			{
-				next.CollideAgainstObjects(new Sphere(_collisionPoint, 1.1f), _heightMask, true);
+				next.CollideAgainstObjects(new Sphere(_collisionPoint, Constants.PlayerCollisionRadius), _heightMask, true);
 				if (CurrentTiltSetting == Side.left)
-					next.CollideAgainstObjects(new Sphere(_collisionPoint - m_Transform.right * 2f, 1.1f), _heightMask, false);
+					next.CollideAgainstObjects(new Sphere(_collisionPoint - m_Transform.right * 2f, Constants.PlayerCollisionRadius), _heightMask, false);
 				else if (CurrentTiltSetting == Side.right)
-					next.CollideAgainstObjects(new Sphere(_collisionPoint + m_Transform.right * 2f, 1.1f), _heightMask, false);
+					next.CollideAgainstObjects(new Sphere(_collisionPoint + m_Transform.right * 2f, Constants.PlayerCollisionRadius), _heightMask, false);
 			}
 			
 			UpdateTimers(Time.deltaTime);
@@ -575,15 +575,15 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 				// The pivot is the wheel on the lean side, at 35 degrees per unit of tilt, so the
 				// maximum of 1.25 leans about 43.75 degrees. This runs in LateUpdate so it is
 				// applied after Update reset the tilt transform to identity.
-				m_TiltTransform.RotateAround(m_LeftTiltAnchor.position, m_Transform.forward, -35f * _cartTilt);
+				m_TiltTransform.RotateAround(m_LeftTiltAnchor.position, m_Transform.forward, Constants.TiltDegrees * _cartTilt);
 				
-				m_CurrentChar.transform.RotateAround(m_LeftTiltAnchor.position, m_Transform.forward, -35f * _cartTilt);
+				m_CurrentChar.transform.RotateAround(m_LeftTiltAnchor.position, m_Transform.forward, Constants.TiltDegrees * _cartTilt);
 			}
 			else if (_cartTilt > 0f)
 			{
-				m_TiltTransform.RotateAround(m_RightTiltAnchor.position, m_Transform.forward, -35f * _cartTilt);
+				m_TiltTransform.RotateAround(m_RightTiltAnchor.position, m_Transform.forward, Constants.TiltDegrees * _cartTilt);
 				
-				m_CurrentChar.transform.RotateAround(m_RightTiltAnchor.position, m_Transform.forward, -35f * _cartTilt);
+				m_CurrentChar.transform.RotateAround(m_RightTiltAnchor.position, m_Transform.forward, Constants.TiltDegrees * _cartTilt);
 			}
 		}
 	}
@@ -621,17 +621,17 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		}
 		
 		Gizmos.color = Color.magenta;
-		Gizmos.DrawWireSphere(_collisionPoint, 1.1f);
+		Gizmos.DrawWireSphere(_collisionPoint, Constants.PlayerCollisionRadius);
 
 		if (CurrentTiltSetting == Side.left)
 		{
 			Gizmos.color = Color.yellow;
-			Gizmos.DrawWireSphere(_collisionPoint - m_Transform.right * 2f, 1.1f);
+			Gizmos.DrawWireSphere(_collisionPoint - m_Transform.right * 2f, Constants.PlayerCollisionRadius);
 		}
 		else if (CurrentTiltSetting == Side.right)
 		{
 			Gizmos.color = Color.green;
-			Gizmos.DrawWireSphere(_collisionPoint + m_Transform.right * 2f, 1.1f);
+			Gizmos.DrawWireSphere(_collisionPoint + m_Transform.right * 2f, Constants.PlayerCollisionRadius);
 		}
 
 		
@@ -673,13 +673,13 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	{
 		if (_cartTilt != tiltFactor && _currentState != null && _currentState.canLean)
 		{
-			if ((_desiredTilt == 0f && Mathf.Abs(tiltFactor) > 0.12f) ||
-				(_desiredTilt != 0f && Mathf.Abs(tiltFactor) > 0.09f))
+			if ((_desiredTilt == 0f && Mathf.Abs(tiltFactor) > Constants.TiltHysteresis) ||
+				(_desiredTilt != 0f && Mathf.Abs(tiltFactor) > Constants.TiltThreshold))
 			{
 				// Removes the 0.09 dead zone, rescales the rest to 0..1, and triples it, clamped
 				// to ±1.25. Example: 0.2 gives (0.11 / 0.91) * 3 ≈ 0.36, and 0.5 gives ≈ 1.35,
 				// which clamps to 1.25.
-				_desiredTilt = Mathf.Clamp(_Sign(tiltFactor) * (Mathf.Abs(tiltFactor) - 0.09f) * (1/0.91f) * 3f, -1.25f, 1.25f);
+				_desiredTilt = Mathf.Clamp(_Sign(tiltFactor) * (Mathf.Abs(tiltFactor) - Constants.TiltThreshold) * (1/0.91f) * Constants.TiltFactor, -Constants.TiltMax, Constants.TiltMax);
 				if (_desiredTilt != 0f)
 				{
 					_desiredTilt = _Sign(_desiredTilt) * Mathf.Max(0.09f, Mathf.Abs(_desiredTilt));
@@ -698,7 +698,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		
 		// Runs every call, even when the target is unchanged, and eases the tilt toward
 		// _desiredTilt at 9 per second of the gap. This is frame-rate dependent smoothing.
-		_cartTilt += (_desiredTilt - _cartTilt) * Time.deltaTime * 9f;
+		_cartTilt += (_desiredTilt - _cartTilt) * Time.deltaTime * Constants.TiltSpeed;
 	}
         
 	private float _Sign (float lValue)
@@ -731,7 +731,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		case JumpState.None:
 		case JumpState.JumpUp:
 		case JumpState.Slam:
-			m_RamTarget = EnemyTrolleyHelper.CollidingWithEnemy(new Sphere(m_jumpLeftPoint.position, 1.7f));
+			m_RamTarget = EnemyTrolleyHelper.CollidingWithEnemy(new Sphere(m_jumpLeftPoint.position, Constants.PlayerRamRadius));
 			
 			if (m_RamTarget)
 			{
@@ -787,7 +787,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 			case JumpState.None:
 			case JumpState.JumpUp:
 			case JumpState.Slam:
-				m_RamTarget = EnemyTrolleyHelper.CollidingWithEnemy(new Sphere(m_jumpRightPoint.position, 1.7f));
+				m_RamTarget = EnemyTrolleyHelper.CollidingWithEnemy(new Sphere(m_jumpRightPoint.position, Constants.PlayerRamRadius));
 				
 				if (m_RamTarget)
 				{
@@ -1004,7 +1004,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 						_currentState is TrolleyMiniRocket ||
 						_currentState is DrivingState ||
 						_currentState is FlyingState))
-						GiveInvulnerability(_currentState.endTime - _currentState.currentTime + 3f);
+						GiveInvulnerability(_currentState.endTime - _currentState.currentTime + Constants.PowerupExtraInvicibilityTime);
 
 					if (_currentState is DrivingState)
 					{
@@ -1076,7 +1076,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		m_HUD.SetBatteryLevel(100);
 		
 		// 150 is the energy maximum used by every percent calculation here.
-		_currentEnergy = 150;
+		_currentEnergy = Constants.PlayerStartEnergy;
 		
 		// Health 0 means the player carries no helmet charge; only health below 0 ends the run.
 		// With helmets owned, health comes from the upgrade value, or 1 when there is no upgrade.
@@ -1183,7 +1183,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	public void InitPosition()
 	{
 		PositionTrolley();
-		SingletonMonoBehaviour<GameCam>.Instance.SetCamera(m_Transform.position, m_Transform.rotation, new Vector3(0, 4.5f, 12.25f), 60f);
+		SingletonMonoBehaviour<GameCam>.Instance.SetCamera(m_Transform.position, m_Transform.rotation, new Vector3(0, Constants.CameraOffsetY, 12.25f), Constants.FieldOfView);
 	}
 	
 	public void SetPlayerCharacter (System.Action lCallback)
@@ -1224,7 +1224,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 
 	public void StartPlayer()
 	{
-		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new Vector3(0, 4.5f, -7.75f), 60f, 2f);
+		SingletonMonoBehaviour<GameCam>.Instance.BlendCamera(new Vector3(0, Constants.CameraOffsetY, Constants.CameraOffsetZ), Constants.FieldOfView, Constants.StartBlendTime);
 		
 		if (_currentState is SurfingState)
 			_currentState = new SurfingSpeedUp();
@@ -1331,7 +1331,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 				float refillAmount = tempTroll/100f;
 				// Troll juice refills its upgrade value as a percent of the 150 maximum, so 40
 				// adds 60. GiveEnergy caps the result at 150.
-				GiveEnergy(150 * refillAmount);
+				GiveEnergy(Constants.PlayerStartEnergy * refillAmount);
 				break;
 			case Inventory.JumpWheels:
 				JumpWheelsUpgrade currentJump = SingletonMonoBehaviour<User>.Instance.GetCurrentUpgrade<JumpWheelsUpgrade>();
@@ -1794,16 +1794,16 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 
 	public void EnergyToMax()
 	{
-		_currentEnergy = 150;
+		_currentEnergy = Constants.PlayerStartEnergy;
 	}
 
 	public void GiveEnergy(float amount)
 	{
 		_currentEnergy += amount;
 		
-		if(_currentEnergy > 150)
+		if(_currentEnergy > Constants.PlayerStartEnergy)
 		{
-			_currentEnergy = 150;
+			_currentEnergy = Constants.PlayerStartEnergy;
 		}
 	}
 
@@ -1871,14 +1871,14 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		if(SingletonMonoBehaviour<User>.Instance.HasHolyGrail())
 			drain *=0.5f;
 		
-		drain *= 0.75f;
+		drain *= Constants.EnergyDrainRate;
 		
 		_currentEnergy-=drain;
 		
 		if (_currentEnergy < 0)
 			_currentEnergy = 0;
 		
-		m_HUD.SetBatteryLevel(Mathf.FloorToInt(((_currentEnergy/150) * 100)));
+		m_HUD.SetBatteryLevel(Mathf.FloorToInt(((_currentEnergy/Constants.PlayerStartEnergy) * 100)));
 
 		// At empty a spare battery refills to full and is spent through UsePowerup. Without a
 		// spare the cart slows to a stop.
@@ -1910,9 +1910,9 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	/// </summary>
 	public void RegenEnergy(float elapsedTime)
 	{
-		_currentEnergy += (elapsedTime * .5f);
+		_currentEnergy += (elapsedTime * Constants.EnergyRechargeRate);
 		
-		m_HUD.SetBatteryLevel(Mathf.FloorToInt(((_currentEnergy/150) * 100)));
+		m_HUD.SetBatteryLevel(Mathf.FloorToInt(((_currentEnergy/Constants.PlayerStartEnergy) * 100)));
 		
 		if (_currentEnergy <= 37.5f)
 		{
@@ -1923,7 +1923,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 			m_SweatAnim.SetActive(false);
 		}
 		
-		if (_currentEnergy >= 150)
+		if (_currentEnergy >= Constants.PlayerStartEnergy)
 		{
 			m_HUD.UpdatePitstopButton();
 		}
@@ -1992,7 +1992,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		
 		if (_vunerableOnHitTime > 0)
 		{
-			SingletonMonoBehaviour<GameCam>.Instance.Shake(0.2f, 0.16f, 0.04f);
+			SingletonMonoBehaviour<GameCam>.Instance.Shake(Constants.DamageShakeTime, Constants.DamageShakeHorizontal, Constants.DamageShakeVertical);
 			_currentHealth--;
 			if (_currentHealth == 0)
 			{
@@ -2005,8 +2005,8 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 			}
 			
 			m_CurrentChar.health = _currentHealth;
-			_hitInvunerableTime = 2f;
-			_vunerableOnHitTime = 10f;
+			_hitInvunerableTime = Constants.InvincibleOnHit;
+			_vunerableOnHitTime = Constants.VunerableOnHit;
 			StartPlayer();
 			
 			currentState.SlowDownFromHit(SingletonMonoBehaviour<Generator>.Instance.CurrentWorld == WorldsEnum.summer);
@@ -2022,8 +2022,8 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		}
 		else
 		{
-			_hitInvunerableTime = 2f;
-			_vunerableOnHitTime = 10f;
+			_hitInvunerableTime = Constants.InvincibleOnHit;
+			_vunerableOnHitTime = Constants.VunerableOnHit;
 			m_HeadStars.gameObject.SetActive(true);
 			StartPlayer();
 			
@@ -2091,7 +2091,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		}
 		
 		m_CurrentChar.health = _currentHealth;
-		_hitInvunerableTime = 2f;
+		_hitInvunerableTime = Constants.InvincibleOnHit;
 		_vunerableOnHitTime = 0f;
 		m_HeadStars.gameObject.SetActive(false);
 		GameObject g = Instantiate(m_Explosion, m_ExplosionPoint.transform.position, Billboard.s_Direction) as GameObject;
@@ -2188,7 +2188,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	/// </summary>
 	public void TryVictoryPose()
 	{
-		if (_victoryPoseTimer >= 10f)
+		if (_victoryPoseTimer >= Constants.VictoryPoseTime)
 		{
 			if (_jumpState == JumpState.None && _currentState is DefaultTrolleyState)
 			{
@@ -2571,7 +2571,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		_jumpOffset = startTraveler.position - m_playerTraveler.position;
 		_jumpRotationStart = m_playerTraveler.rotation;
 		
-		float jumpLength = (m_RamTarget != null) ? 0.4f : 0.45f;
+		float jumpLength = (m_RamTarget != null) ? Constants.RamJumpTime : Constants.SwitchTime;
 		// When a sideways jump is reversed mid-air, the time already spent becomes the time still
 		// left, so the cart turns back from where it is. Example: 0.45 long with 0.30 left gives
 		// 0.15 for the return. From a standing start EndJumpNow has already zeroed the remainder,
@@ -2590,8 +2590,8 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	/// </summary>
 	void Ram()
 	{
-		_jumpTimeRemaining = 0.4f;
-		_currentJumpLength = 0.4f;
+		_jumpTimeRemaining = Constants.RamJumpTime;
+		_currentJumpLength = Constants.RamJumpTime;
 	}
 	
 	/// <summary>
@@ -2601,7 +2601,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	{
 		_jumpOffset = Vector3.zero;
 		_jumpRotationStart = m_playerTraveler.rotation;
-		_jumpTimeRemaining = hasJumpWheels ? 1.4f : 0.6f;
+		_jumpTimeRemaining = hasJumpWheels ? Constants.BigJumpTime : Constants.JumpTime;
 		_currentJumpLength = _jumpTimeRemaining;
 		
 		if (_currentState.jumpAnim != CharAnim.none)
@@ -2618,8 +2618,8 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	void Slam()
 	{
 		float jumpProgress = _jumpTimeRemaining / _currentJumpLength;
-		_jumpOffset.y = _jumpCurve.Evaluate(jumpProgress) * 1f;
-		_jumpTimeRemaining = 0.8f;
+		_jumpOffset.y = _jumpCurve.Evaluate(jumpProgress) * Constants.JumpHeight;
+		_jumpTimeRemaining = Constants.DuckTime;
 		
 		if (_currentState.duckAnim != CharAnim.none)
 			m_CurrentChar.Play(_currentState.duckAnim, _currentHealth);
@@ -2647,7 +2647,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 			
 			m_Trolley.position = m_Transform.position + m_Transform.up * _jumpOffset.y;
 			_collisionPoint = m_Transform.position;
-			m_CameraController.Position(m_Transform.position + m_Transform.up * (_jumpOffset.y * 0.5f + _duckCurve.Evaluate(1f - jumpProgress) * 0.25f), cameraRotation);
+			m_CameraController.Position(m_Transform.position + m_Transform.up * (_jumpOffset.y * Constants.JumpFactor + _duckCurve.Evaluate(1f - jumpProgress) * Constants.CameraDuckAmount), cameraRotation);
 		}
 		else if (_jumpState == JumpState.RammingLeft || _jumpState == JumpState.RammingRight)
 		{
@@ -2656,10 +2656,10 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 			// that lerp, and the camera sits halfway between the lane and the cart.
 			float ramProgress = 1f - _jumpTimeRemaining / _currentJumpLength;
 			float ramAmount = _ramCurve.Evaluate(ramProgress);
-			float height = _jumpCurve.Evaluate(jumpProgress) * 1f;
+			float height = _jumpCurve.Evaluate(jumpProgress) * Constants.JumpHeight;
 			
 			Vector3 trolleyPosition = Vector3.Lerp(m_Transform.position, m_RamTarget.m_TransformCache.position, ramAmount) + m_Transform.up * height;
-			Vector3 cameraPosition = Vector3.Lerp(m_Transform.position, trolleyPosition, 0.5f);
+			Vector3 cameraPosition = Vector3.Lerp(m_Transform.position, trolleyPosition, Constants.RamCameraFactor);
 			Vector3 collisionPosition = Vector3.Lerp(m_Transform.position, m_RamTarget.m_TransformCache.position, ramAmount * 0.5f);
 			
 			m_Trolley.position = trolleyPosition;
@@ -2670,9 +2670,9 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 		{
 			// The cart height uses 1 - jumpProgress, but the camera uses jumpProgress at half
 			// scale. Both also blend the sideways offset out as progress falls to 0.
-			m_Trolley.position = m_Transform.position + _jumpOffset * jumpProgress + m_Transform.up * _jumpCurve.Evaluate(1f - jumpProgress) * 1f;
+			m_Trolley.position = m_Transform.position + _jumpOffset * jumpProgress + m_Transform.up * _jumpCurve.Evaluate(1f - jumpProgress) * Constants.JumpHeight;
 			_collisionPoint = m_Transform.position + _jumpOffset * jumpProgress;
-			m_CameraController.Position(m_Transform.position + _jumpOffset * jumpProgress + m_Transform.up * _jumpCurve.Evaluate(jumpProgress) * 1f * 0.5f, cameraRotation);
+			m_CameraController.Position(m_Transform.position + _jumpOffset * jumpProgress + m_Transform.up * _jumpCurve.Evaluate(jumpProgress) * Constants.JumpHeight * Constants.JumpFactor, cameraRotation);
 		}
 		
 		m_Trolley.rotation = m_playerTraveler.rotation;
@@ -2703,7 +2703,7 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
 	public int CurrentEnergyPercentage
 	{
 		// Energy as a whole percent of the 150 maximum, rounded down.
-		get{ return Mathf.FloorToInt((_currentEnergy/150) * 100);}
+		get{ return Mathf.FloorToInt((_currentEnergy/Constants.PlayerStartEnergy) * 100);}
 	}
 	
 	public float ChallengeLevel

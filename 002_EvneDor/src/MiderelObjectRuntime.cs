@@ -314,11 +314,11 @@ public class MiderelObjectRuntime : MonoBehaviour
 						&& PlayerController.Instance.CurrentJumpState != PlayerController.JumpState.Return)				
 				{
 					//player rams
-					Sphere collider = new Sphere( m_TransformCache.position, 0.1f );
+					Sphere collider = new Sphere( m_TransformCache.position, Constants.CrocoCollisionRadius );
 					// Ram check runs only when the player is not in a ramming or return jump
 					// state, so this sphere test covers the enemy hitting the player, not the
 					// player hitting the enemy.
-					if( collider.Contains( new Sphere( PlayerController.Instance.playerTraveller.position, 1.1f ) ) )
+					if( collider.Contains( new Sphere( PlayerController.Instance.playerTraveller.position, Constants.PlayerCollisionRadius ) ) )
 					{
 						PlayerController.Instance._audioRam.Play(false, false, LanguageEnum.en);
 						GameObject lObject = Instantiate( (GameObject)p_MiderelGameObject.m_EndEffect,
@@ -400,7 +400,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 	public bool IsObstructingSpawn(SceneTraveler lTarget)
 	{
 		// Any finite distance within 100 units along the track counts as obstructing.
-		return !float.IsNaN( m_ChangingTraveller.DistanceBetween( lTarget, 100f ) );
+		return !float.IsNaN( m_ChangingTraveller.DistanceBetween( lTarget, Constants.EnemySpawnObstructionDistance ) );
 	}
 
 	IEnumerator _TrainUpdate()
@@ -437,7 +437,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 
 						// The incoming cue plays once, within 50 units ahead and only when the
 						// meeting point is on the player's track.
-						if(!m_PlayedIncoming && delta <= 50f && delta >= 0 && m_MeetingPointTraveller.OnSameTrack(PlayerController.Instance.playerTraveller))
+						if(!m_PlayedIncoming && delta <= Constants.TrainHootDistance && delta >= 0 && m_MeetingPointTraveller.OnSameTrack(PlayerController.Instance.playerTraveller))
 						{
 							m_PlayedIncoming = true;
 							AudioManager.Instance.PlayCue( p_MiderelGameObject.m_EndSound, false );
@@ -501,7 +501,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 	public bool TestCollide(Sphere collider, int heightMask)
 	{
 		// A radius of zero in the data falls back to 0.8.
-		Sphere collidee = new Sphere( m_TransformCache.position, p_MiderelGameObject.m_CollisionRadius == 0 ? 0.8f : p_MiderelGameObject.m_CollisionRadius );
+		Sphere collidee = new Sphere( m_TransformCache.position, p_MiderelGameObject.m_CollisionRadius == 0 ? Constants.DefaultCollisionRadius : p_MiderelGameObject.m_CollisionRadius );
 
 		if(collider.Contains( collidee ) && (heightMask & p_MiderelGameObject.m_HeightMask) > 0)
         {
@@ -555,7 +555,7 @@ public class MiderelObjectRuntime : MonoBehaviour
 			return false;
 		}
 
-		Sphere collidee = new Sphere( m_TransformCache.position, p_MiderelGameObject.m_CollisionRadius == 0 ? 0.8f : p_MiderelGameObject.m_CollisionRadius );
+		Sphere collidee = new Sphere( m_TransformCache.position, p_MiderelGameObject.m_CollisionRadius == 0 ? Constants.DefaultCollisionRadius : p_MiderelGameObject.m_CollisionRadius );
 
 		if(!lCollider.Contains( collidee ))
 		{

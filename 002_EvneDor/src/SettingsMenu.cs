@@ -16,7 +16,7 @@ public class SettingsMenu : FadeableMenu<SettingsMenu>
 			// once the getter runs.
 			if( !User.Instance.HasSetting( "MusicVolume" ) )
 			{
-				User.Instance.SetSetting( "MusicVolume", 0.5f );
+				User.Instance.SetSetting( "MusicVolume", Constants.DefaultMusicVolume );
 			}
 			
 			float val = 0.0f;
@@ -37,7 +37,7 @@ public class SettingsMenu : FadeableMenu<SettingsMenu>
 			// by default.
 			if( !User.Instance.HasSetting( "SFXVolume" ) )
 			{
-				User.Instance.SetSetting( "SFXVolume", 0.8f );
+				User.Instance.SetSetting( "SFXVolume", Constants.DefaultSfxVolume );
 			}
 			
 			float val = 0.0f;

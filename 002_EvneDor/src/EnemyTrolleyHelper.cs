@@ -112,7 +112,7 @@ public static class EnemyTrolleyHelper
     {
         // The small 0.1 radius probes the enemy's own position against the other enemies' 1.1
         // spheres, excluding itself.
-        return CollidingWithEnemy(new Sphere(lEnemy.m_TransformCache.position, 0.1f), lEnemy);
+        return CollidingWithEnemy(new Sphere(lEnemy.m_TransformCache.position, Constants.CrocoCollisionRadius), lEnemy);
     }
 
     public static MiderelObjectRuntime CollidingWithEnemy(Sphere lCollider, MiderelObjectRuntime lExclude = null)

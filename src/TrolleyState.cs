@@ -39,6 +39,18 @@ public class TrolleyState
 
     public TrolleyState nextState;
 
+	/// <summary>
+	/// Builds the state that follows without letting its constructor change the current speed, for
+	/// a state whose speed carries on until it ends.
+	/// </summary>
+	protected static T NextKeepingSpeed<T>() where T : TrolleyState, new()
+	{
+		float currentSpeed = Speed;
+		T state = new T();
+		Speed = currentSpeed;
+		return state;
+	}
+
 	public static TrolleyState Instance;
 	private static float speed = 0;
 	private static float prevSpeed = 0;

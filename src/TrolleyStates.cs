@@ -123,9 +123,7 @@ public class TrolleySlowDown : DefaultTrolleyState
     public override void OnStateStart()
     {
         base.OnStateStart();
-        float currentSpeed = TrolleyState.Speed;
-        nextState = new TrolleyStopped();
-        TrolleyState.Speed = currentSpeed;
+        nextState = NextKeepingSpeed<TrolleyStopped>();
         SingletonMonoBehaviour<PlayerController>.Instance.SetParticles(false);
     }
 
@@ -139,7 +137,6 @@ public class TrolleySlowDown : DefaultTrolleyState
         // would flip sign.
         if (TrolleyState.Speed <= 0)
         {
-            TrolleyState.Speed = 0;
             OnStateEnd();
         }
 		return base.Update(elapsedTime, invincible);
@@ -676,9 +673,7 @@ public class SurfingIdle : SurfingState
     public override void OnStateStart()
     {
         base.OnStateStart();
-        float currentSpeed = TrolleyState.Speed;
-        nextState = new SurfingIdle();
-        TrolleyState.Speed = currentSpeed;
+        nextState = NextKeepingSpeed<SurfingIdle>();
     }
 
     public override float Update(float elapsedTime, bool invincible)
@@ -730,9 +725,7 @@ public class SurfingSlowDown : SurfingState
     public override void OnStateStart()
     {
         base.OnStateStart();
-        float currentSpeed = TrolleyState.Speed;
-        nextState = new SurfingStopped();
-        TrolleyState.Speed = currentSpeed;
+        nextState = NextKeepingSpeed<SurfingStopped>();
 
         SingletonMonoBehaviour<PlayerController>.Instance.SetParticles(false);
     }
@@ -745,7 +738,6 @@ public class SurfingSlowDown : SurfingState
 
         if(TrolleyState.Speed <= 0)
         {
-            TrolleyState.Speed = 0;
             OnStateEnd();
         }
 
@@ -806,9 +798,7 @@ public class SurfingSpeedUp : SurfingState
     public override void OnStateStart()
     {
         base.OnStateStart();
-        float currentSpeed = TrolleyState.Speed;
-        nextState = new SurfingIdle();
-        TrolleyState.Speed = currentSpeed;
+        nextState = NextKeepingSpeed<SurfingIdle>();
 
         SingletonMonoBehaviour<PlayerController>.Instance.SetParticles(true);
     }

@@ -3,8 +3,9 @@
  * agent, sets up all three formats with the app id and the device id, and subscribes to
  * SupersonicEvents. For a rewarded video, showAd stores the callback and arms a two-second
  * timeout. The opened event cancels the timeout and marks the video as displayed, the rewarded
- * event sets _hasReward, and the closed event reports Complete or Incomplete. Update watches for a
- * silent failure: the user touches the screen after the app was paused during a displayed video.
+ * event sets _hasReward, and the closed event reports Complete or Incomplete. Update reports a
+ * failure when the timeout runs out, or on a silent failure: the user touches the screen after the
+ * app was paused during a displayed video.
  * Offer-wall credits go out through the static OnOfferwallCreditsRecieved action, not through a
  * callback.
  */
@@ -160,11 +161,12 @@ namespace BrivaRo.Adverts
 				if(type == FFAdSector.AdType.RewardedVideo)
 				{
 					// Resets the per-video state before showing so flags left over from an earlier
-					// video cannot trigger a failure.
+					// video cannot trigger a failure or a reward.
 					_adTimeout = AD_DISPLAY_TIMEOUT;
 					
 					_pausedDuringVideo = false;
 					_videoDisplayed = false;
+					_hasReward = false;
 					
 					Supersonic.Agent.showRewardedVideo();
 					
@@ -242,10 +244,12 @@ namespace BrivaRo.Adverts
 				// SuperSonic failing silently, check if paused or reached timeout.
 				bool lFailed = false;
 				// For example, with 0.5 s unscaled frames the two-second timeout runs for four
-				// frames; unscaled time keeps counting even when Time.timeScale is zero.
+				// frames and then fails the video if it never opened; unscaled time keeps counting
+				// even when Time.timeScale is zero.
 				if(_adTimeout > 0f)
 				{
 					_adTimeout -= Time.unscaledDeltaTime;
+					lFailed = _adTimeout <= 0f;
 				}
 				else if(_pausedDuringVideo && _videoDisplayed && Input.touchCount > 0)
 				{

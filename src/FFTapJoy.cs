@@ -250,7 +250,7 @@ public class FFTapJoy : MonoBehaviour, IAdProvider
 
     public void showAd(FFAdSector.AdType type, System.Action<FFAdverts.AdDisplayResult> callback)
     {
-        ShowOfferWall(_currencyID);
+        ShowOfferWall(_currencyID, callback == null ? (Action)null : () => callback(FFAdverts.AdDisplayResult.Complete));
     }
 
     public bool isEnabled()

@@ -53,15 +53,15 @@ public class FamilyCam : SingletonMonoBehaviour<FamilyCam>
 
 		// choose between playing the animation for Miderel or Hugoline style variations
 		string charLabel = User.Instance.GetSafeCharString();
-		// Only names in the first list choose the first clip. Every other name, including unknown
-		// ones, gets the second clip.
+		// Only names in the Miderel list choose the Miderel clip. Every other name, including unknown
+		// ones, gets the Hugoline clip.
 		if(m_MiderelChars.Contains(charLabel))
 		{
-			m_FamilyAnim.Play(m_HugolineAndKids.name);
+			m_FamilyAnim.Play(m_MiderelAndKids.name);
 		}
 		else
 		{
-			m_FamilyAnim.Play(m_MiderelAndKids.name);
+			m_FamilyAnim.Play(m_HugolineAndKids.name);
 		}
 		// ensure it plays no matter what
 		m_FamilyAnim.wrapMode = WrapMode.Loop;

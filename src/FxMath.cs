@@ -284,9 +284,8 @@ public class FxMath
         if (F2 == 0 && F1 == 0)
             return 0;
 
-        // Divides before the F2 == 0 branch, so a zero F2 with non-zero F1 throws before reaching
-        // that branch.
-        int asDecimal = Div(F1, F2);
+        // A zero F2 skips the division; its branch below needs no quotient.
+        int asDecimal = F2 == 0 ? 0 : Div(F1, F2);
         int radians = 0;
 
         if (F2 > 0)

@@ -5,7 +5,8 @@ using Xunit;
 
 public class EngineJobsTests
 {
-	// FxMathTest runs its whole self-test from one Update and every test passes.
+	// FxMathTest runs its whole self-test from one Update and every test passes; Atan2 of a straight down direction
+	// (x zero) is -π/2.
 	[Fact]
 	public void FixedPointSelfTestPassesThroughItsUpdate()
 	{
@@ -26,6 +27,7 @@ public class EngineJobsTests
 		string[] results = output.ToString().Split('\n').Where(l => l.Contains(" Test '")).ToArray();
 		Assert.Equal(11, results.Length);
 		Assert.All(results, l => Assert.StartsWith("Passed", l));
+		Assert.Equal(-FxMath.PI_Half, FxMath.Atan2(-FxMath.One, 0));
 	}
 
 	// A traveller moves along a Bezier curve by arc length and hands back what runs past its end; before its start it

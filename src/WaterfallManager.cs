@@ -50,8 +50,9 @@ public class WaterfallManager
 
         GetWaterfall request = new GetWaterfall();
 
-        // Cleared before sending, so the getters return defaults until a successful response
-        // arrives, and still after an error.
+        // Cleared before sending, so the getters return defaults until the response arrives; an
+        // error puts the data held before back.
+        GetWaterfallResponse lPreviousData = m_WaterfallData;
         m_WaterfallData = null;
 
         request.selnorelRequestCompleteCallback = delegate(SelnoRelRequest lRequest)
@@ -61,6 +62,7 @@ public class WaterfallManager
             if (lRequest.selnorelError != null)
             {
                 Debug.Log("There was error: " + lRequest.selnorelError.message);
+                m_WaterfallData = lPreviousData;
             }
             else
             {
@@ -87,11 +89,11 @@ public class WaterfallManager
             data = PreCachedData.text;
         }
 
-        // Stored data takes priority. When none exists, the bundled Resources asset is read and
-        // saved as the cache.
+        // Stored data takes priority. When none exists, the pre-cached data, or without it the
+        // bundled Resources asset, is read and saved as the cache.
         if (!User.Instance.GetSetting(CACHED_WATERFALL_DATA_KEY, out data))
         {
-            TextAsset asset = Resources.Load<TextAsset>(PRECACHED_WATERFALL);
+            TextAsset asset = PreCachedData != null ? PreCachedData : Resources.Load<TextAsset>(PRECACHED_WATERFALL);
             data = asset.text;
             User.Instance.SetSetting(CACHED_WATERFALL_DATA_KEY, data);
         }

@@ -159,7 +159,8 @@ public class BackendJobsTests
 		}
 	}
 
-	// The shipped waterfall at boot, the server's once online (cached), and that cache at the next boot.
+	// The shipped waterfall at boot, the server's once online (cached), and that cache at the next boot, kept when a
+	// fetch fails.
 	[Fact]
 	public void WaterfallIsFetchedCachedAndLoadedAtBoot()
 	{
@@ -178,6 +179,8 @@ public class BackendJobsTests
 			PlayerLoop.Run(1);
 			Assert.Equal(300, WaterfallManager.GetWaterfallPrizeAmount(0));
 			Assert.Equal(WaterfallManager.WaterfallPrize.Battery, WaterfallManager.GetWaterfallPrizeType(1));
+			WaterfallManager.GetWaterfallRewards();
+			Assert.True(World.RunUntil(() => WaterfallManager.GetWaterfallPrizeAmount(0) == 300));
 		}
 	}
 

@@ -82,12 +82,7 @@ public class WaterfallManager
 
     public static void LoadCached()
     {
-        string data = string.Empty;
-
-        if (PreCachedData != null)
-        {
-            data = PreCachedData.text;
-        }
+        string data;
 
         // Stored data takes priority. When none exists, the pre-cached data, or without it the
         // bundled Resources asset, is read and saved as the cache.
